@@ -1,0 +1,16 @@
+using System;
+
+namespace WELLEVIK {
+/// <summary>
+/// Serialized by numeric value, so member order must stay fixed.
+/// </summary>
+[Serializable]
+public enum RAWType {
+
+    Single,
+    Multiple,
+    Undefined
+
+}
+
+}

@@ -1,0 +1,15 @@
+namespace DevExpress.UserSkins
+{
+	public class Skin
+	{
+
+		public Skin()
+		{
+		}
+
+		/// <summary>
+		/// New array on every call, so caller edits never persist.
+		/// </summary>
+		public string [] SkinInfo1 { get { return new string[2]{ "Skin", "skin."}; } }
+	}
+}
