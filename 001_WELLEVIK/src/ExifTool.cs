@@ -18,7 +18,7 @@ namespace WELLEVIK
             {
                 // A GUID name keeps calls running at the same time from colliding in the temp
                 // folder.
-                return Path.GetTempPath() + "\\" + Guid.NewGuid().ToString();
+                return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             }
         }
 

@@ -47,7 +47,7 @@ namespace WELLEVIK
             _Current = new Language();
             // The binding source starts on its own default instance, not on _Current. Bound
             // controls show English defaults until the Current setter first runs and rebinds them.
-            CurrentDataBind = new BindingSource(new Language(), null);
+            CurrentDataBind = new BindingSource(new Language(), "");
             Languages = new List<Language>();
             // Only languages found as files are listed. The built-in English defaults are not
             // added to Languages unless a matching file exists.

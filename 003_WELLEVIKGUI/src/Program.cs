@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace WELLEVIK
+{
+    /// <summary>
+    /// Application-wide paths, start-up state and registration data, read by the core library and the GUI.
+    /// </summary>
+    public static class Program
+    {
+        /// <summary>
+        /// Folder of the program: holds ExifTool.exe, the Language folder and the native engine.
+        /// </summary>
+        public static readonly String Path = System.IO.Path.GetDirectoryName(typeof(Program).Assembly.Location);
+
+        /// <summary>
+        /// Per-user data folder (no trailing separator), the same folder Parameters uses for Presets2.xml.
+        /// </summary>
+        public static readonly String AppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\BRIVAVIK-HDR";
+
+        public static readonly String Name = "BRIVAVIK-HDR";
+
+        /// <summary>
+        /// Command-line arguments waiting to be opened, or null when there are none. Guarded by Event.
+        /// </summary>
+        public static List<String> Args;
+
+        /// <summary>
+        /// Lock object for Args.
+        /// </summary>
+        public static readonly Object Event = new Object();
+
+        /// <summary>
+        /// Set once the engine's static buffers are initialised.
+        /// </summary>
+        public static volatile bool Init;
+
+        /// <summary>
+        /// Registered user name, drawn on the image panel.
+        /// </summary>
+        public static String User;
+
+        static Program()
+        {
+            Directory.CreateDirectory(AppDataPath);
+        }
+
+        /// <summary>
+        /// Hands the user name and key stored in code.txt, when present, to the engine, which decides on the
+        /// registration state.
+        /// </summary>
+        public static void InitStaticBuffer()
+        {
+            String file = AppDataPath + "\\code.txt";
+            String[] lines = File.Exists(file) ? File.ReadAllLines(file) : new String[0];
+            String name = lines.Length > 0 ? lines[0] : "";
+            String key = lines.Length > 1 ? lines[1] : "";
+
+            HDREngine.InitStaticBuffer(name, Encoding.ASCII.GetBytes(key));
+        }
+    }
+}
