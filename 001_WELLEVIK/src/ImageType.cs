@@ -20,7 +20,14 @@ public enum ImageType {
     RAW,
     EXR,
     HDR,
-    Other
+    Other,
+    Tiff16Raw,
+    Jpeg16Raw,
+    Jpeg8Raw,
+    Jpeg = JPEG,
+    Tiff8Bits = TIFF8,
+    Tiff16Bits = TIFF16,
+    Brivavik = BRIVAVIK
 
 }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
@@ -39,16 +40,16 @@ namespace WELLEVIK
     public unsafe static float* LightsHueTable;
     public static float[] SLightsSaturationTable;
 
-    public unsafe static float* CurveTable;
+    public unsafe static int* CurveTable;
     public static int[] SCurveTable;
 
-    public unsafe static float* CurveTableR;
+    public unsafe static int* CurveTableR;
     public static int[] SCurveTableR;
 
-    public unsafe static float* CurveTableG;
+    public unsafe static int* CurveTableG;
     public static int[] SCurveTableG;
 
-    public unsafe static float* CurveTableB;
+    public unsafe static int* CurveTableB;
     public static int[] SCurveTableB;
 
     private System.Collections.Generic.List<PointLCH> _BrightnessPoints = new System.Collections.Generic.List<PointLCH>();
@@ -455,6 +456,22 @@ namespace WELLEVIK
         par.VignetteMidpoint = VignetteMidpoint;
         par.MaskNumber = MaskNumber;
         par.Enable = Enable;
+        unsafe
+        {
+          par.BrightnessTable = BrightnessTable;
+          par.MicrodetailsTable = MicrodetailsTable;
+          par.MicrocontrastTable = MicrocontrastTable;
+          par.SaturationTable = SaturationTable;
+          par.HueTable = HueTable;
+          par.LightsBrightnessTable = LightsBrightnessTable;
+          par.LightsMicrodetailsTable = LightsMicrodetailsTable;
+          par.LightsSaturationTable = LightsSaturationTable;
+          par.LightsHueTable = LightsHueTable;
+          par.CurveTable = CurveTable;
+          par.CurveTableR = CurveTableR;
+          par.CurveTableG = CurveTableG;
+          par.CurveTableB = CurveTableB;
+        }
         // The four curve tables are built on separate threads and all are joined before returning,
         // so each table is complete when the renderer receives these values. Every read of this
         // property rebuilds the tables for this mask's slice.
@@ -698,6 +715,23 @@ namespace WELLEVIK
       SCurveTableR = new int[65536 * 10];
       SCurveTableG = new int[65536 * 10];
       SCurveTableB = new int[65536 * 10];
+      // The tables stay pinned for the program's life, so the engine reads them through these pointers.
+      unsafe
+      {
+        BrightnessTable = (float*)GCHandle.Alloc(SBrightnessTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        MicrodetailsTable = (float*)GCHandle.Alloc(SMicrodetailsTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        MicrocontrastTable = (float*)GCHandle.Alloc(SMicrocontrastTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        SaturationTable = (float*)GCHandle.Alloc(SSaturationTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        HueTable = (float*)GCHandle.Alloc(SHueTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        LightsBrightnessTable = (float*)GCHandle.Alloc(SLightsBrightnessTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        LightsMicrodetailsTable = (float*)GCHandle.Alloc(SLightsMicrodetailsTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        LightsSaturationTable = (float*)GCHandle.Alloc(SLightsSaturationTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        LightsHueTable = (float*)GCHandle.Alloc(SLightsHueTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        CurveTable = (int*)GCHandle.Alloc(SCurveTable, GCHandleType.Pinned).AddrOfPinnedObject();
+        CurveTableR = (int*)GCHandle.Alloc(SCurveTableR, GCHandleType.Pinned).AddrOfPinnedObject();
+        CurveTableG = (int*)GCHandle.Alloc(SCurveTableG, GCHandleType.Pinned).AddrOfPinnedObject();
+        CurveTableB = (int*)GCHandle.Alloc(SCurveTableB, GCHandleType.Pinned).AddrOfPinnedObject();
+      }
 
       _Masks = new List<Parameters>();
 

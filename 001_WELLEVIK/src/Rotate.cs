@@ -14,7 +14,11 @@ public enum Rotate {
 	RightFlipH = 5,
 	Right = 6,
 	LeftFlipH = 7,
-	Left = 8
+	Left = 8,
+	RotateRight = Right,
+	RotateLeft = Left,
+	FlipHorizontal = FlipH,
+	FlipVertical = FlipV
 
 }
 

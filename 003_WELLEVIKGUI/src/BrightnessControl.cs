@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
-using WELLEVIK.Algorithms;
 using WELLEVIK.Properties;
 
 namespace WELLEVIK.GUI

@@ -66,7 +66,7 @@ namespace WELLEVIK.GUI
             // 
             // _LanguageDataBind
             // 
-            this._LanguageDataBind.DataSource = typeof(WELLEVIK.GUI.Language);
+            this._LanguageDataBind.DataSource = typeof(WELLEVIK.Language);
             // 
             // _OK
             // 

@@ -2224,6 +2224,16 @@ namespace WELLEVIK.GUI
             img.Deghosting.Checked = false;
          }
 
+         // Command-line options preset the load dialog.
+         if(this.Command != null && this.Command.Commands)
+         {
+            img.Resize.Value = this.Command.Resize;
+            img.Alignment.Checked = img.Alignment.Enabled && this.Command.Align;
+            img.Deghosting.Checked = img.Deghosting.Enabled && this.Command.Deghosting;
+            img.Panorama.Checked = this.Command.PanoramaMode;
+            img.NoiseReduction.Value = this.Command.NoiseReduction;
+         }
+
          // Native files skip the dialog and load with its current values.
          if(!brivavik && img.ShowDialog() != DialogResult.OK)
          {
@@ -2259,6 +2269,12 @@ namespace WELLEVIK.GUI
 
             // Parameters stored in the file win. Otherwise the current preset applies.
             Parameters.SetValues(this._Master.Parameters != null ? this._Master.Parameters : Preset.Current.Parameters);
+
+            // The command's preset (-default, -dramatic, ...) applies unless the file brought its own parameters.
+            if(this.Command != null && this.Command.Commands && this._Master.Parameters == null)
+            {
+               Parameters.SetParameters(this.Command.Parameters.ToString());
+            }
 
             // A native file counts as already saved, so Save writes back to it without asking.
             if(this._Master.ImageType == ImageType.Brivavik)
@@ -2635,7 +2651,14 @@ namespace WELLEVIK.GUI
                this._Files = this.Command.Files;
                Program.Args = null;
 
-               this.timer1.Start();
+               if(this.Command.Error != null)
+               {
+                  XtraMessageBox.Show(this.Command.Error, Program.Name, MessageBoxButtons.OK, MessageBoxIcon.Stop);
+               }
+               else if(this._Files.Count > 0)
+               {
+                  this.timer1.Start();
+               }
             }
          }
       }
@@ -3741,7 +3764,7 @@ namespace WELLEVIK.GUI
       {
          if(Static.MaskStatus)
          {
-            Static.Cursor = Panels.Mask.CurrentTool == Tool.GenericTool ? Static.GenericToolCursor : Static.FillToolCursor;
+            Static.Cursor = Panels.Mask.CurrentTool == Panels.Mask.Tools.Brush ? Static.GenericToolCursor : Static.FillToolCursor;
          }
          else
          {

@@ -48,6 +48,25 @@ namespace WELLEVIK
         }
 
         /// <summary>
+        /// Starts the program: the splash, the engine's registration data, then the main window.
+        /// </summary>
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            Args = args.Length > 0 ? new List<String>(args) : null;
+
+            System.Windows.Forms.Application.EnableVisualStyles();
+            GUI.Static.SplashForm = new GUI.SplashForm();
+            GUI.Static.SplashForm.Show();
+            System.Windows.Forms.Application.DoEvents();
+
+            InitStaticBuffer();
+            Init = true;
+
+            System.Windows.Forms.Application.Run(new GUI.MainForm());
+        }
+
+        /// <summary>
         /// Hands the user name and key stored in code.txt, when present, to the engine, which decides on the
         /// registration state.
         /// </summary>

@@ -29,6 +29,7 @@ namespace WELLEVIK.GUI
 
             Initialize();
             Parameters.Current.ParameterChanged += new EventHandler(Current_ParameterChanged);
+            Parameters.ParamatersChangedEvent += new EventHandler(Current_ParameterChanged);
             Static.ThumbnailPaintEvent += new PaintEventHandler(Thumbnail_Paint);
             Static.HDRChangedEvent += new EventHandler(HDRChanged);
             Static.MaskStatusChangedEvent += new EventHandler(Static_MaskStatusChangedEvent);
@@ -44,6 +45,7 @@ namespace WELLEVIK.GUI
 
             Initialize();
             Parameters.Current.ParameterChanged += new EventHandler(Current_ParameterChanged);
+            Parameters.ParamatersChangedEvent += new EventHandler(Current_ParameterChanged);
             Static.ThumbnailPaintEvent += new PaintEventHandler(Thumbnail_Paint);
             Static.HDRChangedEvent += new EventHandler(HDRChanged);
             Static.MaskStatusChangedEvent += new EventHandler(Static_MaskStatusChangedEvent);
@@ -62,7 +64,7 @@ namespace WELLEVIK.GUI
             {
                 if (GUI.Panels.Mask.Current.Number != 0)
                 {
-                    if (GUI.Panels.Mask.CurrentTool == Panels.Mask.Tool.Generic)
+                    if (GUI.Panels.Mask.CurrentTool == Panels.Mask.Tools.Brush)
                     {
                         if (this.Cursor != Static.GenericToolCursor)
                             this.Cursor = Static.GenericToolCursor;
@@ -130,7 +132,7 @@ namespace WELLEVIK.GUI
             
             // Cleared so the mouse handlers stop mapping into the previous image's rectangle.
             _Rectangle = null;
-            Invalidate();
+            InvalidateChanged();
         }
 
         /// <summary>
@@ -524,7 +526,7 @@ namespace WELLEVIK.GUI
                         int x = (int)((e.X - _Rectangle.Value.X + ScrollPosition.X) / scale);
                         int y = (int)((e.Y - _Rectangle.Value.Y + ScrollPosition.Y) / scale);
                         ColorRGB color = Static.HDR.GetMaskColor(x, y);
-                        if (GUI.Panels.Mask.CurrentTool == Panels.Mask.Tool.Generic)
+                        if (GUI.Panels.Mask.CurrentTool == Panels.Mask.Tools.Brush)
                         {
                             _MaskPoint = new MaskPoint(x, y, color);
                             _MaskScreenPoint = e.Location;
@@ -706,7 +708,7 @@ namespace WELLEVIK.GUI
             {
                 if (Static.MaskStatus)
                 {
-                    if (GUI.Panels.Mask.CurrentTool == Panels.Mask.Tool.Generic)
+                    if (GUI.Panels.Mask.CurrentTool == Panels.Mask.Tools.Brush)
                     {
                         if (this.Cursor != Static.GenericToolCursor)
                             this.Cursor = Static.GenericToolCursor;
@@ -940,7 +942,7 @@ namespace WELLEVIK.GUI
                 _Space = false;
                 if (Static.MaskStatus)
                 {
-                    if (GUI.Panels.Mask.CurrentTool == Panels.Mask.Tool.Generic)
+                    if (GUI.Panels.Mask.CurrentTool == Panels.Mask.Tools.Brush)
                     {
                         if (this.Cursor != Static.GenericToolCursor)
                             this.Cursor = Static.GenericToolCursor;

@@ -32,7 +32,7 @@ namespace WELLEVIK.GUI.Panels
 
 		private int _ImageWidth;
 		private int _ImageHeight;
-		private Image _Image;
+		private System.Drawing.Image _Image;
 
 		public static bool Thumbnails = true;
 		public static readonly Mask BaseImage = null;
@@ -167,7 +167,7 @@ namespace WELLEVIK.GUI.Panels
 		/// <summary>
 		/// The tile owns the image and disposes the previous one.
 		/// </summary>
-		public void UpdateImage(Image image, bool resize)
+		public void UpdateImage(System.Drawing.Image image, bool resize)
 		{
 			if (this._Image != null) this._Image.Dispose();
 			this._Image = image;

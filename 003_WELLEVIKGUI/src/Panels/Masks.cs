@@ -753,7 +753,7 @@ namespace WELLEVIK.GUI.Panels
       // 
       // _LanguageDataBind
       // 
-      this._LanguageDataBind.DataSource = typeof(WELLEVIK.GUI.Language);
+      this._LanguageDataBind.DataSource = typeof(WELLEVIK.Language);
       // 
       // barManager2
       // 

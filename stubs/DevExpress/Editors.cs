@@ -1,0 +1,246 @@
+// Stands in for DevExpress.XtraEditors (DevExpress WinForms), part 1: forms, user controls, containers, message box,
+// label, button and scroll bars, each the plain Windows Forms control with the DevExpress members the program uses.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.LookAndFeel;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Controls;
+
+namespace DevExpress.XtraEditors
+{
+	/// <summary>A form; dark when a skin is chosen.</summary>
+	public class XtraForm : Form
+	{
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			Palette.ApplyDark(this);
+			base.OnHandleCreated(e);
+		}
+	}
+
+	/// <summary>A user control with an appearance.</summary>
+	public class XtraUserControl : UserControl
+	{
+		private readonly AppearanceObject appearance = new AppearanceObject();
+
+		public XtraUserControl()
+		{
+			this.appearance.Apply = a => Palette.Apply(this, a);
+		}
+
+		public AppearanceObject Appearance
+		{
+			get { return this.appearance; }
+		}
+	}
+
+	/// <summary>A panel that scrolls its content (AutoScroll on by default).</summary>
+	public class XtraScrollableControl : Panel
+	{
+		private readonly AppearanceObject appearance = new AppearanceObject();
+
+		public XtraScrollableControl()
+		{
+			this.AutoScroll = true;
+			this.appearance.Apply = a => Palette.Apply(this, a);
+		}
+
+		public AppearanceObject Appearance
+		{
+			get { return this.appearance; }
+		}
+	}
+
+	/// <summary>A panel with an appearance and a DevExpress border style.</summary>
+	public class PanelControl : Panel, ISupportInitialize
+	{
+		private readonly AppearanceObject appearance = new AppearanceObject();
+		private BorderStyles borderStyle;
+
+		public PanelControl()
+		{
+			this.appearance.Apply = a => Palette.Apply(this, a);
+			base.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+		}
+
+		public AppearanceObject Appearance
+		{
+			get { return this.appearance; }
+		}
+
+		/// <summary>NoBorder draws no frame; Default a single line.</summary>
+		public new BorderStyles BorderStyle
+		{
+			get { return this.borderStyle; }
+			set
+			{
+				this.borderStyle = value;
+				base.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle;
+			}
+		}
+
+		public void BeginInit()
+		{
+			this.SuspendLayout();
+		}
+
+		public void EndInit()
+		{
+			this.ResumeLayout();
+		}
+	}
+
+	/// <summary>Message boxes with the program's caption.</summary>
+	public static class XtraMessageBox
+	{
+		public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+		{
+			return MessageBox.Show(text, caption, buttons, icon);
+		}
+
+		public static DialogResult Show(string text, string caption)
+		{
+			return MessageBox.Show(text, caption);
+		}
+	}
+
+	/// <summary>A push button.</summary>
+	public class SimpleButton : Button
+	{
+	}
+
+	/// <summary>A label with an appearance and a DevExpress auto-size mode.</summary>
+	public class LabelControl : Label
+	{
+		private readonly AppearanceObject appearance = new AppearanceObject();
+		private LabelAutoSizeMode autoSizeMode;
+
+		public LabelControl()
+		{
+			this.appearance.Apply = a => Palette.Apply(this, a);
+		}
+
+		public AppearanceObject Appearance
+		{
+			get { return this.appearance; }
+		}
+
+		/// <summary>None keeps the size that was set; the other modes size the label to its text.</summary>
+		public LabelAutoSizeMode AutoSizeMode
+		{
+			get { return this.autoSizeMode; }
+			set
+			{
+				this.autoSizeMode = value;
+				this.AutoSize = value != LabelAutoSizeMode.None;
+			}
+		}
+	}
+
+	public enum LabelAutoSizeMode
+	{
+		Default,
+		None
+	}
+
+	/// <summary>A horizontal scroll bar whose Value is clamped to its range instead of throwing.</summary>
+	public class HScrollBar : System.Windows.Forms.HScrollBar
+	{
+		public new int Value
+		{
+			get { return base.Value; }
+			set { base.Value = Math.Max(this.Minimum, Math.Min(this.Maximum, value)); }
+		}
+	}
+
+	/// <summary>A vertical scroll bar whose Value is clamped to its range instead of throwing.</summary>
+	public class VScrollBar : System.Windows.Forms.VScrollBar
+	{
+		public new int Value
+		{
+			get { return base.Value; }
+			set { base.Value = Math.Max(this.Minimum, Math.Min(this.Maximum, value)); }
+		}
+	}
+
+	public enum ImageLocation
+	{
+		Default,
+		MiddleCenter
+	}
+
+	/// <summary>Applies appearances and the dark skin palette to controls.</summary>
+	internal static class Palette
+	{
+		/// <summary>Applies the values an appearance holds (colours that are set, font, alignment) to a control.</summary>
+		internal static void Apply(Control control, AppearanceObject appearance)
+		{
+			if(!appearance.BackColor.IsEmpty)
+			{
+				try
+				{
+					control.BackColor = appearance.BackColor;
+				}
+				catch(ArgumentException)
+				{
+					// The control cannot be transparent: the colour is used opaque.
+					control.BackColor = Color.FromArgb(255, appearance.BackColor);
+				}
+			}
+			if(!appearance.ForeColor.IsEmpty)
+			{
+				control.ForeColor = appearance.ForeColor;
+			}
+			if(appearance.Font != null)
+			{
+				control.Font = appearance.Font;
+			}
+			HorizontalAlignment align = appearance.TextOptions.HAlignment == HorzAlignment.Center ? HorizontalAlignment.Center
+				: appearance.TextOptions.HAlignment == HorzAlignment.Far ? HorizontalAlignment.Right : HorizontalAlignment.Left;
+			if(control is Label)
+			{
+				((Label)control).TextAlign = align == HorizontalAlignment.Center ? ContentAlignment.TopCenter
+					: align == HorizontalAlignment.Right ? ContentAlignment.TopRight : ContentAlignment.TopLeft;
+			}
+			else if(control is UpDownBase)
+			{
+				((UpDownBase)control).TextAlign = align;
+			}
+		}
+
+		/// <summary>Gives a top-level control the dark palette when a skin is chosen and it has no colours of its own.</summary>
+		internal static void ApplyDark(Control control)
+		{
+			if(Skin.Dark)
+			{
+				if(control.BackColor == SystemColors.Control)
+				{
+					control.BackColor = Skin.Back;
+				}
+				if(control.ForeColor == SystemColors.ControlText)
+				{
+					control.ForeColor = Skin.Fore;
+				}
+			}
+		}
+	}
+}
+
+namespace DevExpress.XtraEditors.ViewInfo
+{
+	/// <summary>Placeholder: the program imports this namespace but uses nothing from it.</summary>
+	public class BaseEditViewInfo
+	{
+	}
+}
+
+namespace DevExpress.XtraEditors.Mask
+{
+	/// <summary>An edit mask (kept only).</summary>
+	public class MaskProperties
+	{
+		public string EditMask { get; set; }
+	}
+}

@@ -1,0 +1,571 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using DevExpress.XtraBars;
+using DevExpress.XtraEditors;
+using WELLEVIK.GUI;
+using WELLEVIK.GUI.Panels;
+using Xunit;
+
+namespace WELLEVIK.Tests
+{
+    /// <summary>
+    /// The panels' jobs through their own controls and handlers, in a main window with an image open: presets
+    /// (apply, hover preview, thumbnails, new, export and import), history (undo, redo), sliders, white balance,
+    /// curves, masks, the navigator and the dock size limits. HDRVIEW's ImagePanelTests check the rendered pixels.
+    /// </summary>
+    public class PanelTests
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        private static readonly MouseEventArgs Left = new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0);
+        private static readonly MouseEventArgs Right = new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0);
+
+        private static T Get<T>(object o, string field)
+        {
+            for (Type type = o.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, Any | BindingFlags.DeclaredOnly);
+                if (info != null)
+                    return (T)info.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, field);
+        }
+
+        private static object Call(object o, string method, params object[] args)
+        {
+            MethodInfo info = null;
+            for (Type type = o.GetType(); type != null && info == null; type = type.BaseType)
+                info = type.GetMethod(method, Any | BindingFlags.DeclaredOnly);
+            try
+            {
+                return info.Invoke(o, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                throw;
+            }
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            do
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            while (DateTime.Now < end);
+        }
+
+        private static IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control d in AllControls(c))
+                    yield return d;
+            }
+        }
+
+        /// <summary>
+        /// A 2400x1600 picture of coloured squares.
+        /// </summary>
+        private static string Scene()
+        {
+            string file = Path.Combine(CoreTests.TempDir(), "scene.jpg");
+            using (Bitmap bitmap = new Bitmap(2400, 1600, PixelFormat.Format24bppRgb))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    for (int y = 0; y < 1600; y += 200)
+                        for (int x = 0; x < 2400; x += 200)
+                            using (Brush brush = new SolidBrush(Color.FromArgb(x * 255 / 2400, y * 255 / 1600, (x + y) / 10 % 200 + 40)))
+                                g.FillRectangle(brush, x, y, 200, 200);
+                bitmap.Save(file, ImageFormat.Jpeg);
+            }
+            return file;
+        }
+
+        /// <summary>
+        /// Answers the modal windows on the window's thread: the load dialog with OK, text dialogs with the
+        /// queued names (Cancel when none is left), file dialogs with the queued paths, message boxes by closing
+        /// them (their captions are kept).
+        /// </summary>
+        private sealed class Dialogs : IDisposable
+        {
+            public readonly Queue<string> Names = new Queue<string>();
+            public readonly Queue<string> Files = new Queue<string>();
+            public readonly List<string> Boxes = new List<string>();
+            public int Prompts;
+            private readonly System.Windows.Forms.Timer _Timer = new System.Windows.Forms.Timer { Interval = 50 };
+
+            public Dialogs()
+            {
+                this._Timer.Tick += delegate
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && f.DialogResult == DialogResult.None);
+                    if (dialog is LoadImage)
+                        dialog.DialogResult = DialogResult.OK;
+                    else if (dialog is TextEditDialog)
+                    {
+                        this.Prompts++;
+                        if (this.Names.Count > 0)
+                        {
+                            AllControls(dialog).OfType<TextBox>().First().Text = this.Names.Dequeue();
+                            dialog.DialogResult = DialogResult.OK;
+                        }
+                        else
+                            dialog.DialogResult = DialogResult.Cancel;
+                    }
+                    else if (dialog != null && dialog.GetType().Name == "MessageBoxForm")
+                    {
+                        this.Boxes.Add(dialog.Text);
+                        dialog.Close();
+                    }
+                    else if (dialog != null && dialog.GetType().FullName.Contains("CommonDialog") && this.Files.Count > 0)
+                    {
+                        // Mono's file dialog: the file name box, then Save or Open.
+                        AllControls(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = this.Files.Dequeue();
+                        AllControls(dialog).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+                    }
+                };
+                this._Timer.Start();
+            }
+
+            public void Dispose()
+            {
+                this._Timer.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Shows a main window on an STA thread (its licence timer unhooked), opens the scene in it when image is
+        /// set, runs body, then closes the window.
+        /// </summary>
+        private static void WithMainForm(bool image, Action<MainForm, Dialogs> body)
+        {
+            string file = image ? Scene() : null;
+            Exception error = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    Program.Init = true;
+                    Static.SplashForm = new SplashForm();
+                    MainForm form = new MainForm();
+                    EventHandler licence = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, typeof(MainForm).GetMethod("timer2_Tick", Any));
+                    Get<System.Windows.Forms.Timer>(form, "timer2").Tick -= licence;
+                    form.FormClosed += delegate { Mask.BaseImage.Parent.Controls.Remove(Mask.BaseImage); };
+                    ((Form)form).Show();
+                    Pump(300);
+                    using (Dialogs dialogs = new Dialogs())
+                    {
+                        try
+                        {
+                            if (image)
+                            {
+                                Call(form, "OpenImages", (object)new[] { file });
+                                Pump(200);
+                                Assert.NotNull(Static.HDR);
+                            }
+                            body(form, dialogs);
+                        }
+                        finally
+                        {
+                            Static.HDR = null;
+                            if (!form.IsDisposed)
+                            {
+                                form.Close();
+                                form.Dispose();
+                            }
+                            Static.SplashForm.Dispose();
+                            DropDisposedListeners();
+                            Parameters.SetValues(Parameters.Default);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromSeconds(120)), "the main window did not finish (a dialog left open?)");
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        /// <summary>
+        /// The program has one main window per process; the tests show several. A closed window's panels stay
+        /// subscribed to the static events (a Masks panel without its base tile then throws on a new image), so
+        /// their handlers are taken off again.
+        /// </summary>
+        private static void DropDisposedListeners()
+        {
+            foreach (Type type in new[] { typeof(Static), typeof(Parameters), typeof(Language), typeof(Mask) })
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                        field.SetValue(null, Alive((Delegate)field.GetValue(null)));
+            FieldInfo changed = typeof(Parameters).GetField("ParameterChanged", Any);
+            changed.SetValue(Parameters.Current, Alive((Delegate)changed.GetValue(Parameters.Current)));
+        }
+
+        private static Delegate Alive(Delegate handlers)
+        {
+            return handlers == null ? null : Delegate.Combine(handlers.GetInvocationList().Where(d => !(d.Target is Control && ((Control)d.Target).IsDisposed)).ToArray());
+        }
+
+        private static List<string> HistoryTexts(MainForm form)
+        {
+            ListBoxControl list = Get<ListBoxControl>(Get<History>(form, "history1"), "_ListBox");
+            return Enumerable.Range(0, list.ItemCount).Select(i => list.Items[i].ToString()).ToList();
+        }
+
+        private static int HistorySelection(MainForm form)
+        {
+            return Get<ListBoxControl>(Get<History>(form, "history1"), "_ListBox").SelectedIndex;
+        }
+
+        private static List<string> SavedPresetNames()
+        {
+            string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/BRIVAVIK-HDR/Presets2.xml";
+            using (FileStream stream = File.OpenRead(file))
+                return ((List<Parameters>)new XmlSerializer(typeof(List<Parameters>)).Deserialize(stream)).Select(p => p.Name).ToList();
+        }
+
+        /// <summary>
+        /// The slider or chart control of a panel bound to the named parameter.
+        /// </summary>
+        private static ParameterChartControl Bound(Control panel, string parameter)
+        {
+            return panel.Controls.OfType<ParameterChartControl>().Single(c => c.DataBindings["EditValue"].BindingMemberInfo.BindingField == parameter);
+        }
+
+        /// <summary>
+        /// Drags a slider to value as the user does: the pointer enters, the value changes, the button is released.
+        /// </summary>
+        private static void Slide(ParameterChartControl control, int value)
+        {
+            TrackBarControl track = Get<TrackBarControl>(control, "_TrackBar");
+            Call(control, "_TrackBar_MouseEnter", track, EventArgs.Empty);
+            control.EditValue = value;
+            Call(control, "_TrackBar_MouseUp", track, Left);
+        }
+
+        private static void KeyDown(MainForm form, Keys keys)
+        {
+            Call(form, "OnKeyDown", new KeyEventArgs(keys));
+        }
+
+        [Fact]
+        public void PresetRowClickAppliesThePresetAndShowsItsThumbnail()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                Presets presets = Get<Presets>(form, "_PresetsPanel");
+                presets.Thumbnails = true;
+                Preset dramatic = presets.GetPreset(Parameters.Dramatic);
+
+                Call(dramatic, "OnMouseClick", Left);
+
+                Assert.Same(dramatic, Preset.Current);
+                Assert.Equal("Dramatic", Parameters.Current.Name);
+                Assert.Equal(Parameters.Dramatic.Microdetails, Parameters.Current.Microdetails);
+                Assert.Equal(Language.Current.PresetLabel + ": " + Language.Current.DramaticPresetLabel, HistoryTexts(form).Last());
+
+                // Every row got its look on the opened image; a landscape thumbnail sets the row's height.
+                System.Drawing.Image thumbnail = Get<System.Drawing.Image>(dramatic, "_Image");
+                Assert.Equal(160, thumbnail.Width);
+                Assert.InRange(thumbnail.Height, 106, 107);
+                Assert.Equal((dramatic.Parent.Parent.Width - 36) * thumbnail.Height / thumbnail.Width + 24, dramatic.Height);
+                foreach (Preset row in Get<Control>(presets, "_FlowLayout").Controls)
+                    Assert.NotNull(Get<System.Drawing.Image>(row, "_Image"));
+
+                presets.Thumbnails = false;
+                Assert.Equal(16, dramatic.Height);
+            });
+        }
+
+        [Fact]
+        public void PresetHoverPreviewsWithoutHistoryAndEndsOnLeaveOrOnAMaskTile()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                Presets presets = Get<Presets>(form, "_PresetsPanel");
+                Preset night = presets.GetPreset(Parameters.Night);
+                int entries = HistoryTexts(form).Count;
+
+                Call(night, "OnMouseEnter", EventArgs.Empty);
+                Assert.Equal("Night", Parameters.Current.Name);
+                Assert.True(Preset.Tmp);
+                Call(night, "OnMouseLeave", EventArgs.Empty);
+                Pump(300);
+                Assert.Equal("Default", Parameters.Current.Name);
+                Assert.False(Preset.Tmp);
+
+                // Moving straight onto a mask tile ends the preview before the tile previews its mask.
+                Call(night, "OnMouseEnter", EventArgs.Empty);
+                Call(night, "OnMouseLeave", EventArgs.Empty);
+                Call(Mask.BaseImage, "OnMouseEnter", EventArgs.Empty);
+                Assert.Equal("Default", Parameters.Current.Name);
+                Assert.Equal(entries, HistoryTexts(form).Count);
+            });
+        }
+
+        [Fact]
+        public void NewPresetIsNamedInTheDialogRefusedOnATakenNameSavedAndDeleted()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                Presets presets = Get<Presets>(form, "_PresetsPanel");
+                string name = "Look " + Guid.NewGuid().ToString("N");
+                Slide(Bound(Get<LightPanel>(form, "light1"), "Contrast"), 35);
+                dialogs.Names.Enqueue("DRAMATIC");
+                dialogs.Names.Enqueue(name);
+
+                Call(presets, "_NewPresetItem_ItemClick", null, null);
+
+                Assert.Equal(2, dialogs.Prompts);
+                Assert.Equal(new[] { Language.Current.NewPresetLabel }, dialogs.Boxes);
+                Parameters created = Parameters.PresetsList.Single(p => p.Name == name);
+                Assert.True(created.User);
+                Assert.Equal(35, created.Contrast);
+                Assert.Same(presets.GetPreset(created), Preset.Current);
+                Assert.Contains(name, SavedPresetNames());
+
+                Get<BarButtonItem>(presets, "_DeletePresetItem").Tag = Preset.Current;
+                Call(presets, "_DeletePresetItem_ItemClick", null, null);
+                Assert.Null(presets.GetPreset(created));
+                Assert.DoesNotContain(name, SavedPresetNames());
+            });
+        }
+
+        [Fact]
+        public void ExportedPresetImportsUnderAFreeName()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                Presets presets = Get<Presets>(form, "_PresetsPanel");
+                string file = Path.Combine(CoreTests.TempDir(), "Night.prs");
+                Call(presets.GetPreset(Parameters.Night), "OnMouseClick", Left);
+                Slide(Bound(Get<LightPanel>(form, "light1"), "Black"), 7);
+                dialogs.Files.Enqueue(file);
+
+                Call(presets, "barButtonItem4_ItemClick", null, null);
+
+                // The export holds the current values, named after the file.
+                Parameters exported = Parameters.Deserialize(file);
+                Assert.Equal("Night", exported.Name);
+                Assert.Equal(7, exported.Black);
+                Assert.True(exported.User);
+
+                // "Night" is taken by the built-in preset: the imports become "Night 1" and "Night 2".
+                dialogs.Files.Enqueue(file);
+                Call(presets, "barButtonItem3_ItemClick", null, null);
+                dialogs.Files.Enqueue(file);
+                Call(presets, "barButtonItem3_ItemClick", null, null);
+                Parameters first = Parameters.PresetsList.Single(p => p.Name == "Night 1");
+                Parameters second = Parameters.PresetsList.Single(p => p.Name == "Night 2");
+                Assert.Equal(7, first.Black);
+                Assert.Equal("Night 2", Parameters.Current.Name);
+                Assert.Same(presets.GetPreset(second), Preset.Current);
+                Assert.Subset(new HashSet<string>(SavedPresetNames()), new HashSet<string> { "Night 1", "Night 2" });
+                Assert.Empty(dialogs.Boxes);
+
+                foreach (Parameters imported in new[] { first, second })
+                {
+                    Get<BarButtonItem>(presets, "_DeletePresetItem").Tag = presets.GetPreset(imported);
+                    Call(presets, "_DeletePresetItem_ItemClick", null, null);
+                }
+            });
+        }
+
+        [Fact]
+        public void UndoAndRedoStepThroughTheHistoryAndANewEditDropsTheRedoSteps()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                LightPanel light = Get<LightPanel>(form, "light1");
+                Slide(Bound(light, "Contrast"), 40);
+                Slide(Bound(light, "Black"), 5);
+                Assert.Equal(new[] { Language.Current.PresetLabel + ": " + Language.Current.DefaultPresetLabel, "Contrast: 40", "Black: 5" }, HistoryTexts(form));
+
+                KeyDown(form, Keys.Control | Keys.Z);
+                Assert.Equal(40, Parameters.Current.Contrast);
+                Assert.Equal(Parameters.Default.Black, Parameters.Current.Black);
+                KeyDown(form, Keys.Control | Keys.Z);
+                Assert.Equal(0, Parameters.Current.Contrast);
+                Assert.Equal(0, Bound(light, "Contrast").EditValue);
+                Assert.Equal(0, HistorySelection(form));
+
+                KeyDown(form, Keys.Control | Keys.Shift | Keys.Z);
+                Assert.Equal(40, Parameters.Current.Contrast);
+                Assert.Equal(40, Bound(light, "Contrast").EditValue);
+                Assert.Equal(1, HistorySelection(form));
+
+                Slide(Bound(light, "Sharpening"), 60);
+                Assert.Equal(new[] { Language.Current.PresetLabel + ": " + Language.Current.DefaultPresetLabel, "Contrast: 40", "Sharpening: 60" }, HistoryTexts(form));
+                KeyDown(form, Keys.Control | Keys.Shift | Keys.Z);
+                Assert.Equal(Parameters.Default.Black, Parameters.Current.Black);
+            });
+        }
+
+        [Fact]
+        public void SlidersEditTheSourceParametersAndSetDefaultGoesBackToThePreset()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                LightPanel light = Get<LightPanel>(form, "light1");
+                ParameterChartControl contrast = Bound(light, "Contrast");
+                ParameterChartControl saturation = Bound(Get<ColorPanel>(form, "colorPanel1"), "ColorSaturation");
+
+                contrast.EditValue = 25;
+                saturation.EditValue = -60;
+                Assert.Equal(25, Parameters.Current.Contrast);
+                Assert.Equal(-60, Parameters.Current.ColorSaturation);
+
+                // A right click on the slider puts the preset's value back.
+                TrackBarControl track = Get<TrackBarControl>(contrast, "_TrackBar");
+                Call(contrast, "_TrackBar_MouseDown", track, Right);
+                Call(contrast, "_TrackBar_MouseUp", track, Right);
+                Assert.Equal(Parameters.Default.Contrast, Parameters.Current.Contrast);
+                Assert.Equal("Contrast: set default", HistoryTexts(form).Last());
+
+                // With a local mask selected the sliders edit the mask; the hue charts are off.
+                Call(Get<Masks>(form, "_MasksPanel"), "_NewMaskItem_ItemClick", null, null);
+                Parameters mask = Parameters.Source;
+                Assert.Equal(1, mask.MaskNumber);
+                contrast.EditValue = -30;
+                Assert.Equal(-30, mask.Contrast);
+                Assert.Equal(Parameters.Default.Contrast, Parameters.Current.Contrast);
+                Assert.False(((BrightnessControl)Bound(light, "Brightness")).ChartEnabled);
+                Assert.False(Get<VignettePanel>(form, "vignettePanel1").Enabled);
+
+                Call(Mask.BaseImage, "OnMouseClick", Left);
+                Assert.Same(Parameters.Current, Parameters.Source);
+                Assert.Equal(Parameters.Default.Contrast, contrast.EditValue);
+                Assert.True(((BrightnessControl)Bound(light, "Brightness")).ChartEnabled);
+            });
+        }
+
+        [Fact]
+        public void WhiteBalanceClickStartsThePickerAndDoubleClickResetsIt()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                ColorPanel color = Get<ColorPanel>(form, "colorPanel1");
+                Label whiteBalance = Get<Label>(color, "_WhiteBalance");
+                Label lights = Get<Label>(color, "_LightsWhiteBalance");
+
+                Call(lights, "OnClick", EventArgs.Empty);
+                Assert.True(Static.WBCheck);
+                Assert.True(Static.Lights);
+                Call(whiteBalance, "OnClick", EventArgs.Empty);
+                Assert.False(Static.Lights);
+
+                Parameters.Current.WhiteBalanceR = Parameters.Current.LightsWhiteBalanceB = 0.5f;
+                Call(lights, "OnDoubleClick", EventArgs.Empty);
+                Assert.False(Static.WBCheck);
+                Assert.Equal(1, Parameters.Current.LightsWhiteBalanceB);
+                Assert.Equal(0.5f, Parameters.Current.WhiteBalanceR);
+                Call(whiteBalance, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal(1, Parameters.Current.WhiteBalanceR);
+                Assert.Equal(Language.Current.WhiteBalanceLabel + ": reset", HistoryTexts(form).Last());
+            });
+        }
+
+        [Fact]
+        public void CurvePointsEditTheCurveTableOfTheChosenChannel()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                Curves curves = Get<Curves>(form, "curves1");
+                Control chart = Get<Control>(curves, "_Chart");
+                int w = chart.ClientSize.Width - 2, h = chart.ClientSize.Height - 2;
+                Func<MouseButtons, int, int, MouseEventArgs> at = (button, x, y) => new MouseEventArgs(button, 1, x + 1, y + 1, 0);
+
+                // A point added in the middle column and dragged up raises the midtones.
+                Call(curves, "_Chart_MouseDown", chart, at(MouseButtons.Left, w / 2, h / 2));
+                Call(curves, "_Chart_MouseMove", chart, at(MouseButtons.Left, w / 2, h / 4));
+                Call(curves, "_Chart_MouseUp", chart, at(MouseButtons.Left, w / 2, h / 4));
+                Assert.Equal(3, Parameters.Current.CurvePoints.Count);
+                Assert.Equal(Language.Current.CurvesLabel + ": add point", HistoryTexts(form).Last());
+                ImageParameters image = Parameters.Current.ImageParameters;
+                Assert.InRange(Parameters.SCurveTable[32768], 45000, 52000);
+                Assert.Equal(-1, Parameters.SCurveTableR[0]);
+
+                // The end points stay; an inner point goes with a right click.
+                Call(curves, "_Chart_MouseDown", chart, at(MouseButtons.Right, 0, h - 1));
+                Assert.Equal(3, Parameters.Current.CurvePoints.Count);
+                Call(curves, "_Chart_MouseDown", chart, at(MouseButtons.Right, w / 2, h / 4));
+                Call(curves, "_Chart_MouseUp", chart, at(MouseButtons.Right, w / 2, h / 4));
+                Assert.Equal(2, Parameters.Current.CurvePoints.Count);
+                Assert.Equal(Language.Current.CurvesLabel + ": delete point", HistoryTexts(form).Last());
+
+                // The red channel has its own points; undo brings the master point back.
+                KeyDown(form, Keys.Control | Keys.Z);
+                Assert.Equal(3, Parameters.Current.CurvePoints.Count);
+                Get<ComboBox>(curves, "_Channel").SelectedIndex = 1;
+                Call(curves, "_Chart_MouseDown", chart, at(MouseButtons.Left, w / 4, h / 2));
+                Call(curves, "_Chart_MouseUp", chart, at(MouseButtons.Left, w / 4, h / 2));
+                Assert.Equal(3, Parameters.Current.CurvePointsR.Count);
+                image = Parameters.Current.ImageParameters;
+                Assert.True(Parameters.SCurveTableR[16384] > 16384);
+
+                Call(curves, "Reset", true);
+                Assert.All(new[] { Parameters.Current.CurvePoints, Parameters.Current.CurvePointsR }, points => Assert.Equal(2, points.Count));
+                Assert.Equal(Language.Current.CurvesLabel + ": " + Language.Current.ResetAllChannelsLabel, HistoryTexts(form).Last());
+            });
+        }
+
+        [Fact]
+        public void NavigatorClickScrollsTheZoomedView()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                WELLEVIK.GUI.ScrollableControl view = Get<WELLEVIK.GUI.ScrollableControl>(form, "_ImagePanel");
+                WELLEVIK.GUI.Panels.Image navigator = Get<WELLEVIK.GUI.Panels.Image>(form, "image1");
+                Assert.Same(navigator, Static.ThumbnailPanel);
+                Call(view, "ScrollableControl_KeyDown", view, new KeyEventArgs(Keys.D0));
+                Assert.True(view.VirtualSize.Width > view.ClientSize.Width);
+
+                Call(navigator, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, navigator.Width - 1, navigator.Height - 1, 0));
+                Assert.Equal(view.VirtualSize.Width - view.ClientSize.Width, view.ScrollPosition.X);
+                Call(navigator, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 1, navigator.Width / 2, navigator.Height / 2, 0));
+                Assert.InRange(view.ScrollPosition.X, (view.VirtualSize.Width - view.ClientSize.Width) / 2 - 2, (view.VirtualSize.Width - view.ClientSize.Width) / 2 + 2);
+                Point centre = view.ScrollPosition;
+                Call(navigator, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0));
+                Assert.Equal(centre, view.ScrollPosition);
+            });
+        }
+
+        [Fact]
+        public void UpdatePanelsKeepsDockedAndFloatingPanelsWithinTheirMaxSize()
+        {
+            WithMainForm(false, (form, dialogs) =>
+            {
+                WELLEVIK.GUI.Panels.DockManager manager = Get<WELLEVIK.GUI.Panels.DockManager>(form, "_DockManager");
+                WELLEVIK.GUI.Panels.DockPanel light = Get<WELLEVIK.GUI.Panels.DockPanel>(form, "LightPanel");
+                WELLEVIK.GUI.Panels.DockPanel curves = Get<WELLEVIK.GUI.Panels.DockPanel>(form, "CurvesPanel");
+
+                light.Height = 700;
+                curves.FloatForm.ClientSize = new Size(300, 300);
+                manager.UpdatePanels();
+
+                Assert.Equal(560, light.Height);
+                Assert.Equal(new Size(200, 225), curves.FloatForm.ClientSize);
+                Assert.True(Get<WELLEVIK.GUI.Panels.DockPanel>(form, "PresetsPanel").Height > 0);
+            });
+        }
+    }
+}
