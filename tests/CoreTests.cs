@@ -164,11 +164,14 @@ namespace WELLEVIK.Tests
         [Fact]
         public void SettingsAreSavedAndLoaded()
         {
+            ColorSpace before = Settings.Default.RAWColorSpace;
             Settings.Default.ExternalEditorPatch = "/usr/bin/gimp-" + Guid.NewGuid().ToString("N");
             Settings.Default.RAWColorSpace = ColorSpace.ProPhoto;
             Settings.Save();
 
             Settings loaded = Settings.Load();
+            Settings.Default.RAWColorSpace = before;
+            Settings.Save();
             Assert.Equal(Settings.Default.ExternalEditorPatch, loaded.ExternalEditorPatch);
             Assert.Equal(ColorSpace.ProPhoto, loaded.RAWColorSpace);
         }

@@ -58,6 +58,26 @@ namespace WELLEVIK.Tests
         }
 
         /// <summary>
+        /// The program has one main window per process, so its controls stay subscribed to static events: around each
+        /// test's window, the handlers of disposed controls are dropped from every static event.
+        /// </summary>
+        private static void DropHandlersOfClosedWindows()
+        {
+            foreach (Type type in typeof(MainForm).Assembly.GetTypes())
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) && !type.ContainsGenericParameters ? field.GetValue(null) as Delegate : null;
+                    if (handlers != null)
+                    {
+                        Delegate[] live = handlers.GetInvocationList().Where(d => !(d.Target is Control && ((Control)d.Target).IsDisposed)).ToArray();
+                        field.SetValue(null, Delegate.Combine(live));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// Shows a main window on an STA thread, runs body with it, then closes it the way the close box does.
         /// </summary>
         private static void WithMainForm(Action<MainForm> body)
@@ -68,6 +88,7 @@ namespace WELLEVIK.Tests
                 try
                 {
                     Program.Init = true;
+                    DropHandlersOfClosedWindows();
                     Static.SplashForm = new SplashForm();
                     MainForm form = new MainForm();
                     EventHandler licence = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, typeof(MainForm).GetMethod("timer2_Tick", Any));
@@ -89,6 +110,7 @@ namespace WELLEVIK.Tests
                             form.Dispose();
                         }
                         Static.SplashForm.Dispose();
+                        DropHandlersOfClosedWindows();
                     }
                 }
                 catch (Exception ex)
@@ -149,6 +171,7 @@ namespace WELLEVIK.Tests
             File.Delete(AppData("Layout3.xml"));
             File.Delete(AppData("Settings.xml"));
             Point curves = new Point(321, 234);
+            Size size = Size.Empty;
 
             WithMainForm(form =>
             {
@@ -161,18 +184,40 @@ namespace WELLEVIK.Tests
                 Get<DockPanel>(form, "CurvesPanel").FloatLocation = curves;
                 Get<DockPanel>(form, "panelContainer3").ActiveChild = Get<DockPanel>(form, "HistoryPanel");
 
+                size = Get<Size>(form, "_Size");
                 form.Close();
                 Assert.True(form.IsDisposed);
             });
 
             Assert.True(File.Exists(AppData("Layout3.xml")));
             Assert.True(File.Exists(AppData("Settings.xml")));
-            Assert.Equal(Settings.Default.WindowSize, Settings.Load().WindowSize);
+            Assert.Equal(size, Settings.Load().WindowSize);
 
             WithMainForm(form =>
             {
                 Assert.Equal(curves, Get<DockPanel>(form, "CurvesPanel").FloatLocation);
                 Assert.Same(Get<DockPanel>(form, "HistoryPanel"), Get<DockPanel>(form, "panelContainer3").ActiveChild);
+            });
+        }
+
+        [Fact]
+        public void CloseIsRefusedWhileControlsAreDisabled()
+        {
+            WithMainForm(form =>
+            {
+                Static.ControlsEnable = false;
+                try
+                {
+                    form.Close();
+                    Pump(100);
+                    Assert.False(form.IsDisposed);
+                    Assert.False(Get<BarButtonItem>(form, "_AboutItem").Enabled);
+                }
+                finally
+                {
+                    Static.ControlsEnable = true;
+                }
+                Assert.True(Get<BarButtonItem>(form, "_AboutItem").Enabled);
             });
         }
 

@@ -111,7 +111,8 @@ namespace WELLEVIK.Tests
             {
                 this._Timer.Tick += delegate
                 {
-                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && f.DialogResult == DialogResult.None);
+                    // Mono shows a file dialog's form again without clearing its DialogResult.
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && (f.DialogResult == DialogResult.None || f.GetType().FullName.Contains("CommonDialog")));
                     if (dialog is LoadImage)
                         dialog.DialogResult = DialogResult.OK;
                     else if (dialog is TextEditDialog)
@@ -159,6 +160,7 @@ namespace WELLEVIK.Tests
                 try
                 {
                     Program.Init = true;
+                    DropWindowListeners();
                     Static.SplashForm = new SplashForm();
                     MainForm form = new MainForm();
                     EventHandler licence = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, typeof(MainForm).GetMethod("timer2_Tick", Any));
@@ -187,7 +189,7 @@ namespace WELLEVIK.Tests
                                 form.Dispose();
                             }
                             Static.SplashForm.Dispose();
-                            DropDisposedListeners();
+                            DropWindowListeners();
                             Parameters.SetValues(Parameters.Default);
                         }
                     }
@@ -206,23 +208,28 @@ namespace WELLEVIK.Tests
         }
 
         /// <summary>
-        /// The program has one main window per process; the tests show several. A closed window's panels stay
-        /// subscribed to the static events (a Masks panel without its base tile then throws on a new image), so
-        /// their handlers are taken off again.
+        /// The program has one main window per process; the tests show several. Before and after each window of
+        /// this class, the panels of the others (closed ones, or another test class's) are taken off the static
+        /// events: a Masks panel whose base tile went to a newer window throws on a new image. The base tile is
+        /// shared by all windows and keeps its handlers.
         /// </summary>
-        private static void DropDisposedListeners()
+        private static void DropWindowListeners()
         {
             foreach (Type type in new[] { typeof(Static), typeof(Parameters), typeof(Language), typeof(Mask) })
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                     if (typeof(Delegate).IsAssignableFrom(field.FieldType))
-                        field.SetValue(null, Alive((Delegate)field.GetValue(null)));
+                        field.SetValue(null, Kept((Delegate)field.GetValue(null)));
             FieldInfo changed = typeof(Parameters).GetField("ParameterChanged", Any);
-            changed.SetValue(Parameters.Current, Alive((Delegate)changed.GetValue(Parameters.Current)));
+            changed.SetValue(Parameters.Current, Kept((Delegate)changed.GetValue(Parameters.Current)));
         }
 
-        private static Delegate Alive(Delegate handlers)
+        private static Delegate Kept(Delegate handlers)
         {
-            return handlers == null ? null : Delegate.Combine(handlers.GetInvocationList().Where(d => !(d.Target is Control && ((Control)d.Target).IsDisposed)).ToArray());
+            return handlers == null ? null : Delegate.Combine(handlers.GetInvocationList().Where(d =>
+            {
+                Control control = d.Target as Control;
+                return control == null || control == Mask.BaseImage || !control.IsDisposed && !(control.FindForm() is MainForm);
+            }).ToArray());
         }
 
         private static List<string> HistoryTexts(MainForm form)
@@ -455,6 +462,43 @@ namespace WELLEVIK.Tests
                 Assert.Same(Parameters.Current, Parameters.Source);
                 Assert.Equal(Parameters.Default.Contrast, contrast.EditValue);
                 Assert.True(((BrightnessControl)Bound(light, "Brightness")).ChartEnabled);
+            });
+        }
+
+        [Fact]
+        public void MaskTilesAreAddedSelectedForPaintingAndDeleted()
+        {
+            WithMainForm(true, (form, dialogs) =>
+            {
+                Masks masks = Get<Masks>(form, "_MasksPanel");
+                Control tiles = Get<Control>(masks, "_FlowLayout");
+
+                Call(masks, "_NewMaskItem_ItemClick", null, null);
+                Call(masks, "_NewMaskItem_ItemClick", null, null);
+                Mask second = (Mask)tiles.Controls[2];
+                Assert.Equal(new[] { 0, 1, 2 }, tiles.Controls.Cast<Mask>().Select(m => m.Number).ToArray());
+                Assert.Equal(2, Parameters.Masks.Count);
+                Assert.Same(second, Mask.Current);
+                Assert.Same(second.Parameters, Parameters.Source);
+
+                // A click on a tile, the current one too, turns painting on; the base image turns it off.
+                Call(second, "OnMouseClick", Left);
+                Assert.True(Static.MaskStatus);
+                Call(Mask.BaseImage, "OnMouseClick", Left);
+                Assert.False(Static.MaskStatus);
+                Assert.Same(Parameters.Current, Parameters.Source);
+
+                Call(second, "OnMouseClick", Left);
+                Call(masks, "_DeleteMaskItemB_ItemClick", null, null);
+                Assert.Equal(2, tiles.Controls.Count);
+                Assert.Single(Parameters.Masks);
+                Assert.Same(Mask.BaseImage, Mask.Current);
+                Assert.Same(Parameters.Current, Parameters.Source);
+
+                // A new image starts again with the base image alone.
+                Call(form, "OpenImages", (object)new[] { Scene() });
+                Assert.Single(tiles.Controls);
+                Assert.Empty(Parameters.Masks);
             });
         }
 

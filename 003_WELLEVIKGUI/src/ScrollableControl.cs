@@ -907,15 +907,15 @@ namespace WELLEVIK.GUI
                     LocalRefresh();
                 }
             }
-            else if ((e.KeyValue == 187) || (e.KeyCode == Keys.Add))
+            else if ((e.KeyCode == Keys.Oemplus) || (e.KeyCode == Keys.Add))
             {
                 UpdateZoom(1);
             }
-            else if ((e.KeyValue == 189) || (e.KeyCode == Keys.Subtract))
+            else if ((e.KeyCode == Keys.OemMinus) || (e.KeyCode == Keys.Subtract))
             {
                 UpdateZoom(-1);
             }
-            else if ((e.KeyValue == 48) || (e.KeyCode == Keys.NumPad0))
+            else if ((e.KeyCode == Keys.D0) || (e.KeyCode == Keys.NumPad0))
             {
                 if (e.Shift)
                     SetWindowScale();

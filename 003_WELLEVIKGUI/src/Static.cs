@@ -187,16 +187,16 @@ namespace WELLEVIK.GUI
 		}
 
 		/// <summary>
-		/// Turns the picked white colour neutral: each channel gets the factor that brings it to the
-		/// colour's luminance. The white balance also sets the lights white balance; the lights picker
-		/// sets only that one. The picker then closes.
+		/// Turns the picked white colour (taken before white balance) neutral: each channel gets the
+		/// factor that brings it to the colour's luminance. The white balance also sets the lights white
+		/// balance; the lights picker (Lights) sets only that one. The picker then closes and the change
+		/// goes into the history.
 		/// </summary>
 		public static void WhiteBalanceChanged()
 		{
-			ColorRGB? white = CurrentWhiteColor ?? CurrentColor;
-			if (white == null)
+			if (CurrentWhiteColor == null)
 				return;
-			ColorRGB c = white.Value;
+			ColorRGB c = CurrentWhiteColor.Value;
 			float y = c.GetY();
 			if (c.R <= 0 || c.G <= 0 || c.B <= 0 || y <= 0)
 				return;
@@ -215,7 +215,6 @@ namespace WELLEVIK.GUI
 			WBCheck = false;
 			p.Changed();
 			ParameterChanged(Lights ? Language.Current.LightsWhiteBalanceLabel : Language.Current.WhiteBalanceLabel);
-			Parameters.ParametersChanged();
 		}
 
 		/// <summary>
@@ -231,8 +230,9 @@ namespace WELLEVIK.GUI
 			fixed (ColorRGB* h = histogram)
 				HDREngine.UpdateHistogram(buffer, size.Width, size.Height, h, Environment.ProcessorCount);
 
+			// Clipped blacks and whites (bins 0 and 255) would flatten the rest, so they don't set the scale.
 			float max = 0;
-			for (int i = 0; i < 256; i++)
+			for (int i = 1; i < 255; i++)
 				max = Math.Max(max, Math.Max(histogram[i].R, Math.Max(histogram[i].G, histogram[i].B)));
 
 			int w = HistogramPanel.ClientSize.Width;
@@ -266,7 +266,7 @@ namespace WELLEVIK.GUI
 			if (value <= 0)
 				return;
 			using (Pen pen = new Pen(color))
-				g.DrawLine(pen, x, height - 1, x, height - value);
+				g.DrawLine(pen, x, height - 1, x, height - Math.Min(value, height));
 		}
 
 		/// <summary>

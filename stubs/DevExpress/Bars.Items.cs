@@ -576,13 +576,9 @@ namespace DevExpress.XtraBars
 				}
 				this.Fill(view);
 			};
-			this.itemLinks.Changed += delegate
-			{
-				if(!view.IsDisposed)
-				{
-					this.Fill(view);
-				}
-			};
+			EventHandler refill = delegate { this.Fill(view); };
+			this.itemLinks.Changed += refill;
+			view.Disposed += delegate { this.itemLinks.Changed -= refill; };
 			return view;
 		}
 

@@ -1,8 +1,8 @@
 // Stands in for DevExpress.XtraBars.Docking (DevExpress WinForms). Dock panels are plain panels: a root panel is
 // docked to its side of the form; a panel holding other dock panels stacks them (split) or shows one at a time
 // with tabs below (Tabbed); a panel without dock-panel children draws its Text as a caption above its content.
-// Floating panels live in borderless float forms moved by their caption; double-clicking a caption floats or
-// re-docks a panel. Auto-hidden panels become tabs on the form's edge and slide out while the mouse is on them.
+// Floating panels live in borderless float forms moved by their caption. Auto-hidden panels become tabs on the
+// form's edge and slide out while the mouse is on them.
 // Layouts are saved and restored in this stand-in's own XML format (element DockLayout).
 using System;
 using System.Collections.Generic;
@@ -279,17 +279,17 @@ namespace DevExpress.XtraBars.Docking
 		internal void ShowFloat(FloatForm floatForm)
 		{
 			Form owner = this.VisibleOwner;
-			Console.WriteLine("DXDBG ShowFloat " + floatForm.Text + " owner=" + owner + " vis=" + floatForm.Visible + "\n" + Environment.StackTrace);
 			if(owner != null && !floatForm.Visible)
 			{
 				floatForm.Opacity = owner.Opacity;
 				floatForm.Show(owner);
+				// Raised once the owner is mapped too, for displays without a window manager.
+				floatForm.BeginInvoke(new MethodInvoker(floatForm.BringToFront));
 			}
 		}
 
 		private void OnFormVisibleChanged(object sender, EventArgs e)
 		{
-			Console.WriteLine("DXDBG visible " + this.form.Visible);
 			if(this.form.Visible)
 			{
 				foreach(DockPanel panel in this.panels)
@@ -410,7 +410,7 @@ namespace DevExpress.XtraBars.Docking
 	{
 		internal const int CaptionHeight = 20;
 		private const int TabHeight = 22;
-		private const int SplitterSize = 4;
+		private const int Gap = 2;
 		private readonly DockPanelOptions options = new DockPanelOptions();
 		private DockingStyle dock = DockingStyle.Fill;
 		private DockVisibility visibility;
@@ -421,10 +421,8 @@ namespace DevExpress.XtraBars.Docking
 		private DockPanel lastParent;
 		private int lastIndex;
 		private Size requested;
+		private bool fixedSize;
 		private bool arranging;
-		private int dragIndex = -1;
-		private Point dragStart;
-		private Size dragSize;
 		private Point captionGrab;
 		private bool captionDrag;
 
@@ -555,7 +553,7 @@ namespace DevExpress.XtraBars.Docking
 			}
 		}
 
-		/// <summary>The size asked for by the designer, code or the user; a stacked child gets this height (or width).</summary>
+		/// <summary>The size asked for by the designer or code; a stacked child gets this height (or width).</summary>
 		internal Size RequestedSize
 		{
 			get { return this.requested; }
@@ -606,43 +604,6 @@ namespace DevExpress.XtraBars.Docking
 		private bool IsRoot
 		{
 			get { return !(this.Parent is DockPanel) && this.floatForm == null && this.AutoHideParent == null; }
-		}
-
-		/// <summary>The side of a root panel that borders the rest of the form, where the user drags to resize it.</summary>
-		private DockStyle Edge
-		{
-			get
-			{
-				if(!this.IsRoot)
-				{
-					return DockStyle.None;
-				}
-				switch(this.dock)
-				{
-					case DockingStyle.Left: return DockStyle.Right;
-					case DockingStyle.Right: return DockStyle.Left;
-					case DockingStyle.Top: return DockStyle.Bottom;
-					case DockingStyle.Bottom: return DockStyle.Top;
-					default: return DockStyle.None;
-				}
-			}
-		}
-
-		/// <summary>The client area without the resize edge.</summary>
-		private Rectangle ContentArea
-		{
-			get
-			{
-				Rectangle area = this.ClientRectangle;
-				switch(this.Edge)
-				{
-					case DockStyle.Right: area.Width -= SplitterSize; break;
-					case DockStyle.Left: area.X += SplitterSize; area.Width -= SplitterSize; break;
-					case DockStyle.Bottom: area.Height -= SplitterSize; break;
-					case DockStyle.Top: area.Y += SplitterSize; area.Height -= SplitterSize; break;
-				}
-				return area;
-			}
 		}
 
 		/// <summary>Docks a root panel to its side of the form; panels inside containers or float forms are placed by those.</summary>
@@ -843,6 +804,8 @@ namespace DevExpress.XtraBars.Docking
 			DockPanel parent = this.Parent as DockPanel;
 			if(!this.arranging && (parent == null || !parent.arranging) && this.AutoHideParent == null)
 			{
+				// A size set by code once the manager runs is kept as it is; designer sizes are only preferences.
+				this.fixedSize = this.Manager != null && this.Manager.Initialized && (specified & BoundsSpecified.Size) != 0;
 				if((specified & BoundsSpecified.Width) != 0)
 				{
 					this.requested.Width = width;
@@ -889,17 +852,10 @@ namespace DevExpress.XtraBars.Docking
 			}
 		}
 
-		/// <summary>Room for the caption (panels with content) and the resize edge (root panels).</summary>
+		/// <summary>Room for the caption of a panel with content.</summary>
 		private void UpdatePadding()
 		{
 			Padding padding = new Padding(0, this.IsContainer ? 0 : CaptionHeight, 0, 0);
-			switch(this.Edge)
-			{
-				case DockStyle.Right: padding.Right = SplitterSize; break;
-				case DockStyle.Left: padding.Left = SplitterSize; break;
-				case DockStyle.Bottom: padding.Bottom = SplitterSize; break;
-				case DockStyle.Top: padding.Top += SplitterSize; break;
-			}
 			if(this.Padding != padding)
 			{
 				this.Padding = padding;
@@ -922,7 +878,7 @@ namespace DevExpress.XtraBars.Docking
 			this.arranging = true;
 			try
 			{
-				Rectangle area = this.ContentArea;
+				Rectangle area = this.ClientRectangle;
 				if(this.tabbed)
 				{
 					DockPanel active = children.Contains(this.activeChild) ? this.activeChild : children[0];
@@ -948,7 +904,7 @@ namespace DevExpress.XtraBars.Docking
 						{
 							children[i].SetBounds(area.X, position, area.Width, sizes[i]);
 						}
-						position += sizes[i] + SplitterSize;
+						position += sizes[i] + Gap;
 					}
 				}
 			}
@@ -959,28 +915,31 @@ namespace DevExpress.XtraBars.Docking
 			this.Invalidate();
 		}
 
-		/// <summary>Each child gets its requested size, the last one the rest; when space runs short the children
-		/// above it give up space from the bottom up, down to a caption's height.</summary>
+		/// <summary>Each child gets its requested size and the last one without a size fixed by code the rest (none:
+		/// the rest stays empty); when space runs short the children give up space from the bottom up, down to a
+		/// caption's height.</summary>
 		private int[] StackSizes(List<DockPanel> children, int total, bool horizontal)
 		{
 			int count = children.Count;
 			int[] sizes = new int[count];
-			int available = total - SplitterSize * (count - 1);
-			int used = 0;
-			for(int i = 0; i < count - 1; i++)
+			int fill = children.FindLastIndex(child => !child.fixedSize);
+			int used = Gap * (count - 1);
+			for(int i = 0; i < count; i++)
 			{
 				Size wanted = children[i].RequestedSize.IsEmpty ? children[i].Size : children[i].RequestedSize;
-				sizes[i] = Math.Max(CaptionHeight, horizontal ? wanted.Width : wanted.Height);
+				sizes[i] = i == fill ? CaptionHeight : Math.Max(CaptionHeight, horizontal ? wanted.Width : wanted.Height);
 				used += sizes[i];
 			}
-			sizes[count - 1] = available - used;
-			for(int i = count - 2; i >= 0 && sizes[count - 1] < CaptionHeight; i--)
+			if(fill >= 0 && used < total)
 			{
-				int take = Math.Min(CaptionHeight - sizes[count - 1], sizes[i] - CaptionHeight);
-				sizes[i] -= take;
-				sizes[count - 1] += take;
+				sizes[fill] += total - used;
 			}
-			sizes[count - 1] = Math.Max(0, sizes[count - 1]);
+			for(int i = count - 1; i >= 0 && used > total; i--)
+			{
+				int take = Math.Min(used - total, sizes[i] - CaptionHeight);
+				sizes[i] -= take;
+				used -= take;
+			}
 			return sizes;
 		}
 
@@ -989,7 +948,7 @@ namespace DevExpress.XtraBars.Docking
 		{
 			List<KeyValuePair<DockPanel, Rectangle>> tabs = new List<KeyValuePair<DockPanel, Rectangle>>();
 			List<DockPanel> children = this.ChildPanels(false);
-			Rectangle area = this.ContentArea;
+			Rectangle area = this.ClientRectangle;
 			for(int i = 0; i < children.Count; i++)
 			{
 				int left = area.X + area.Width * i / children.Count;
@@ -1007,7 +966,7 @@ namespace DevExpress.XtraBars.Docking
 			Color captionFore = dark ? Skin.Fore : SystemColors.ActiveCaptionText;
 			if(!this.IsContainer)
 			{
-				Rectangle caption = new Rectangle(this.Padding.Left, this.Edge == DockStyle.Top ? SplitterSize : 0, this.Width - this.Padding.Horizontal, CaptionHeight);
+				Rectangle caption = new Rectangle(0, 0, this.Width, CaptionHeight);
 				using(SolidBrush back = new SolidBrush(captionBack))
 				{
 					e.Graphics.FillRectangle(back, caption);
@@ -1039,6 +998,7 @@ namespace DevExpress.XtraBars.Docking
 			}
 		}
 
+		/// <summary>A click on a tab shows that child; dragging the caption moves a floating panel.</summary>
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
@@ -1057,26 +1017,8 @@ namespace DevExpress.XtraBars.Docking
 					}
 				}
 			}
-			this.dragIndex = this.SplitterAt(e.Location);
-			if(this.dragIndex >= 0)
-			{
-				this.dragStart = e.Location;
-				this.dragSize = this.dragIndex == Int32.MaxValue ? this.Size : this.ChildPanels(false)[this.dragIndex].Size;
-				return;
-			}
-			if(!this.IsContainer && e.Y < this.Padding.Top)
-			{
-				if(e.Clicks == 2)
-				{
-					// Double-clicking the caption floats a docked panel and docks a floating one back.
-					this.Dock = this.floatForm != null ? (this.lastParent != null ? DockingStyle.Fill : DockingStyle.Right) : DockingStyle.Float;
-				}
-				else if(this.floatForm != null)
-				{
-					this.captionDrag = true;
-					this.captionGrab = e.Location;
-				}
-			}
+			this.captionDrag = this.floatForm != null && !this.IsContainer && e.Y < CaptionHeight;
+			this.captionGrab = e.Location;
 		}
 
 		protected override void OnMouseMove(MouseEventArgs e)
@@ -1085,72 +1027,13 @@ namespace DevExpress.XtraBars.Docking
 			if(this.captionDrag && this.floatForm != null)
 			{
 				this.FloatLocation = new Point(this.floatForm.Left + e.X - this.captionGrab.X, this.floatForm.Top + e.Y - this.captionGrab.Y);
-				return;
 			}
-			if(this.dragIndex == Int32.MaxValue)
-			{
-				int delta = this.Edge == DockStyle.Right ? e.X - this.dragStart.X : this.Edge == DockStyle.Left ? this.dragStart.X - e.X
-					: this.Edge == DockStyle.Bottom ? e.Y - this.dragStart.Y : this.dragStart.Y - e.Y;
-				if(this.Edge == DockStyle.Left || this.Edge == DockStyle.Right)
-				{
-					this.Width = Math.Max(2 * CaptionHeight, this.dragSize.Width + delta);
-					this.dragStart.X += this.Edge == DockStyle.Right ? this.Width - this.dragSize.Width - delta : 0;
-				}
-				else
-				{
-					this.Height = Math.Max(2 * CaptionHeight, this.dragSize.Height + delta);
-				}
-				return;
-			}
-			if(this.dragIndex >= 0)
-			{
-				bool horizontal = this.IsRoot && (this.dock == DockingStyle.Top || this.dock == DockingStyle.Bottom);
-				DockPanel child = this.ChildPanels(false)[this.dragIndex];
-				Size wanted = child.RequestedSize;
-				child.RequestedSize = horizontal ? new Size(Math.Max(CaptionHeight, this.dragSize.Width + e.X - this.dragStart.X), wanted.Height)
-					: new Size(wanted.Width, Math.Max(CaptionHeight, this.dragSize.Height + e.Y - this.dragStart.Y));
-				this.PerformLayout();
-				return;
-			}
-			int splitter = this.SplitterAt(e.Location);
-			bool across = splitter == Int32.MaxValue ? this.Edge == DockStyle.Left || this.Edge == DockStyle.Right
-				: this.IsRoot && (this.dock == DockingStyle.Top || this.dock == DockingStyle.Bottom);
-			this.Cursor = splitter < 0 ? Cursors.Default : across ? Cursors.VSplit : Cursors.HSplit;
 		}
 
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
-			this.dragIndex = -1;
 			this.captionDrag = false;
-		}
-
-		/// <summary>The stacked child whose lower (or right) splitter is at a point, Int32.MaxValue for the resize
-		/// edge of a root panel, or -1.</summary>
-		private int SplitterAt(Point point)
-		{
-			Rectangle area = this.ContentArea;
-			if(this.Edge != DockStyle.None && !area.Contains(point) && this.ClientRectangle.Contains(point))
-			{
-				return Int32.MaxValue;
-			}
-			if(this.tabbed)
-			{
-				return -1;
-			}
-			List<DockPanel> children = this.ChildPanels(false);
-			for(int i = 0; i < children.Count - 1; i++)
-			{
-				Rectangle bounds = children[i].Bounds;
-				Rectangle gap = this.IsRoot && (this.dock == DockingStyle.Top || this.dock == DockingStyle.Bottom)
-					? new Rectangle(bounds.Right, bounds.Top, SplitterSize, bounds.Height)
-					: new Rectangle(bounds.Left, bounds.Bottom, bounds.Width, SplitterSize);
-				if(gap.Contains(point))
-				{
-					return i;
-				}
-			}
-			return -1;
 		}
 	}
 

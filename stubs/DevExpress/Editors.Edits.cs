@@ -2,9 +2,11 @@
 // of the same kind, with a Properties object whose values reach it, values clamped to the range instead of
 // throwing, and changed events on real changes only.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
@@ -269,12 +271,11 @@ namespace DevExpress.XtraEditors
 					this.Controls[i].Dispose();
 				}
 			}
-			foreach(EditorButton button in this.properties.Buttons)
+			// Docking puts the control added last outermost, so the left buttons are added from the last one.
+			List<EditorButton> buttons = this.properties.Buttons.FindAll(b => b.Kind != ButtonPredefines.Combo && b.Visible && !b.IsLeft);
+			buttons.AddRange(this.properties.Buttons.FindAll(b => b.Kind != ButtonPredefines.Combo && b.Visible && b.IsLeft).AsEnumerable().Reverse());
+			foreach(EditorButton button in buttons)
 			{
-				if(button.Kind == ButtonPredefines.Combo || !button.Visible)
-				{
-					continue;
-				}
 				EditorButton pressed = button;
 				Button side = new Button();
 				side.Text = button.Kind == ButtonPredefines.Up ? "\u25B2" : "\u25BC";
@@ -317,6 +318,14 @@ namespace DevExpress.XtraEditors
 
 		public TrackBarControl()
 		{
+			// The event, not OnValueChanged: Mono's TrackBar raises ValueChanged without calling that method.
+			base.ValueChanged += delegate(object sender, EventArgs e)
+			{
+				if(this.EditValueChanged != null)
+				{
+					this.EditValueChanged(this, e);
+				}
+			};
 			this.properties.PropertiesChanged += delegate { this.ApplyProperties(); };
 			this.ApplyProperties();
 		}
@@ -348,25 +357,44 @@ namespace DevExpress.XtraEditors
 		/// <summary>Raised on every change of the value, by the user or in code.</summary>
 		public event EventHandler EditValueChanged;
 
-		/// <summary>Moves the thumb to the given x position, as a click there would.</summary>
+		/// <summary>The x of the thumb's middle: Mono draws a 10 px wide thumb (from y 10 down) whose middle runs
+		/// from 13 px to Width - 14 px.</summary>
+		private int ThumbMiddle
+		{
+			get { return 13 + (this.Value - this.Minimum) * Math.Max(1, this.Width - 27) / Math.Max(1, this.Maximum - this.Minimum); }
+		}
+
+		/// <summary>Moves the thumb to the given x position, as a click there would (a click on the thumb leaves it),
+		/// and presses the thumb there, raising MouseDown again, so that it follows the mouse until the button is up.</summary>
 		public void SendMouse(Point position, MouseButtons button)
 		{
 			if(button == MouseButtons.Left)
 			{
-				const int margin = 8;
-				int width = Math.Max(1, this.Width - 2 * margin);
-				double ratio = Math.Max(0.0, Math.Min(1.0, (position.X - margin) / (double)width));
-				this.Value = this.Minimum + (int)Math.Round(ratio * (this.Maximum - this.Minimum));
+				if(Math.Abs(position.X - this.ThumbMiddle) > 5)
+				{
+					double ratio = Math.Max(0.0, Math.Min(1.0, (position.X - 13) / (double)Math.Max(1, this.Width - 27)));
+					this.Value = this.Minimum + (int)Math.Round(ratio * (this.Maximum - this.Minimum));
+					this.Update();
+				}
+				this.OnMouseDown(new MouseEventArgs(button, 1, this.ThumbMiddle, 12, 0));
 			}
 		}
 
-		protected override void OnValueChanged(EventArgs e)
+		/// <summary>A left press does not page by LargeChange (Mono's TrackBar does beside the thumb, also while the
+		/// button is held); the program moves the thumb to the press with SendMouse instead.</summary>
+		protected override void OnMouseDown(MouseEventArgs e)
 		{
-			base.OnValueChanged(e);
-			if(this.EditValueChanged != null)
+			if(e.Button == MouseButtons.Left)
 			{
-				this.EditValueChanged(this, e);
+				this.LargeChange = 0;
 			}
+			base.OnMouseDown(e);
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			this.LargeChange = this.properties.LargeChange;
 		}
 
 		private void ApplyProperties()

@@ -13,6 +13,17 @@ namespace DevExpress.XtraEditors
 	/// <summary>A form; dark when a skin is chosen.</summary>
 	public class XtraForm : Form
 	{
+		/// <summary>Activates the form and raises the forms it owns (float forms, progress) above it again, as a
+		/// window manager does; without one, Mono leaves the owner on top once it is brought to the front.</summary>
+		public new void Activate()
+		{
+			base.Activate();
+			foreach(Form owned in this.OwnedForms)
+			{
+				owned.BringToFront();
+			}
+		}
+
 		protected override void OnHandleCreated(EventArgs e)
 		{
 			Palette.ApplyDark(this);
@@ -137,6 +148,21 @@ namespace DevExpress.XtraEditors
 				this.AutoSize = value != LabelAutoSizeMode.None;
 			}
 		}
+
+		/// <summary>A fixed-size label draws its own text, clipped, so that a label lower than a text line still
+		/// shows it (Mono draws nothing then).</summary>
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			if(this.AutoSize)
+			{
+				base.OnPaint(e);
+				return;
+			}
+			TextFormatFlags flags = TextFormatFlags.NoPadding | TextFormatFlags.NoClipping | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis;
+			flags |= this.TextAlign == ContentAlignment.TopRight ? TextFormatFlags.Right : this.TextAlign == ContentAlignment.TopCenter ? TextFormatFlags.HorizontalCenter : TextFormatFlags.Left;
+			e.Graphics.SetClip(this.ClientRectangle);
+			TextRenderer.DrawText(e.Graphics, this.Text, this.Font, this.ClientRectangle, this.Enabled ? this.ForeColor : SystemColors.GrayText, flags);
+		}
 	}
 
 	public enum LabelAutoSizeMode
@@ -210,7 +236,8 @@ namespace DevExpress.XtraEditors
 			}
 		}
 
-		/// <summary>Gives a top-level control the dark palette when a skin is chosen and it has no colours of its own.</summary>
+		/// <summary>Gives a top-level control the dark palette when a skin is chosen and it has no colours of its own.
+		/// Text boxes, lists and combo boxes inside keep their light background, so they get dark text again.</summary>
 		internal static void ApplyDark(Control control)
 		{
 			if(Skin.Dark)
@@ -223,7 +250,34 @@ namespace DevExpress.XtraEditors
 				{
 					control.ForeColor = Skin.Fore;
 				}
+				KeepInputsReadable(control);
 			}
+		}
+
+		private static void KeepInputsReadable(Control control)
+		{
+			if((control is TextBoxBase || control is ListControl || control is UpDownBase) && control.ForeColor == Skin.Fore)
+			{
+				if(control.BackColor == Skin.Back)
+				{
+					control.BackColor = SystemColors.Window;
+				}
+				if(control.BackColor.GetBrightness() > 0.5f)
+				{
+					control.ForeColor = SystemColors.WindowText;
+				}
+			}
+			foreach(Control child in control.Controls)
+			{
+				KeepInputsReadable(child);
+			}
+			control.ControlAdded -= OnControlAdded;
+			control.ControlAdded += OnControlAdded;
+		}
+
+		private static void OnControlAdded(object sender, ControlEventArgs e)
+		{
+			KeepInputsReadable(e.Control);
 		}
 	}
 }

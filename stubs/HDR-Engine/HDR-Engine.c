@@ -43,7 +43,9 @@
  *     compression, white balance, Brightness (2^(B/50)), sRGB encoding, Contrast (around 0.5, 1+C/100), Black
  *     (black point B/400), Gamma (v^(1/G)), ColorSaturation (1+S/100 around the luminance), the curve table
  *     slice of MaskNumber (from the table base; slice[0] == -1 is identity). Mask k (m_k.MaskNumber == k,
- *     Enable, mnumber > 0) is rendered the same way and blended in by M_k/255. Original: compression only.
+ *     Enable, mnumber > 0) is rendered with its settings added to the base's (Brightness, Contrast, Black,
+ *     ColorSaturation summed, Gamma and white balance multiplied, its curve when set, else the base's) and
+ *     blended in by M_k/255, so an untouched mask changes nothing. Original: compression only.
  *     Every other field is ignored.
  *   UpdateBitmap(&b, bmp, stride): OY,U,V -> 24bpp bitmap through the monitor transform when set.
  *   WriteBitmap8(&b, bmp, stride) / GetTiffFrame1(b, &t): the same through the destination transform into a
@@ -865,6 +867,20 @@ static void render(const Look *l, const PointHDR *p, float o[3])
     }
 }
 
+/* a mask's settings on top of the base image's */
+static ImageParameters over(const ImageParameters *base, const ImageParameters *m)
+{
+    ImageParameters c = *base;
+    c.Brightness += m->Brightness;
+    c.Contrast += m->Contrast;
+    c.Black += m->Black;
+    c.ColorSaturation += m->ColorSaturation;
+    if (m->Gamma > 0.01f) c.Gamma = (base->Gamma > 0.01f ? base->Gamma : 1) * m->Gamma;
+    c.WhiteBalanceR *= m->WhiteBalanceR; c.WhiteBalanceG *= m->WhiteBalanceG; c.WhiteBalanceB *= m->WhiteBalanceB;
+    c.MaskNumber = m->MaskNumber;
+    return c;
+}
+
 EXPORT void UpdateParameters(BufferHDR **buffer, ImageParameters p, ImageParameters m1, ImageParameters m2,
                              ImageParameters m3, ImageParameters m4, ImageParameters m5, ImageParameters m6,
                              ImageParameters m7, ImageParameters m8, ImageParameters m9, int mnumber, int cores)
@@ -877,7 +893,9 @@ EXPORT void UpdateParameters(BufferHDR **buffer, ImageParameters p, ImageParamet
     for (int k = 0; k < 9 && mnumber > 0 && !p.Original; k++)
         if (m[k]->MaskNumber == k + 1 && m[k]->Enable)
         {
-            look(&lk[n], m[k], m[k]->CurveTable ? m[k]->CurveTable : p.CurveTable);
+            ImageParameters c = over(&p, m[k]);
+            look(&lk[n], &c, m[k]->CurveTable ? m[k]->CurveTable : p.CurveTable);
+            if (!lk[n].curve) lk[n].curve = base.curve;
             layer[n++] = k + 1;
         }
     BufferHDR *b = *buffer;

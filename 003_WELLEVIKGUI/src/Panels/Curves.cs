@@ -44,7 +44,6 @@ namespace WELLEVIK.GUI.Panels
 			this._Channel.SetBounds(0, 0, 170, 21);
 			this._Channel.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			this._Channel.SelectedIndexChanged += delegate { this._Chart.Invalidate(); };
-			this._Reset.FlatStyle = FlatStyle.Flat;
 			this._Reset.Image = global::WELLEVIK.Properties.Resources.Reload_16;
 			this._Reset.SetBounds(174, 0, 22, 21);
 			this._Reset.Anchor = AnchorStyles.Top | AnchorStyles.Right;

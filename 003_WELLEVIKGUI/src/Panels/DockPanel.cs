@@ -19,6 +19,9 @@ namespace WELLEVIK.GUI.Panels
 		/// </summary>
 		public Size MaxSize { get; set; } = new Size(-1, -1);
 
+		/// <summary>
+		/// Kept only: the stand-in's panels are not dragged from one side to another.
+		/// </summary>
 		public bool AllowDockBottom { get; set; } = true;
 		public bool AllowDockLeft { get; set; } = true;
 		public bool AllowDockRight { get; set; } = true;

@@ -263,14 +263,14 @@ namespace WELLEVIK.GUI.Panels
 			base.OnMouseClick(e);
 			if (e.Button == System.Windows.Forms.MouseButtons.Left)
 			{
+				// Only masks other than the base image count as a mask status.
+				Static.MaskStatus = Number > 0;
 				if (object.ReferenceEquals(Mask.Current, this))
 				{
 					return;
 				}
 				Mask.Current = this;
 				Static.SetSourceParameters(this.Parameters);
-				// Only masks other than the base image count as a mask status.
-				Static.MaskStatus = Number > 0;
 			}
 			this.Refresh();
 		}
