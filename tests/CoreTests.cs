@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Linq;
-using System.Xml.Serialization;
 using WELLEVIK;
 using Xunit;
 
@@ -13,7 +11,7 @@ using Xunit;
 namespace WELLEVIK.Tests
 {
     /// <summary>
-    /// The core library's jobs: command line, file types, presets, parameters, settings, language, EXIF and ExifTool.
+    /// The core library's jobs the window tests don't reach the same way: command line, file types and EXIF.
     /// </summary>
     public class CoreTests
     {
@@ -98,110 +96,6 @@ namespace WELLEVIK.Tests
         }
 
         [Fact]
-        public void UserPresetsArePersistedToPresets2Xml()
-        {
-            string[] builtIn = { "Default", "Dramatic", "Interior", "LDR", "Natural", "Neutral", "Night", "Soft" };
-            Assert.Subset(new HashSet<string>(Parameters.PresetsList.Select(p => p.Name)), new HashSet<string>(builtIn));
-
-            Parameters mine = Parameters.Dramatic.Clone();
-            mine.Name = "Mine " + Guid.NewGuid().ToString("N");
-            mine.User = true;
-            Parameters.AddPreset(mine);
-            Assert.Contains(mine.Name, SavedPresetNames());
-
-            Parameters.RemovePreset(mine);
-            Assert.DoesNotContain(mine.Name, SavedPresetNames());
-            Assert.DoesNotContain(mine, Parameters.PresetsList);
-        }
-
-        private static List<string> SavedPresetNames()
-        {
-            string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/BRIVAVIK-HDR/Presets2.xml";
-            using (FileStream stream = File.OpenRead(file))
-                return ((List<Parameters>)new XmlSerializer(typeof(List<Parameters>)).Deserialize(stream)).Select(p => p.Name).ToList();
-        }
-
-        [Fact]
-        public void ParametersRoundTripThroughPrsFilesAndArrays()
-        {
-            Parameters parameters = Parameters.Night.Clone();
-            parameters.Brightness = 17;
-            parameters.CurvePoints = new List<PointC> { new PointC(0, 0), new PointC(0.5f, 0.7f), new PointC(1, 1) };
-            string file = Path.Combine(TempDir(), "night.prs");
-
-            parameters.Serialize(file);
-            Parameters fromFile = Parameters.Deserialize(file);
-            Parameters fromArray = Parameters.FromArray(parameters.ToArray());
-
-            foreach (Parameters copy in new[] { fromFile, fromArray })
-            {
-                Assert.Equal("Night", copy.Name);
-                Assert.Equal(17, copy.Brightness);
-                Assert.Equal(parameters.Contrast, copy.Contrast);
-                Assert.Equal(0.7f, copy.CurvePoints[1].Y);
-            }
-            Assert.Null(Parameters.FromArray(new byte[] { 1, 2, 3 }));
-        }
-
-        [Fact]
-        public void ImageParametersFillTheCurveTables()
-        {
-            Parameters parameters = new Parameters(2, 2);
-            parameters.CurvePointsR = new List<PointC> { new PointC(0, 0), new PointC(0.5f, 0.75f), new PointC(1, 1) };
-            ImageParameters image = parameters.ImageParameters;
-
-            int slice = 2 * 65536;
-            Assert.Equal(2, image.MaskNumber);
-            // Identity curves are only marked, the others tabulated through the spline.
-            Assert.Equal(-1, Parameters.SCurveTable[slice]);
-            Assert.Equal(0, Parameters.SCurveTableR[slice]);
-            Assert.InRange(Parameters.SCurveTableR[slice + 32768], 49000, 49300);
-            Assert.Equal(65535, Parameters.SCurveTableR[slice + 65535]);
-            for (int x = slice + 1; x < slice + 65536; x += 97)
-                Assert.True(Parameters.SCurveTableR[x] >= Parameters.SCurveTableR[x - 1]);
-        }
-
-        [Fact]
-        public void SettingsAreSavedAndLoaded()
-        {
-            ColorSpace before = Settings.Default.RAWColorSpace;
-            Settings.Default.ExternalEditorPatch = "/usr/bin/gimp-" + Guid.NewGuid().ToString("N");
-            Settings.Default.RAWColorSpace = ColorSpace.ProPhoto;
-            Settings.Save();
-
-            Settings loaded = Settings.Load();
-            Settings.Default.RAWColorSpace = before;
-            Settings.Save();
-            Assert.Equal(Settings.Default.ExternalEditorPatch, loaded.ExternalEditorPatch);
-            Assert.Equal(ColorSpace.ProPhoto, loaded.RAWColorSpace);
-        }
-
-        [Fact]
-        public void LanguageFilesLoadAndSwitch()
-        {
-            Assert.Contains(Language.Languages, l => l.UICulture == "en");
-            Language german = Language.Languages.Single(l => l.UICulture == "de");
-            int raised = 0;
-            EventHandler handler = (s, e) => raised++;
-            Language.LanguageChangedEvent += handler;
-            try
-            {
-                Language.Set("de");
-                Assert.Same(german, Language.Current);
-                Assert.Equal("Bild öffnen", Language.Current.OpenImageLabel);
-                Assert.Equal(1, raised);
-
-                Language.Set("en");
-                Assert.Equal("Open image", Language.Current.OpenImageLabel);
-                Assert.Equal(2, raised);
-            }
-            finally
-            {
-                Language.LanguageChangedEvent -= handler;
-            }
-        }
-
-        [Fact]
         public void ExifIsReadFromAJpegAndSurvivesToArray()
         {
             string file = CameraJpeg(TempDir(), "camera.jpg");
@@ -218,27 +112,6 @@ namespace WELLEVIK.Tests
                 Assert.Equal((125UL << 32) + 1, e.ExposureTime.Value);
             }
             Assert.Equal("1/125", exif.ExposureTime.ToString());
-        }
-
-        [Fact]
-        public void ExifToolCarriesMetadataAndProfileIntoAnotherImage()
-        {
-            string dir = TempDir();
-            string source = CameraJpeg(dir, "source.jpg");
-            Run("exiftool", "-q -overwrite_original \"-icc_profile<=" + Program.Path + "/AdobeRGB1998.icc\" \"" + source + "\"");
-            string target = Path.Combine(dir, "target.jpg");
-            new Bitmap(8, 8).Save(target, ImageFormat.Jpeg);
-
-            byte[] xmp = ExifTool.ReadMetadata(source);
-            byte[] icc = ExifTool.ReadICCProfile(source);
-            Assert.Equal(File.ReadAllBytes(Program.Path + "/AdobeRGB1998.icc"), icc);
-            Assert.Equal(6, ExifTool.GetOrientation(xmp));
-
-            ExifTool.WriteMetadata(xmp, icc, target, Program.Name);
-
-            string tags = Run("exiftool", "-s -s -s -Make -Software \"" + target + "\"");
-            Assert.Equal(new[] { "Canon", Program.Name }, tags.Trim().Split('\n'));
-            Assert.Equal(icc, ExifTool.ReadICCProfile(target));
         }
     }
 }

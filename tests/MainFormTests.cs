@@ -3,166 +3,29 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking;
 using WELLEVIK.GUI;
 using Xunit;
+using static WELLEVIK.Tests.Window;
 
 namespace WELLEVIK.Tests
 {
     /// <summary>
     /// The main window's jobs behind the licence check: start and close, dock layout, RAW colour space, monitor
-    /// profile, language menu and update check. Each test runs a real MainForm, shown on its own STA thread, whose
-    /// licence timer (timer2) is unhooked so that the registration dialog never opens.
+    /// profile, language menu and update check, each in a real MainForm shown by Window behind the licence check.
     /// </summary>
-    public class MainFormTests
+    public class MainFormTests : IDisposable
     {
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-        private static T Get<T>(object o, string field)
+        public void Dispose()
         {
-            return (T)o.GetType().GetField(field, Any).GetValue(o);
-        }
-
-        private static object Call(object o, string method, params object[] args)
-        {
-            try
-            {
-                return o.GetType().GetMethod(method, Any).Invoke(o, args);
-            }
-            catch (TargetInvocationException ex)
-            {
-                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-                throw;
-            }
-        }
-
-        private static void Pump(int milliseconds)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            do
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            while (DateTime.Now < end);
+            Window.Reset();
         }
 
         private static string AppData(string file)
         {
             return Program.AppDataPath + "\\" + file;
-        }
-
-        /// <summary>
-        /// The program has one main window per process, so its controls stay subscribed to static events: around each
-        /// test's window, the handlers of disposed controls are dropped from every static event.
-        /// </summary>
-        private static void DropHandlersOfClosedWindows()
-        {
-            foreach (Type type in typeof(MainForm).Assembly.GetTypes())
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) && !type.ContainsGenericParameters ? field.GetValue(null) as Delegate : null;
-                    if (handlers != null)
-                    {
-                        Delegate[] live = handlers.GetInvocationList().Where(d => !(d.Target is Control && ((Control)d.Target).IsDisposed)).ToArray();
-                        field.SetValue(null, Delegate.Combine(live));
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// Shows a main window on an STA thread, runs body with it, then closes it the way the close box does.
-        /// </summary>
-        private static void WithMainForm(Action<MainForm> body)
-        {
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    Program.Init = true;
-                    DropHandlersOfClosedWindows();
-                    Static.SplashForm = new SplashForm();
-                    MainForm form = new MainForm();
-                    EventHandler licence = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, typeof(MainForm).GetMethod("timer2_Tick", Any));
-                    Get<System.Windows.Forms.Timer>(form, "timer2").Tick -= licence;
-                    // The base-image mask tile is one static control for the process's one main window: keep it
-                    // out of the closing window's disposal so that the next window can show it again.
-                    form.FormClosed += delegate { WELLEVIK.GUI.Panels.Mask.BaseImage.Parent.Controls.Remove(WELLEVIK.GUI.Panels.Mask.BaseImage); };
-                    ((Form)form).Show();
-                    Pump(300);
-                    try
-                    {
-                        body(form);
-                    }
-                    finally
-                    {
-                        if (!form.IsDisposed)
-                        {
-                            form.Close();
-                            form.Dispose();
-                        }
-                        Static.SplashForm.Dispose();
-                        DropHandlersOfClosedWindows();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-            });
-            thread.IsBackground = true;
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(120)), "the main window did not finish (a dialog left open?)");
-            if (error != null)
-                ExceptionDispatchInfo.Capture(error).Throw();
-        }
-
-        /// <summary>
-        /// Answers the modal dialogs of type T with result (from a timer on the dialog's thread) and records the
-        /// text of their text boxes, until disposed.
-        /// </summary>
-        private sealed class Answer<T> : IDisposable where T : Form
-        {
-            public readonly List<string> Seen = new List<string>();
-            private readonly System.Windows.Forms.Timer _Timer = new System.Windows.Forms.Timer { Interval = 50 };
-
-            public Answer(DialogResult result)
-            {
-                this._Timer.Tick += delegate
-                {
-                    T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal && f.DialogResult == DialogResult.None);
-                    if (dialog != null)
-                    {
-                        this.Seen.Add(string.Join("\n", AllControls(dialog).OfType<TextBoxBase>().Select(t => t.Text)));
-                        dialog.DialogResult = result;
-                    }
-                };
-                this._Timer.Start();
-            }
-
-            public void Dispose()
-            {
-                this._Timer.Dispose();
-            }
-        }
-
-        private static IEnumerable<Control> AllControls(Control parent)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                yield return c;
-                foreach (Control d in AllControls(c))
-                    yield return d;
-            }
         }
 
         [Fact]
@@ -173,7 +36,7 @@ namespace WELLEVIK.Tests
             Point curves = new Point(321, 234);
             Size size = Size.Empty;
 
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
                 Assert.Equal(Program.Name, form.Text);
                 string[] panels = { "PresetsPanel", "HistoryPanel", "NavigatorPanel", "HistogramPanel", "LightPanel", "ColorPanel", "MasksPanel", "CurvesPanel", "VignettePanel" };
@@ -191,10 +54,10 @@ namespace WELLEVIK.Tests
 
             Assert.True(File.Exists(AppData("Layout3.xml")));
             Assert.True(File.Exists(AppData("Settings.xml")));
-            Assert.Equal(size, Settings.Load().WindowSize);
 
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
+                Assert.Equal(size, Settings.Load().WindowSize);
                 Assert.Equal(curves, Get<DockPanel>(form, "CurvesPanel").FloatLocation);
                 Assert.Same(Get<DockPanel>(form, "HistoryPanel"), Get<DockPanel>(form, "panelContainer3").ActiveChild);
             });
@@ -203,7 +66,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void CloseIsRefusedWhileControlsAreDisabled()
         {
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
                 Static.ControlsEnable = false;
                 try
@@ -224,7 +87,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void ResetDockPanelsPutsThePanelsBackAndTurnsThumbnailsOff()
         {
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
                 DockPanel curves = Get<DockPanel>(form, "CurvesPanel");
                 DockPanel tabs = Get<DockPanel>(form, "panelContainer3");
@@ -245,7 +108,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void RawColorSpaceItemsSetTheSettingAndTheNextStartTicksIt()
         {
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
                 Assert.True(Get<BarCheckItem>(form, "_AdobeRGBItem").Checked);
 
@@ -258,7 +121,7 @@ namespace WELLEVIK.Tests
                 Assert.False(Get<BarCheckItem>(form, "_sRGBItem").Checked);
             });
 
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
                 Assert.True(Get<BarCheckItem>(form, "_ProPhotoItem").Checked);
                 Get<BarCheckItem>(form, "_AdobeRGBItem").Checked = true;
@@ -269,7 +132,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void MonitorProfileButtonTogglesTheProfileAndRedraws()
         {
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
                 int redraws = 0;
                 EventHandler count = delegate { redraws++; };
@@ -301,24 +164,20 @@ namespace WELLEVIK.Tests
         {
             string file = Path.Combine(CoreTests.TempDir(), "monitor.icc");
             File.WriteAllText(file, "not a profile");
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
-                using (Answer<Form> box = new Answer<Form>(DialogResult.OK))
-                {
-                    form.SetMonitorProfile(file);
+                form.SetMonitorProfile(file);
 
-                    Assert.Single(box.Seen);
-                    Assert.Null(ICC.MonitorProfile);
-                    Assert.Equal(file, Settings.Default.MonitorProfile);
-                }
-                form.SetMonitorProfile(ICC.MonitorPrifileName);
+                Assert.Equal(new[] { Language.Current.MonitorProfileLabel }, dialogs.Boxes);
+                Assert.Null(ICC.MonitorProfile);
+                Assert.Equal(file, Settings.Default.MonitorProfile);
             });
         }
 
         [Fact]
         public void LanguageMenuSwitchesTheCaptionsAndIsRemembered()
         {
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
                 BarSubItem menu = Get<BarSubItem>(form, "_ItemJezyk");
                 List<BarCheckItem> items = menu.ItemLinks.Cast<BarItemLink>().Select(l => (BarCheckItem)l.Item).ToList();
@@ -357,32 +216,29 @@ namespace WELLEVIK.Tests
             File.Delete(AppData("hsversion.txt"));
             File.Delete(AppData("hversion.txt"));
 
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
                 // Skip: the offered version is recorded and not offered again; a newer one waits a day.
-                using (Answer<UpdateDialog> dialog = new Answer<UpdateDialog>(DialogResult.Ignore))
-                {
-                    Call(form, "CheckForUpdates", text);
-                    Assert.Equal(new[] { text }, dialog.Seen);
-                    Assert.Equal(local, File.ReadAllText(AppData("hversion.txt")));
-                    Assert.Equal("9.9.9.1", File.ReadAllLines(AppData("hsversion.txt"))[0]);
+                dialogs.UpdateAnswer = DialogResult.Ignore;
+                Call(form, "CheckForUpdates", text);
+                Assert.Equal(new[] { text }, dialogs.Updates);
+                Assert.Equal(local, File.ReadAllText(AppData("hversion.txt")));
+                Assert.Equal("9.9.9.1", File.ReadAllLines(AppData("hsversion.txt"))[0]);
 
-                    Call(form, "CheckForUpdates", text);
-                    Call(form, "CheckForUpdates", "BRIVAVIK-HDR v9.9.10 is out");
-                    Pump(200);
-                    Assert.Single(dialog.Seen);
-                }
+                Call(form, "CheckForUpdates", text);
+                Call(form, "CheckForUpdates", "BRIVAVIK-HDR v9.9.10 is out");
+                Pump(200);
+                Assert.Single(dialogs.Updates);
 
                 // Remind later: the running version is recorded, which mutes the offer for a day.
                 File.Delete(AppData("hsversion.txt"));
-                using (Answer<UpdateDialog> dialog = new Answer<UpdateDialog>(DialogResult.Retry))
-                {
-                    Call(form, "CheckForUpdates", text);
-                    Call(form, "CheckForUpdates", text);
-                    Pump(200);
-                    Assert.Single(dialog.Seen);
-                    Assert.Equal(local, File.ReadAllLines(AppData("hsversion.txt"))[0]);
-                }
+                dialogs.Updates.Clear();
+                dialogs.UpdateAnswer = DialogResult.Retry;
+                Call(form, "CheckForUpdates", text);
+                Call(form, "CheckForUpdates", text);
+                Pump(200);
+                Assert.Single(dialogs.Updates);
+                Assert.Equal(local, File.ReadAllLines(AppData("hsversion.txt"))[0]);
             });
         }
 
@@ -392,17 +248,14 @@ namespace WELLEVIK.Tests
             string local = typeof(MainForm).Assembly.GetName().Version.ToString();
             File.Delete(AppData("hsversion.txt"));
 
-            WithMainForm(form =>
+            Window.Show(null, (form, dialogs) =>
             {
-                using (Answer<UpdateDialog> dialog = new Answer<UpdateDialog>(DialogResult.Cancel))
-                {
-                    Call(form, "CheckForUpdates", "garbage");
-                    Call(form, "CheckForUpdates", "BRIVAVIK-HDR v" + local);
-                    Pump(200);
+                Call(form, "CheckForUpdates", "garbage");
+                Call(form, "CheckForUpdates", "BRIVAVIK-HDR v" + local);
+                Pump(200);
 
-                    Assert.Empty(dialog.Seen);
-                    Assert.Equal(local, File.ReadAllLines(AppData("hsversion.txt"))[0]);
-                }
+                Assert.Empty(dialogs.Updates);
+                Assert.Equal(local, File.ReadAllLines(AppData("hsversion.txt"))[0]);
             });
         }
     }

@@ -3,93 +3,37 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using BitMiracle.LibTiff.Classic;
 using WELLEVIK;
 using WELLEVIK.GUI;
 using Xunit;
+using static WELLEVIK.Tests.Window;
 
 namespace WELLEVIK.Tests
 {
     /// <summary>
-    /// Open, merge, save, rotate (jobs 5, 8-11, 14, 15, 20) through MainForm's own handlers and Master.
+    /// Open, merge, save, rotate, the command line and RAW files (jobs 5, 8-11, 14, 15, 21) through the main
+    /// window's own handlers and Master.
     /// </summary>
     public class MasterTests : IDisposable
     {
         readonly string _Dir = CoreTests.TempDir();
-        readonly List<string> _Boxes = new List<string>();
-        readonly System.Windows.Forms.Timer _Dialogs = new System.Windows.Forms.Timer { Interval = 10 };
-        static MainForm _Form;
-        bool _Cancel;
-
-        public MasterTests()
-        {
-            Program.Init = true;
-            // The load dialog remembers its size reduction between loads.
-            typeof(LoadImage).GetField("_Resize", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 1);
-            // Answers the modal windows: OK in the load dialog, records and closes message boxes,
-            // presses Cancel in the progress box when asked.
-            _Dialogs.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form is LoadImage)
-                    {
-                        form.DialogResult = DialogResult.OK;
-                    }
-                    else if (form is ProgressBox)
-                    {
-                        if (_Cancel && ((ProgressBox)form).CancelButton.Enabled)
-                            ((ProgressBox)form).CancelButton.PerformClick();
-                    }
-                    else if (form.GetType().Name == "MessageBoxForm")
-                    {
-                        _Boxes.Add(form.Text);
-                        form.Close();
-                    }
-                    else
-                        continue;
-                    break;
-                }
-            };
-            _Dialogs.Start();
-            // One window for all tests: its panels listen to static events for good.
-            if (_Form == null)
-                _Form = new MainForm();
-        }
 
         public void Dispose()
         {
-            _Dialogs.Dispose();
-            Static.HDR = null;
-            Master master = Field<Master>("_Master");
-            if (master != null)
-                master.Dispose();
-            typeof(MainForm).GetField("_Master", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_Form, null);
-            typeof(MainForm).GetField("Command", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_Form, null);
-            Parameters.Masks.Clear();
+            Window.Reset();
         }
 
-        object Call(string method, params object[] args)
+        static Master MasterOf(MainForm form)
         {
-            return typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly).Invoke(_Form, args);
+            return Get<Master>(form, "_Master");
         }
 
-        T Field<T>(string name)
+        static bool Save(MainForm form, string path)
         {
-            return (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_Form);
-        }
-
-        void Open(params string[] files)
-        {
-            Call("OpenImages", (object)files);
-        }
-
-        bool Save(string path)
-        {
-            Field<SaveFileDialog>("_SaveFileDialog").FileName = path;
-            return (bool)Call("SaveImage", false);
+            Get<SaveFileDialog>(form, "_SaveFileDialog").FileName = path;
+            return (bool)Call(form, "SaveImage", false);
         }
 
         /// <summary>
@@ -128,177 +72,207 @@ namespace WELLEVIK.Tests
         [Fact]
         public void OpenImagesMergesThreeExposures()
         {
-            Open(Exposures());
+            Window.Show(null, (form, dialogs) =>
+            {
+                Window.Open(form, Exposures());
 
-            Assert.NotNull(Static.HDR);
-            Assert.Equal(new Size(160, 120), Static.HDR.Size);
-            Assert.Equal(ImageType.Jpeg, Field<Master>("_Master").ImageType);
-            Assert.Empty(_Boxes);
+                Assert.NotNull(Static.HDR);
+                Assert.Equal(new Size(160, 120), Static.HDR.Size);
+                Assert.Equal(ImageType.Jpeg, MasterOf(form).ImageType);
+                Assert.Empty(dialogs.Boxes);
+            });
         }
 
         [Fact]
         public void SaveWritesSixteenBitTiffWithProfileAndExif()
         {
-            Open(Exposures());
-            SaveTiffImage.Tiff16 = true;
-            string file = Path.Combine(_Dir, "out.tif");
-
-            Assert.True(Save(file));
-
-            int bits;
-            using (Tiff tiff = ReadTiff(file, out bits))
+            Window.Show(null, (form, dialogs) =>
             {
-                Assert.Equal(16, bits);
-                Assert.Equal(160, tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt());
-                byte[] icc = tiff.GetField(TiffTag.ICCPROFILE)[1].GetBytes();
-                Assert.Equal("acsp", System.Text.Encoding.ASCII.GetString(icc, 36, 4));
-                byte[] line = new byte[tiff.ScanlineSize()];
-                tiff.ReadScanline(line, 60);
-                Assert.Contains(line, b => b != 0);
-            }
-            Assert.Contains("TestCam", CoreTests.Run("exiftool", "-s -Make \"" + file + "\""));
+                Window.Open(form, Exposures());
+                SaveTiffImage.Tiff16 = true;
+                string file = Path.Combine(_Dir, "out.tif");
+
+                Assert.True(Save(form, file));
+
+                int bits;
+                using (Tiff tiff = ReadTiff(file, out bits))
+                {
+                    Assert.Equal(16, bits);
+                    Assert.Equal(160, tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt());
+                    byte[] icc = tiff.GetField(TiffTag.ICCPROFILE)[1].GetBytes();
+                    Assert.Equal("acsp", System.Text.Encoding.ASCII.GetString(icc, 36, 4));
+                    byte[] line = new byte[tiff.ScanlineSize()];
+                    tiff.ReadScanline(line, 60);
+                    Assert.Contains(line, b => b != 0);
+                }
+                Assert.Contains("TestCam", CoreTests.Run("exiftool", "-s -Make \"" + file + "\""));
+            });
         }
 
         [Fact]
         public void SaveWritesJpegAtTheChosenQualityWithTheSourceExif()
         {
-            Open(Exposures());
-            SaveJpegImage.Quality = 70;
-            SaveJpegImage.ConvertProfile = true;
-            string file = Path.Combine(_Dir, "out.jpg");
+            Window.Show(null, (form, dialogs) =>
+            {
+                Window.Open(form, Exposures());
+                SaveJpegImage.Quality = 70;
+                SaveJpegImage.ConvertProfile = true;
+                string file = Path.Combine(_Dir, "out.jpg");
 
-            Assert.True(Save(file));
+                Assert.True(Save(form, file));
 
-            // libjpeg scales the luminance table's first entry (16) by 200 - 2 * quality percent.
-            byte[] jpeg = File.ReadAllBytes(file);
-            int dqt = 2;
-            while (!(jpeg[dqt] == 0xFF && jpeg[dqt + 1] == 0xDB))
-                dqt += 2 + (jpeg[dqt + 2] << 8 | jpeg[dqt + 3]);
-            Assert.Equal((16 * (200 - 2 * 70) + 50) / 100, jpeg[dqt + 5]);
-            string tags = CoreTests.Run("exiftool", "-s -Make -Model -ExposureTime -ColorSpace -Software \"" + file + "\"");
-            Assert.Contains("TestCam", tags);
-            Assert.Contains("1/125", tags);
-            Assert.Contains("sRGB", tags);
-            Assert.Contains(Program.Name, tags);
+                // libjpeg scales the luminance table's first entry (16) by 200 - 2 * quality percent.
+                byte[] jpeg = File.ReadAllBytes(file);
+                int dqt = 2;
+                while (!(jpeg[dqt] == 0xFF && jpeg[dqt + 1] == 0xDB))
+                    dqt += 2 + (jpeg[dqt + 2] << 8 | jpeg[dqt + 3]);
+                Assert.Equal((16 * (200 - 2 * 70) + 50) / 100, jpeg[dqt + 5]);
+                string tags = CoreTests.Run("exiftool", "-s -Make -Model -ExposureTime -ColorSpace -Software \"" + file + "\"");
+                Assert.Contains("TestCam", tags);
+                Assert.Contains("1/125", tags);
+                Assert.Contains("sRGB", tags);
+                Assert.Contains(Program.Name, tags);
+            });
         }
 
         [Fact]
         public void BrivavikFileReopensWithPixelsParametersAndMasks()
         {
-            Open(Exposures());
-            Parameters.Current.Brightness = 33;
-            Parameters mask = new Parameters(1, 1) { Brightness = 80 };
-            Parameters.Masks.Add(mask);
-            Static.HDR.FillMask(0, 0, 0, 1, false, true);
-            Static.CurrentParameters = Parameters.Current.Clone();
-            string native = Path.Combine(_Dir, "out.brivavik"), before = Path.Combine(_Dir, "before.tif"), after = Path.Combine(_Dir, "after.tif");
-            Assert.True(Save(native));
-            Assert.True(Field<Master>("_Master").Save(before, ImageType.Tiff16Bits, 0, false, Static.CurrentParameters));
-
-            Parameters.Masks.Clear();
-            Open(native);
-
-            Master master = Field<Master>("_Master");
-            Assert.Equal(ImageType.Brivavik, master.ImageType);
-            Assert.Equal(33, master.Parameters.Brightness);
-            Assert.Equal(80, master.Parameters.LocalMasks[0].Brightness);
-            Assert.Equal(33, Parameters.Current.Brightness);
-            Assert.Contains(Parameters.Masks, m => m.Brightness == 80);
-            Assert.True(master.Save(after, ImageType.Tiff16Bits, 0, false, master.Parameters));
-            Assert.Equal(File.ReadAllBytes(before).Length, File.ReadAllBytes(after).Length);
-            using (Tiff a = Tiff.Open(before, "r"))
-            using (Tiff b = Tiff.Open(after, "r"))
+            Window.Show(null, (form, dialogs) =>
             {
-                byte[] la = new byte[a.ScanlineSize()], lb = new byte[b.ScanlineSize()];
-                for (int y = 0; y < 120; y += 7)
+                Window.Open(form, Exposures());
+                Parameters.Current.Brightness = 33;
+                Parameters mask = new Parameters(1, 1) { Brightness = 80 };
+                Parameters.Masks.Add(mask);
+                Static.HDR.FillMask(0, 0, 0, 1, false, true);
+                Static.CurrentParameters = Parameters.Current.Clone();
+                string native = Path.Combine(_Dir, "out.brivavik"), before = Path.Combine(_Dir, "before.tif"), after = Path.Combine(_Dir, "after.tif");
+                Assert.True(Save(form, native));
+                Assert.True(MasterOf(form).Save(before, ImageType.Tiff16Bits, 0, false, Static.CurrentParameters));
+
+                Parameters.Masks.Clear();
+                Window.Open(form, native);
+
+                Master master = MasterOf(form);
+                Assert.Equal(ImageType.Brivavik, master.ImageType);
+                Assert.Equal(33, master.Parameters.Brightness);
+                Assert.Equal(80, master.Parameters.LocalMasks[0].Brightness);
+                Assert.Equal(33, Parameters.Current.Brightness);
+                Assert.Contains(Parameters.Masks, m => m.Brightness == 80);
+                Assert.True(master.Save(after, ImageType.Tiff16Bits, 0, false, master.Parameters));
+                Assert.Equal(File.ReadAllBytes(before).Length, File.ReadAllBytes(after).Length);
+                using (Tiff a = Tiff.Open(before, "r"))
+                using (Tiff b = Tiff.Open(after, "r"))
                 {
-                    a.ReadScanline(la, y);
-                    b.ReadScanline(lb, y);
-                    Assert.Equal(la, lb);
+                    byte[] la = new byte[a.ScanlineSize()], lb = new byte[b.ScanlineSize()];
+                    for (int y = 0; y < 120; y += 7)
+                    {
+                        a.ReadScanline(la, y);
+                        b.ReadScanline(lb, y);
+                        Assert.Equal(la, lb);
+                    }
                 }
-            }
+            });
         }
 
         [Fact]
         public void RotateRightSwapsTheSize()
         {
-            Open(Exposures());
+            Window.Show(null, (form, dialogs) =>
+            {
+                Window.Open(form, Exposures());
 
-            Call("_RotateRightItem_ItemClick", null, null);
+                Call(form, "_RotateRightItem_ItemClick", null, null);
 
-            Assert.Equal(new Size(120, 160), Static.HDR.Size);
+                Assert.Equal(new Size(120, 160), Static.HDR.Size);
+            });
         }
 
         [Fact]
         public void CancelledBuildLeavesNoImage()
         {
-            _Cancel = true;
+            Window.Show(null, (form, dialogs) =>
+            {
+                dialogs.Cancel = true;
 
-            Open(Exposures());
+                Window.Open(form, Exposures());
 
-            Assert.Null(Static.HDR);
-            Assert.Null(Field<Master>("_Master"));
-            Assert.Empty(_Boxes);
+                Assert.Null(Static.HDR);
+                Assert.Null(MasterOf(form));
+                Assert.Empty(dialogs.Boxes);
+            });
         }
 
         [Fact]
         public void CommandLineWritesItsOutputAndStartsTheEditor()
         {
-            string editor = Path.Combine(_Dir, "editor.sh"), record = Path.Combine(_Dir, "editor.txt"), output = Path.Combine(_Dir, "cmd.tif");
-            File.WriteAllText(editor, "#!/bin/sh\necho \"$1\" > '" + record + "'\n");
-            CoreTests.Run("chmod", "+x \"" + editor + "\"");
-            string[] files = Exposures();
-            Program.Args = new List<string> { "-tiff16", "-x2", "-dramatic", "-o", output, "-ee", editor, files[0], files[1], files[2] };
+            Window.Show(null, (form, dialogs) =>
+            {
+                string editor = Path.Combine(_Dir, "editor.sh"), record = Path.Combine(_Dir, "editor.txt"), output = Path.Combine(_Dir, "cmd.tif");
+                File.WriteAllText(editor, "#!/bin/sh\necho \"$1\" > '" + record + "'\n");
+                CoreTests.Run("chmod", "+x \"" + editor + "\"");
+                string[] files = Exposures();
+                Program.Args = new List<string> { "-tiff16", "-x2", "-dramatic", "-o", output, "-ee", editor, files[0], files[1], files[2] };
 
-            Call("timer3_Tick", null, EventArgs.Empty);
-            Call("timer1_Tick", null, EventArgs.Empty);
-            Call("_SaveImageItem_ItemClick", null, null);
+                Call(form, "timer3_Tick", null, EventArgs.Empty);
+                Call(form, "timer1_Tick", null, EventArgs.Empty);
+                Call(form, "_SaveImageItem_ItemClick", null, null);
 
-            Assert.Equal(new Size(80, 60), Static.HDR.Size);
-            Assert.Equal("Dramatic", Parameters.Current.Name);
-            int bits;
-            using (Tiff tiff = ReadTiff(output, out bits))
-                Assert.Equal(16, bits);
-            for (int i = 0; i < 100 && !File.Exists(record); i++)
-                System.Threading.Thread.Sleep(50);
-            Assert.Equal(output, File.ReadAllText(record).Trim());
+                Assert.Equal(new Size(80, 60), Static.HDR.Size);
+                Assert.Equal("Dramatic", Parameters.Current.Name);
+                int bits;
+                using (Tiff tiff = ReadTiff(output, out bits))
+                    Assert.Equal(16, bits);
+                for (int i = 0; i < 100 && !File.Exists(record); i++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.Equal(output, File.ReadAllText(record).Trim());
+            });
         }
 
         [Fact]
         public void CommandLineErrorIsShownAndOpensNothing()
         {
-            Program.Args = new List<string> { "-bogus", Exposure("a.jpg", 1f) };
+            Window.Show(null, (form, dialogs) =>
+            {
+                Program.Args = new List<string> { "-bogus", Exposure("a.jpg", 1f) };
 
-            Call("timer3_Tick", null, EventArgs.Empty);
+                Call(form, "timer3_Tick", null, EventArgs.Empty);
 
-            Assert.Equal(new[] { Program.Name }, _Boxes);
-            Assert.False(Field<System.Windows.Forms.Timer>("timer1").Enabled);
+                Assert.Equal(new[] { Program.Name }, dialogs.Boxes);
+                Assert.False(Get<System.Windows.Forms.Timer>(form, "timer1").Enabled);
+            });
         }
 
         [Fact]
         public void UnreadableFileIsReportedWithoutImage()
         {
-            string bad = Path.Combine(_Dir, "bad.jpg");
-            File.WriteAllText(bad, "not an image");
+            Window.Show(null, (form, dialogs) =>
+            {
+                string bad = Path.Combine(_Dir, "bad.jpg");
+                File.WriteAllText(bad, "not an image");
 
-            Open(bad);
+                Window.Open(form, bad);
 
-            Assert.Null(Static.HDR);
-            Assert.Equal(new[] { Language.Current.CreateImageLabel }, _Boxes);
+                Assert.Null(Static.HDR);
+                Assert.Equal(new[] { Language.Current.CreateImageLabel }, dialogs.Boxes);
+            });
         }
 
         [Fact]
         public void OrientationTagTurnsTheImageUprightAndIsReset()
         {
-            string file = Exposure("turned.jpg", 1f);
-            CoreTests.Run("exiftool", "-q -overwrite_original -Orientation#=6 \"" + file + "\"");
-            Open(file);
-            Assert.Equal(new Size(120, 160), Static.HDR.Size);
+            Window.Show(null, (form, dialogs) =>
+            {
+                string file = Exposure("turned.jpg", 1f);
+                CoreTests.Run("exiftool", "-q -overwrite_original -Orientation#=6 \"" + file + "\"");
+                Window.Open(form, file);
+                Assert.Equal(new Size(120, 160), Static.HDR.Size);
 
-            string output = Path.Combine(_Dir, "upright.jpg");
-            Assert.True(Save(output));
+                string output = Path.Combine(_Dir, "upright.jpg");
+                Assert.True(Save(form, output));
 
-            Assert.Equal("1", CoreTests.Run("exiftool", "-s -s -s -Orientation# \"" + output + "\"").Trim());
+                Assert.Equal("1", CoreTests.Run("exiftool", "-s -s -s -Orientation# \"" + output + "\"").Trim());
+            });
         }
 
         /// <summary>
@@ -307,92 +281,82 @@ namespace WELLEVIK.Tests
         [Fact]
         public void RawIsDevelopedIntoTheSettingsColourSpace()
         {
-            string file = Path.Combine(_Dir, "raw.dng");
-            using (Tiff tiff = Tiff.Open(file, "w"))
+            Window.Show(null, (form, dialogs) =>
             {
-                tiff.SetField(TiffTag.SUBFILETYPE, 0);
-                tiff.SetField(TiffTag.IMAGEWIDTH, 64);
-                tiff.SetField(TiffTag.IMAGELENGTH, 48);
-                tiff.SetField(TiffTag.BITSPERSAMPLE, 16);
-                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 3);
-                tiff.SetField(TiffTag.PHOTOMETRIC, (Photometric)34892);
-                tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-                tiff.SetField(TiffTag.ROWSPERSTRIP, 48);
-                tiff.SetField(TiffTag.MAKE, "TestCam");
-                tiff.SetField(TiffTag.DNGVERSION, new byte[] { 1, 4, 0, 0 });
-                tiff.SetField(TiffTag.UNIQUECAMERAMODEL, "TestCam R");
-                tiff.SetField(TiffTag.COLORMATRIX1, 9, new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 });
-                byte[] line = new byte[64 * 6];
-                for (int y = 0; y < 48; y++)
+                string file = Path.Combine(_Dir, "raw.dng");
+                using (Tiff tiff = Tiff.Open(file, "w"))
                 {
-                    for (int x = 0; x < line.Length; x += 2)
-                        BitConverter.GetBytes((ushort)(x * 150 + y * 300)).CopyTo(line, x);
-                    tiff.WriteScanline(line, y);
+                    tiff.SetField(TiffTag.SUBFILETYPE, 0);
+                    tiff.SetField(TiffTag.IMAGEWIDTH, 64);
+                    tiff.SetField(TiffTag.IMAGELENGTH, 48);
+                    tiff.SetField(TiffTag.BITSPERSAMPLE, 16);
+                    tiff.SetField(TiffTag.SAMPLESPERPIXEL, 3);
+                    tiff.SetField(TiffTag.PHOTOMETRIC, (Photometric)34892);
+                    tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                    tiff.SetField(TiffTag.ROWSPERSTRIP, 48);
+                    tiff.SetField(TiffTag.MAKE, "TestCam");
+                    tiff.SetField(TiffTag.DNGVERSION, new byte[] { 1, 4, 0, 0 });
+                    tiff.SetField(TiffTag.UNIQUECAMERAMODEL, "TestCam R");
+                    tiff.SetField(TiffTag.COLORMATRIX1, 9, new float[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 });
+                    byte[] line = new byte[64 * 6];
+                    for (int y = 0; y < 48; y++)
+                    {
+                        for (int x = 0; x < line.Length; x += 2)
+                            BitConverter.GetBytes((ushort)(x * 150 + y * 300)).CopyTo(line, x);
+                        tiff.WriteScanline(line, y);
+                    }
                 }
-            }
-            Settings.Default.RAWColorSpace = ColorSpace.ProPhoto;
+                Settings.Default.RAWColorSpace = ColorSpace.ProPhoto;
 
-            Open(file);
+                Window.Open(form, file);
 
-            Assert.Equal(new Size(64, 48), Static.HDR.Size);
-            Master master = Field<Master>("_Master");
-            Assert.Equal(ImageType.Tiff16Raw, master.ImageType);
-            Assert.Equal(ICC.ProPhoto.Data, master.ColorProfileData);
-            Settings.Default.RAWColorSpace = ColorSpace.AdobeRGB;
+                Assert.Equal(new Size(64, 48), Static.HDR.Size);
+                Master master = MasterOf(form);
+                Assert.Equal(ImageType.Tiff16Raw, master.ImageType);
+                Assert.Equal(ICC.ProPhoto.Data, master.ColorProfileData);
+            });
         }
 
         [Fact]
         public void SixteenBitTiffAndRadianceFilesOpen()
         {
-            string tif = Path.Combine(_Dir, "in16.tif");
-            using (Tiff tiff = Tiff.Open(tif, "w"))
+            Window.Show(null, (form, dialogs) =>
             {
-                tiff.SetField(TiffTag.IMAGEWIDTH, 40);
-                tiff.SetField(TiffTag.IMAGELENGTH, 30);
-                tiff.SetField(TiffTag.BITSPERSAMPLE, 16);
-                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 3);
-                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
-                tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-                byte[] line = new byte[40 * 6];
-                for (int y = 0; y < 30; y++)
+                string tif = Path.Combine(_Dir, "in16.tif");
+                using (Tiff tiff = Tiff.Open(tif, "w"))
                 {
-                    for (int x = 0; x < line.Length; x += 2)
-                        BitConverter.GetBytes((ushort)(x * 250)).CopyTo(line, x);
-                    tiff.WriteScanline(line, y);
+                    tiff.SetField(TiffTag.IMAGEWIDTH, 40);
+                    tiff.SetField(TiffTag.IMAGELENGTH, 30);
+                    tiff.SetField(TiffTag.BITSPERSAMPLE, 16);
+                    tiff.SetField(TiffTag.SAMPLESPERPIXEL, 3);
+                    tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
+                    tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                    byte[] line = new byte[40 * 6];
+                    for (int y = 0; y < 30; y++)
+                    {
+                        for (int x = 0; x < line.Length; x += 2)
+                            BitConverter.GetBytes((ushort)(x * 250)).CopyTo(line, x);
+                        tiff.WriteScanline(line, y);
+                    }
                 }
-            }
-            Open(tif);
-            Assert.Equal(new Size(40, 30), Static.HDR.Size);
-            Assert.Equal(ImageType.TIFF16, Field<Master>("_Master").ImageType);
+                Window.Open(form, tif);
+                Assert.Equal(new Size(40, 30), Static.HDR.Size);
+                Assert.Equal(ImageType.TIFF16, MasterOf(form).ImageType);
 
-            // Radiance RGBE, flat scanlines: a mantissa byte per channel and a shared exponent.
-            string hdr = Path.Combine(_Dir, "in.hdr");
-            using (BinaryWriter writer = new BinaryWriter(File.Create(hdr)))
-            {
-                writer.Write(System.Text.Encoding.ASCII.GetBytes("#?RADIANCE\nFORMAT=32-bit_rle_rgbe\n\n-Y 20 +X 30\n"));
-                for (int i = 0; i < 20 * 30; i++)
-                    writer.Write(new byte[] { (byte)(100 + i % 100), 128, 60, (byte)(128 + i % 4) });
-            }
-            Open(hdr);
-            Assert.Equal(new Size(30, 20), Static.HDR.Size);
-            Assert.Equal(ImageType.HDR, Field<Master>("_Master").ImageType);
-            // The load dialog's profile (built-in sRGB first) becomes the image's profile.
-            Assert.Equal(ICC.sRGB_IEC61966_2_1.Data, Field<Master>("_Master").ColorProfileData);
-        }
-
-        [Fact]
-        public void MonitorProfileTogglesAndRefusesAFileThatIsNoProfile()
-        {
-            ICC.SetMonitorProfile(null);
-            Call("_MoinitorProfileItem_ItemClick", null, null);
-            Assert.Equal(File.ReadAllBytes(ICC.MonitorPrifileName), ICC.MonitorProfile);
-            Call("_MoinitorProfileItem_ItemClick", null, null);
-            Assert.Null(ICC.MonitorProfile);
-
-            string text = Path.Combine(_Dir, "text.icc");
-            File.WriteAllText(text, "no profile");
-            Assert.Throws<InvalidDataException>(() => ICC.SetMonitorProfile(text));
-            Assert.Null(ICC.MonitorProfile);
+                // Radiance RGBE, flat scanlines: a mantissa byte per channel and a shared exponent.
+                string hdr = Path.Combine(_Dir, "in.hdr");
+                using (BinaryWriter writer = new BinaryWriter(File.Create(hdr)))
+                {
+                    writer.Write(System.Text.Encoding.ASCII.GetBytes("#?RADIANCE\nFORMAT=32-bit_rle_rgbe\n\n-Y 20 +X 30\n"));
+                    for (int i = 0; i < 20 * 30; i++)
+                        writer.Write(new byte[] { (byte)(100 + i % 100), 128, 60, (byte)(128 + i % 4) });
+                }
+                Window.Open(form, hdr);
+                Assert.Equal(new Size(30, 20), Static.HDR.Size);
+                Assert.Equal(ImageType.HDR, MasterOf(form).ImageType);
+                // The load dialog's profile (built-in sRGB first) becomes the image's profile.
+                Assert.Equal(ICC.sRGB_IEC61966_2_1.Data, MasterOf(form).ColorProfileData);
+            });
         }
     }
 }

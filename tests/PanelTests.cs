@@ -4,9 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using DevExpress.XtraBars;
@@ -14,6 +11,7 @@ using DevExpress.XtraEditors;
 using WELLEVIK.GUI;
 using WELLEVIK.GUI.Panels;
 using Xunit;
+using static WELLEVIK.Tests.Window;
 
 namespace WELLEVIK.Tests
 {
@@ -22,58 +20,14 @@ namespace WELLEVIK.Tests
     /// (apply, hover preview, thumbnails, new, export and import), history (undo, redo), sliders, white balance,
     /// curves, masks, the navigator and the dock size limits. HDRVIEW's ImagePanelTests check the rendered pixels.
     /// </summary>
-    public class PanelTests
+    public class PanelTests : IDisposable
     {
-        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly MouseEventArgs Left = new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0);
         private static readonly MouseEventArgs Right = new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0);
 
-        private static T Get<T>(object o, string field)
+        public void Dispose()
         {
-            for (Type type = o.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(field, Any | BindingFlags.DeclaredOnly);
-                if (info != null)
-                    return (T)info.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, field);
-        }
-
-        private static object Call(object o, string method, params object[] args)
-        {
-            MethodInfo info = null;
-            for (Type type = o.GetType(); type != null && info == null; type = type.BaseType)
-                info = type.GetMethod(method, Any | BindingFlags.DeclaredOnly);
-            try
-            {
-                return info.Invoke(o, args);
-            }
-            catch (TargetInvocationException ex)
-            {
-                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-                throw;
-            }
-        }
-
-        private static void Pump(int milliseconds)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            do
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            while (DateTime.Now < end);
-        }
-
-        private static IEnumerable<Control> AllControls(Control parent)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                yield return c;
-                foreach (Control d in AllControls(c))
-                    yield return d;
-            }
+            Window.Reset();
         }
 
         /// <summary>
@@ -92,144 +46,6 @@ namespace WELLEVIK.Tests
                 bitmap.Save(file, ImageFormat.Jpeg);
             }
             return file;
-        }
-
-        /// <summary>
-        /// Answers the modal windows on the window's thread: the load dialog with OK, text dialogs with the
-        /// queued names (Cancel when none is left), file dialogs with the queued paths, message boxes by closing
-        /// them (their captions are kept).
-        /// </summary>
-        private sealed class Dialogs : IDisposable
-        {
-            public readonly Queue<string> Names = new Queue<string>();
-            public readonly Queue<string> Files = new Queue<string>();
-            public readonly List<string> Boxes = new List<string>();
-            public int Prompts;
-            private readonly System.Windows.Forms.Timer _Timer = new System.Windows.Forms.Timer { Interval = 50 };
-
-            public Dialogs()
-            {
-                this._Timer.Tick += delegate
-                {
-                    // Mono shows a file dialog's form again without clearing its DialogResult.
-                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && (f.DialogResult == DialogResult.None || f.GetType().FullName.Contains("CommonDialog")));
-                    if (dialog is LoadImage)
-                        dialog.DialogResult = DialogResult.OK;
-                    else if (dialog is TextEditDialog)
-                    {
-                        this.Prompts++;
-                        if (this.Names.Count > 0)
-                        {
-                            AllControls(dialog).OfType<TextBox>().First().Text = this.Names.Dequeue();
-                            dialog.DialogResult = DialogResult.OK;
-                        }
-                        else
-                            dialog.DialogResult = DialogResult.Cancel;
-                    }
-                    else if (dialog != null && dialog.GetType().Name == "MessageBoxForm")
-                    {
-                        this.Boxes.Add(dialog.Text);
-                        dialog.Close();
-                    }
-                    else if (dialog != null && dialog.GetType().FullName.Contains("CommonDialog") && this.Files.Count > 0)
-                    {
-                        // Mono's file dialog: the file name box, then Save or Open.
-                        AllControls(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = this.Files.Dequeue();
-                        AllControls(dialog).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
-                    }
-                };
-                this._Timer.Start();
-            }
-
-            public void Dispose()
-            {
-                this._Timer.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// Shows a main window on an STA thread (its licence timer unhooked), opens the scene in it when image is
-        /// set, runs body, then closes the window.
-        /// </summary>
-        private static void WithMainForm(bool image, Action<MainForm, Dialogs> body)
-        {
-            string file = image ? Scene() : null;
-            Exception error = null;
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    Program.Init = true;
-                    DropWindowListeners();
-                    Static.SplashForm = new SplashForm();
-                    MainForm form = new MainForm();
-                    EventHandler licence = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, typeof(MainForm).GetMethod("timer2_Tick", Any));
-                    Get<System.Windows.Forms.Timer>(form, "timer2").Tick -= licence;
-                    form.FormClosed += delegate { Mask.BaseImage.Parent.Controls.Remove(Mask.BaseImage); };
-                    ((Form)form).Show();
-                    Pump(300);
-                    using (Dialogs dialogs = new Dialogs())
-                    {
-                        try
-                        {
-                            if (image)
-                            {
-                                Call(form, "OpenImages", (object)new[] { file });
-                                Pump(200);
-                                Assert.NotNull(Static.HDR);
-                            }
-                            body(form, dialogs);
-                        }
-                        finally
-                        {
-                            Static.HDR = null;
-                            if (!form.IsDisposed)
-                            {
-                                form.Close();
-                                form.Dispose();
-                            }
-                            Static.SplashForm.Dispose();
-                            DropWindowListeners();
-                            Parameters.SetValues(Parameters.Default);
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
-            });
-            thread.IsBackground = true;
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(120)), "the main window did not finish (a dialog left open?)");
-            if (error != null)
-                ExceptionDispatchInfo.Capture(error).Throw();
-        }
-
-        /// <summary>
-        /// The program has one main window per process; the tests show several. Before and after each window of
-        /// this class, the panels of the others (closed ones, or another test class's) are taken off the static
-        /// events: a Masks panel whose base tile went to a newer window throws on a new image. The base tile is
-        /// shared by all windows and keeps its handlers.
-        /// </summary>
-        private static void DropWindowListeners()
-        {
-            foreach (Type type in new[] { typeof(Static), typeof(Parameters), typeof(Language), typeof(Mask) })
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType))
-                        field.SetValue(null, Kept((Delegate)field.GetValue(null)));
-            FieldInfo changed = typeof(Parameters).GetField("ParameterChanged", Any);
-            changed.SetValue(Parameters.Current, Kept((Delegate)changed.GetValue(Parameters.Current)));
-        }
-
-        private static Delegate Kept(Delegate handlers)
-        {
-            return handlers == null ? null : Delegate.Combine(handlers.GetInvocationList().Where(d =>
-            {
-                Control control = d.Target as Control;
-                return control == null || control == Mask.BaseImage || !control.IsDisposed && !(control.FindForm() is MainForm);
-            }).ToArray());
         }
 
         private static List<string> HistoryTexts(MainForm form)
@@ -277,7 +93,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void PresetRowClickAppliesThePresetAndShowsItsThumbnail()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 Presets presets = Get<Presets>(form, "_PresetsPanel");
                 presets.Thumbnails = true;
@@ -306,7 +122,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void PresetHoverPreviewsWithoutHistoryAndEndsOnLeaveOrOnAMaskTile()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 Presets presets = Get<Presets>(form, "_PresetsPanel");
                 Preset night = presets.GetPreset(Parameters.Night);
@@ -332,7 +148,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void NewPresetIsNamedInTheDialogRefusedOnATakenNameSavedAndDeleted()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 Presets presets = Get<Presets>(form, "_PresetsPanel");
                 string name = "Look " + Guid.NewGuid().ToString("N");
@@ -360,7 +176,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void ExportedPresetImportsUnderAFreeName()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 Presets presets = Get<Presets>(form, "_PresetsPanel");
                 string file = Path.Combine(CoreTests.TempDir(), "Night.prs");
@@ -400,7 +216,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void UndoAndRedoStepThroughTheHistoryAndANewEditDropsTheRedoSteps()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 LightPanel light = Get<LightPanel>(form, "light1");
                 Slide(Bound(light, "Contrast"), 40);
@@ -430,7 +246,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void SlidersEditTheSourceParametersAndSetDefaultGoesBackToThePreset()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 LightPanel light = Get<LightPanel>(form, "light1");
                 ParameterChartControl contrast = Bound(light, "Contrast");
@@ -468,7 +284,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void MaskTilesAreAddedSelectedForPaintingAndDeleted()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 Masks masks = Get<Masks>(form, "_MasksPanel");
                 Control tiles = Get<Control>(masks, "_FlowLayout");
@@ -496,7 +312,7 @@ namespace WELLEVIK.Tests
                 Assert.Same(Parameters.Current, Parameters.Source);
 
                 // A new image starts again with the base image alone.
-                Call(form, "OpenImages", (object)new[] { Scene() });
+                Window.Open(form, Scene());
                 Assert.Single(tiles.Controls);
                 Assert.Empty(Parameters.Masks);
             });
@@ -505,7 +321,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void WhiteBalanceClickStartsThePickerAndDoubleClickResetsIt()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 ColorPanel color = Get<ColorPanel>(form, "colorPanel1");
                 Label whiteBalance = Get<Label>(color, "_WhiteBalance");
@@ -531,7 +347,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void CurvePointsEditTheCurveTableOfTheChosenChannel()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 Curves curves = Get<Curves>(form, "curves1");
                 Control chart = Get<Control>(curves, "_Chart");
@@ -575,7 +391,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void NavigatorClickScrollsTheZoomedView()
         {
-            WithMainForm(true, (form, dialogs) =>
+            Window.Show(Scene(), (form, dialogs) =>
             {
                 WELLEVIK.GUI.ScrollableControl view = Get<WELLEVIK.GUI.ScrollableControl>(form, "_ImagePanel");
                 WELLEVIK.GUI.Panels.Image navigator = Get<WELLEVIK.GUI.Panels.Image>(form, "image1");
@@ -596,7 +412,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void UpdatePanelsKeepsDockedAndFloatingPanelsWithinTheirMaxSize()
         {
-            WithMainForm(false, (form, dialogs) =>
+            Window.Show(null, (form, dialogs) =>
             {
                 WELLEVIK.GUI.Panels.DockManager manager = Get<WELLEVIK.GUI.Panels.DockManager>(form, "_DockManager");
                 WELLEVIK.GUI.Panels.DockPanel light = Get<WELLEVIK.GUI.Panels.DockPanel>(form, "LightPanel");
