@@ -106,8 +106,6 @@ namespace WELLEVIK.GUI
             _PaintedOriginal = Parameters.Original;
             _PaintedOverlay = overlay;
             _Resize = false;
-            _Local = false;
-            _Histogram = false;
             _ParametersChanged = false;
 
             // The image origin on screen: centred on an axis where the image is smaller than the

@@ -21,13 +21,9 @@ namespace DevExpress.XtraBars
 		private Control form;
 		private bool built;
 
-		public BarManager()
+		public BarManager(IContainer container)
 		{
 			this.items = new BarManagerItems(this);
-		}
-
-		public BarManager(IContainer container) : this()
-		{
 			if(container != null)
 			{
 				container.Add(this);
@@ -116,7 +112,7 @@ namespace DevExpress.XtraBars
 			}
 			foreach(Bar bar in this.bars)
 			{
-				int side = bar.DockStyle == BarDockStyle.Bottom ? 1 : bar.DockStyle == BarDockStyle.Left ? 2 : bar.DockStyle == BarDockStyle.Right ? 3 : 0;
+				int side = bar.DockStyle == BarDockStyle.Bottom ? 1 : 0;
 				if(side < this.dockControls.Count)
 				{
 					this.dockControls[side].AddBar(bar.CreateStrip(bar == this.StatusBar));
@@ -284,19 +280,12 @@ namespace DevExpress.XtraBars
 
 		private void FitBars()
 		{
-			int extent = 0;
+			int height = 0;
 			foreach(Control bar in this.Controls)
 			{
-				extent += this.Dock == DockStyle.Left || this.Dock == DockStyle.Right ? bar.Width : bar.Height;
+				height += bar.Height;
 			}
-			if(this.Dock == DockStyle.Left || this.Dock == DockStyle.Right)
-			{
-				this.Width = extent;
-			}
-			else
-			{
-				this.Height = extent;
-			}
+			this.Height = height;
 		}
 	}
 
@@ -446,11 +435,7 @@ namespace DevExpress.XtraBars
 		private readonly LinkPersistInfoCollection linksPersistInfo = new LinkPersistInfoCollection();
 		private ContextMenuStrip menu;
 
-		public PopupMenu()
-		{
-		}
-
-		public PopupMenu(IContainer container) : this()
+		public PopupMenu(IContainer container)
 		{
 			if(container != null)
 			{
@@ -570,21 +555,14 @@ namespace DevExpress.XtraBars
 	public enum BarDockStyle
 	{
 		None,
-		Left,
 		Top,
-		Right,
 		Bottom
 	}
 
 	[Flags]
 	public enum BarCanDockStyle
 	{
-		Floating = 1,
-		Left = 2,
-		Top = 4,
-		Right = 8,
-		Bottom = 16,
-		All = 31
+		Bottom = 16
 	}
 
 	public enum BarButtonStyle

@@ -27,11 +27,7 @@ namespace DevExpress.XtraBars.Docking
 		private readonly Dictionary<DockStyle, AutoHideStrip> strips = new Dictionary<DockStyle, AutoHideStrip>();
 		private Control form;
 
-		public DockManager()
-		{
-		}
-
-		public DockManager(IContainer container) : this()
+		public DockManager(IContainer container)
 		{
 			if(container != null)
 			{
@@ -310,8 +306,7 @@ namespace DevExpress.XtraBars.Docking
 			{
 				root = (DockPanel)root.Parent;
 			}
-			DockStyle side = root.Dock == DockingStyle.Left ? DockStyle.Left : root.Dock == DockingStyle.Top ? DockStyle.Top
-				: root.Dock == DockingStyle.Bottom ? DockStyle.Bottom : DockStyle.Right;
+			DockStyle side = root.Dock == DockingStyle.Left ? DockStyle.Left : root.Dock == DockingStyle.Bottom ? DockStyle.Bottom : DockStyle.Right;
 			AutoHideStrip strip;
 			if(!this.strips.TryGetValue(side, out strip))
 			{
@@ -538,7 +533,7 @@ namespace DevExpress.XtraBars.Docking
 			get { return this.floatForm; }
 		}
 
-		/// <summary>Visible, Hidden, or AutoHide (a tab on the form's edge that slides the panel out).</summary>
+		/// <summary>Visible, or AutoHide (a tab on the form's edge that slides the panel out).</summary>
 		public DockVisibility Visibility
 		{
 			get { return this.visibility; }
@@ -618,7 +613,6 @@ namespace DevExpress.XtraBars.Docking
 			{
 				switch(this.dock)
 				{
-					case DockingStyle.Top: style = DockStyle.Top; break;
 					case DockingStyle.Bottom: style = DockStyle.Bottom; break;
 					case DockingStyle.Left: style = DockStyle.Left; break;
 					case DockingStyle.Right: style = DockStyle.Right; break;
@@ -758,22 +752,10 @@ namespace DevExpress.XtraBars.Docking
 				}
 				return;
 			}
-			bool show = this.visibility == DockVisibility.Visible;
+			this.Visible = true;
 			if(this.floatForm != null)
 			{
-				this.Visible = show;
-				if(show)
-				{
-					this.Manager.ShowFloat(this.floatForm);
-				}
-				else
-				{
-					this.floatForm.Hide();
-				}
-			}
-			else
-			{
-				this.Visible = show;
+				this.Manager.ShowFloat(this.floatForm);
 			}
 			if(this.Parent is DockPanel)
 			{
@@ -890,7 +872,7 @@ namespace DevExpress.XtraBars.Docking
 				}
 				else
 				{
-					bool horizontal = this.IsRoot && (this.dock == DockingStyle.Top || this.dock == DockingStyle.Bottom);
+					bool horizontal = this.IsRoot && this.dock == DockingStyle.Bottom;
 					int[] sizes = this.StackSizes(children, horizontal ? area.Width : area.Height, horizontal);
 					int position = horizontal ? area.X : area.Y;
 					for(int i = 0; i < children.Count; i++)
@@ -1153,7 +1135,6 @@ namespace DevExpress.XtraBars.Docking
 			switch(this.Dock)
 			{
 				case DockStyle.Left: bounds = new Rectangle(this.Right, this.Top + tab.Top, size.Width, size.Height); break;
-				case DockStyle.Top: bounds = new Rectangle(this.Left + tab.Left, this.Bottom, size.Width, size.Height); break;
 				case DockStyle.Bottom: bounds = new Rectangle(this.Left + tab.Left, this.Top - size.Height, size.Width, size.Height); break;
 				default: bounds = new Rectangle(this.Left - size.Width, this.Top + tab.Top, size.Width, size.Height); break;
 			}
@@ -1197,7 +1178,6 @@ namespace DevExpress.XtraBars.Docking
 	public enum DockingStyle
 	{
 		Float,
-		Top,
 		Bottom,
 		Left,
 		Right,
@@ -1207,7 +1187,6 @@ namespace DevExpress.XtraBars.Docking
 	public enum DockVisibility
 	{
 		Visible,
-		Hidden,
 		AutoHide
 	}
 }

@@ -23,7 +23,7 @@ namespace DevExpress.XtraEditors.Controls
 			get { return this.oldValue; }
 		}
 
-		public object NewValue { get; set; }
+		public object NewValue { get; }
 	}
 
 	public delegate void ChangingEventHandler(object sender, ChangingEventArgs e);

@@ -227,7 +227,13 @@ namespace DevExpress.XtraEditors
 		{
 			this.comboBox.Dock = DockStyle.Fill;
 			this.comboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-			this.comboBox.SelectedIndexChanged += delegate { this.OnSelectedIndexChanged(EventArgs.Empty); };
+			this.comboBox.SelectedIndexChanged += delegate(object sender, EventArgs e)
+			{
+				if(this.SelectedIndexChanged != null)
+				{
+					this.SelectedIndexChanged(this, e);
+				}
+			};
 			this.properties.items = new ComboBoxItemCollection(this.comboBox.Items);
 			this.properties.PropertiesChanged += delegate { this.ApplyProperties(); };
 			this.Controls.Add(this.comboBox);
@@ -251,14 +257,6 @@ namespace DevExpress.XtraEditors
 
 		/// <summary>Raised when the selection changes, by the user or in code.</summary>
 		public event EventHandler SelectedIndexChanged;
-
-		protected virtual void OnSelectedIndexChanged(EventArgs e)
-		{
-			if(this.SelectedIndexChanged != null)
-			{
-				this.SelectedIndexChanged(this, e);
-			}
-		}
 
 		private void ApplyProperties()
 		{
@@ -545,7 +543,6 @@ namespace DevExpress.XtraEditors
 		public object this[int index]
 		{
 			get { return this.owner.Items[index]; }
-			set { this.owner.Items[index] = value; }
 		}
 
 		public int Add(object item)

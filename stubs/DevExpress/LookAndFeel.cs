@@ -34,10 +34,6 @@ namespace DevExpress.LookAndFeel
 	{
 		private static readonly UserLookAndFeel lookAndFeel = new UserLookAndFeel();
 
-		public DefaultLookAndFeel()
-		{
-		}
-
 		public DefaultLookAndFeel(IContainer container)
 		{
 			if(container != null)

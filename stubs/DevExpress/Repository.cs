@@ -83,11 +83,6 @@ namespace DevExpress.XtraEditors.Repository
 			this.OnPropertiesChanged();
 		}
 
-		internal bool IsInitializing
-		{
-			get { return this.initCount > 0; }
-		}
-
 		/// <summary>Raises EditValueChanging; returns false when a handler cancelled the change.</summary>
 		internal bool RaiseEditValueChanging(object sender, ChangingEventArgs e)
 		{
@@ -227,20 +222,12 @@ namespace DevExpress.XtraEditors.Repository
 	public class RepositoryItemCheckEdit : RepositoryItem
 	{
 		internal Control owner;
-		private string caption;
 
 		/// <summary>The check box's text.</summary>
 		public string Caption
 		{
-			get { return this.owner != null ? this.owner.Text : this.caption; }
-			set
-			{
-				this.caption = value;
-				if(this.owner != null)
-				{
-					this.owner.Text = value;
-				}
-			}
+			get { return this.owner.Text; }
+			set { this.owner.Text = value; }
 		}
 	}
 

@@ -209,7 +209,6 @@ namespace DevExpress.Utils
 	public enum HorzAlignment
 	{
 		Default,
-		Near,
 		Center,
 		Far
 	}
