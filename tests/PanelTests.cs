@@ -18,7 +18,7 @@ namespace WELLEVIK.Tests
     /// <summary>
     /// The panels' jobs through their own controls and handlers, in a main window with an image open: presets
     /// (apply, hover preview, thumbnails, new, export and import), history (undo, redo), sliders, white balance,
-    /// curves, masks, the navigator and the dock size limits. HDRVIEW's ImagePanelTests check the rendered pixels.
+    /// curves, masks, the navigator and the dock size limits. ImagePanelTests check the rendered pixels.
     /// </summary>
     public class PanelTests : IDisposable
     {
