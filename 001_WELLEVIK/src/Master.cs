@@ -294,7 +294,7 @@ namespace WELLEVIK
                 if (xmp != null)
                 {
                     ExifTool.SetOrientation(ref xmp, 1);
-                    ExifTool.SetColorSpace(ref xmp, icc == ICC.sRGB_IEC61966_2_1.Data ? 1 : 65535);
+                    ExifTool.SetColorSpace(ref xmp, System.Linq.Enumerable.SequenceEqual(icc, ICC.sRGB_IEC61966_2_1.Data) ? 1 : 65535);
                     ExifTool.WriteMetadata(xmp, icc, path, Program.Name);
                 }
                 else
