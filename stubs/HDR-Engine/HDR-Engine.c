@@ -26,12 +26,13 @@
  *   Deghosting(ref, mov, negation): where mov, brought to ref's exposure, differs from ref by more than 30 %,
  *     mov's pixel becomes ref's brought to mov's exposure (negation: the other way round).
  *   NewHDR(w,h,left,right,top,bottom,hdr,raw,single,panorama,&str): a state for w x h inputs cropped by the
- *     margins. Step1(&str,&b) per input: its brightness relative to the previous input (ratio of the mean
- *     luminance where both are well exposed). Step2(&str,&b) per input, same order: adds the input divided by
- *     its relative exposure, weighted by a hat function on its encoded value. Step3(&str): the weighted
- *     average; several inputs, or hdr or raw ones, are scaled to a log-average of 0.18 and compressed with
- *     Reinhard's operator (white = 99.5th percentile, at least 1); a single gamma input stays as it is.
- *     Inputs are sRGB-encoded unless hdr or raw says linear. Status.Abort set: Step2 adds nothing.
+ *     margins (panorama: not cropped; the edges Align filled stay). Step1(&str,&b) per input: its brightness
+ *     relative to the previous input (ratio of the mean luminance where both are well exposed). Step2(&str,&b)
+ *     per input, same order: adds the input divided by its relative exposure, weighted by a hat function on its
+ *     encoded value. Step3(&str): the weighted average; several inputs, or hdr or raw ones, are scaled to a
+ *     log-average of 0.18 and compressed with Reinhard's operator (white = 99.5th percentile, at least 1); a
+ *     single gamma input stays as it is. Inputs are sRGB-encoded unless hdr or raw says linear. Status.Abort
+ *     set: Step2 adds nothing.
  *   CreateHDR(b, w, h, &str): a state holding a copy of b. DeleteHDR(&str): frees it and its buffers.
  *   RotateHDR(&str, code): applies an EXIF orientation code (2 mirror, 3 half turn, 4 flip, 5 transpose,
  *     6 right, 7 transverse, 8 left) to the image and its masks; CBuffer and TBuffer are freed.
@@ -39,23 +40,34 @@
  *     SW x SH; the rectangle clamped into it is box-filtered from the full image into b (allocated when NULL
  *     or of another size); writes the rectangle and str->Scale.
  *   CreateThumbnail(&src, sw, sh, &dst, dw, dh): box filter of every field into dst (allocated as needed).
- *   UpdateParameters(&b, p, m1..m9, mnumber): renders OY,U,V of every pixel from R,G,B and LY: tone
- *     compression, white balance, Brightness (2^(B/50)), sRGB encoding, Contrast (around 0.5, 1+C/100), Black
- *     (black point B/400), Gamma (v^(1/G)), ColorSaturation (1+S/100 around the luminance), the curve table
- *     slice of MaskNumber (from the table base; slice[0] == -1 is identity). Mask k (m_k.MaskNumber == k,
- *     Enable, mnumber > 0) is rendered with its settings added to the base's (Brightness, Contrast, Black,
- *     ColorSaturation summed, Gamma and white balance multiplied, its curve when set, else the base's) and
- *     blended in by M_k/255, so an untouched mask changes nothing. Original: compression only.
- *     Every other field is ignored.
+ *   UpdateParameters(&b, p, m1..m9, mnumber): renders OY,U,V of every pixel from R,G,B and LY. t = LY/65535 weighs
+ *     each Lights value (LightsBrightness, LightsMicrodetails, ColorLights*: the plain twin's adjustment times t; the
+ *     white balance goes from WhiteBalance toward LightsWhiteBalance by t). The hue tables (Brightness, Microdetails,
+ *     Microcontrast, Saturation, Hue and the Lights ones) add their value at the pixel's hue bin (HSV, 0..359), times
+ *     its HSV saturation, to the matching slider. In order: tone compression; white balance; Brightness (2^(B/50));
+ *     ColorRed/Green/Blue (2^(v/100) on that channel), ColorWarmth (red up, blue down as much); sRGB encoding;
+ *     ColorHue (the hue turned by that many degrees); Highlights (h v^2(1-v)), ShadowProtection (s v(1-v)^2),
+ *     HighlightProtection (-p v^4/4), MidtoneContrast (2m v(1-v)(v-1/2)), each value/100; Sharpening, Microdetails,
+ *     Microcontrast (value/50 times LY minus LY box-blurred with a radius of 1/1000, 1/200, 1/40 of the long side of
+ *     the whole image at the buffer's scale: the view's scaled image for the buffer of the last UpdatePosition, else
+ *     the buffer); Contrast (around 0.5, 1+C/100); Black (black point B/400); Gamma (v^(1/G)); ColorSaturation
+ *     (1+S/100 around the luminance); the curve table slice of MaskNumber (from the table base; slice[0] == -1 is
+ *     identity), then the CurveTableR/G/B slices; VignetteAmount (a = A/100, f = a ((r-m)/(1-m))^2 beyond the
+ *     VignetteMidpoint m = M/100, r the distance from the centre, 1 at the corners: v(1+f) darker, v+(1-v)f lighter).
+ *     Mask k (m_k.MaskNumber == k, Enable, mnumber > 0) is rendered with its settings added to the base's (the
+ *     sliders Brightness..ColorLightsWarmth summed, Gamma and white balances multiplied, its curves when set, else
+ *     the base's; the hue tables and the vignette are the base's) and its change from the base render is added by
+ *     M_k/255, so overlapping masks add up and an untouched mask changes nothing. Original: compression only.
+ *     HighlightDetails, NoiseReduction*, UnsharpMask* and GaussianBlur* are ignored.
  *   UpdateBitmap(&b, bmp, stride): OY,U,V -> 24bpp bitmap through the monitor transform when set.
  *   WriteBitmap8(&b, bmp, stride) / GetTiffFrame1(b, &t): the same through the destination transform into a
  *     24bpp bitmap / 16-bit R,G,B frame.
  *   UpdateBitmapMask(&b, bmp, stride, layer): tints the bitmap toward red by half of M_layer/255.
  *   UpdateHistogram(&b, sx, sy, hist): counts the 8-bit values of OY,U,V in the sx x sy corner (256 bins).
- *   GetColor(&b, x, y, wr,wg,wb, ..., hue, ..., &r,&g,&b): the compressed colour of the pixel, white-balanced,
- *     sRGB-encoded, hue turned by `hue` degrees. GetWhiteColor(&b, x, y, ...): the compressed linear colour
- *     averaged over 3 x 3 pixels, scaled so no channel exceeds 1. GetMaskColor(&str, x, y, ip, ...): the
- *     full-image pixel rendered with ip.
+ *   GetColor(&b, x, y, wr,wg,wb, lwr,lwg,lwb, hue, lhue, &r,&g,&b): the compressed colour of the pixel,
+ *     white-balanced from wr,wg,wb toward lwr,lwg,lwb by t, sRGB-encoded, hue turned by hue + lhue t degrees.
+ *     GetWhiteColor(&b, x, y, ...): the compressed linear colour averaged over 3 x 3 pixels, scaled so no
+ *     channel exceeds 1. GetMaskColor(&str, x, y, ip, ...): the full-image pixel rendered with ip.
  *   SetMask(&str, buf, tbuf, x1,y1,x2,y2, ip, m1..m9, R,G,B, radius, layer, intelligent, avers): paints the
  *     segment into M_layer of the full image (full weight to 3/4 of the radius, then falling to 0); avers
  *     false erases; intelligent weighs by closeness of the pixel rendered with ip to (R,G,B). FillMask: the
@@ -512,11 +524,11 @@ static void merge_free(Engine *e)
 EXPORT void NewHDR(int w, int h, int left, int right, int top, int bottom, int hdr, int raw, int single, int panorama,
                    StructHDR **str, int cores)
 {
-    (void)single; (void)panorama;
-    if (left < 0) left = 0;
-    if (right < 0) right = 0;
-    if (top < 0) top = 0;
-    if (bottom < 0) bottom = 0;
+    (void)single;
+    if (panorama || left < 0) left = 0;
+    if (panorama || right < 0) right = 0;
+    if (panorama || top < 0) top = 0;
+    if (panorama || bottom < 0) bottom = 0;
     if (w - left - right < 1) left = right = 0;
     if (h - top - bottom < 1) top = bottom = 0;
     StructHDR *S = state_new(w - left - right, h - top - bottom, cores);
@@ -806,7 +818,7 @@ EXPORT void CreateThumbnail(BufferHDR **src, int sw, int sh, BufferHDR **dst, in
 }
 
 /* ---- rendering ---- */
-typedef struct { float wb[3], expo, contrast, black, invgamma, sat; const int *curve; int original; } Look;
+typedef struct { ImageParameters p; float wb[3], lwb[3], invgamma; const int *curve, *rgb[3]; } Look;
 
 static void wb_norm(float r, float g, float b, float wb[3])
 {
@@ -819,19 +831,21 @@ static void wb_norm(float r, float g, float b, float wb[3])
         if (y > 0) for (int i = 0; i < 3; i++) wb[i] /= y;
     }
 }
-/* table = the curve table base to read MaskNumber's slice from */
-static void look(Look *l, const ImageParameters *p, const int *table)
+/* the slice of MaskNumber in a curve table, NULL when the table has none (slice[0] == -1 is identity) */
+static const int *slice(const int *table, int mask)
 {
+    return table && mask >= 0 && mask <= 9 && table[mask * 65536] != -1 ? table + mask * 65536 : NULL;
+}
+static void look(Look *l, const ImageParameters *p)
+{
+    l->p = *p;
     wb_norm(p->WhiteBalanceR, p->WhiteBalanceG, p->WhiteBalanceB, l->wb);
-    l->expo = exp2f(p->Brightness / 50);
-    l->contrast = fmaxf(0, 1 + p->Contrast / 100);
-    l->black = fminf(fmaxf(p->Black / 400, 0), 0.9f);
+    wb_norm(p->LightsWhiteBalanceR, p->LightsWhiteBalanceG, p->LightsWhiteBalanceB, l->lwb);
     l->invgamma = p->Gamma > 0.01f ? 1 / p->Gamma : 1;
-    l->sat = fmaxf(0, 1 + p->ColorSaturation / 100);
-    l->curve = NULL;
-    if (table && p->MaskNumber >= 0 && p->MaskNumber <= 9 && table[p->MaskNumber * 65536] != -1)
-        l->curve = table + p->MaskNumber * 65536;
-    l->original = p->Original;
+    l->curve = slice(p->CurveTable, p->MaskNumber);
+    l->rgb[0] = slice(p->CurveTableR, p->MaskNumber);
+    l->rgb[1] = slice(p->CurveTableG, p->MaskNumber);
+    l->rgb[2] = slice(p->CurveTableB, p->MaskNumber);
 }
 /* the pixel's colour after the stored tone compression (linear) */
 static inline void compressed(const PointHDR *p, float c[3])
@@ -839,46 +853,132 @@ static inline void compressed(const PointHDR *p, float c[3])
     float r = Dec[p->R], g = Dec[p->G], b = Dec[p->B], L = luma(r, g, b), k = L > 0 ? LcDec[p->LY] / L : 0;
     c[0] = r * k; c[1] = g * k; c[2] = b * k;
 }
-static void render(const Look *l, const PointHDR *p, float o[3])
+/* turns the hue of v by deg degrees: a rotation about the grey axis */
+static void turn(float v[3], float deg)
 {
+    if (deg == 0) return;
+    float a = deg * (float)M_PI / 180, cs = cosf(a), k = (1 - cs) / 3, s = sqrtf(1 / 3.0f) * sinf(a), c[3] = { v[0], v[1], v[2] };
+    v[0] = (cs + k) * c[0] + (k - s) * c[1] + (k + s) * c[2];
+    v[1] = (k + s) * c[0] + (cs + k) * c[1] + (k - s) * c[2];
+    v[2] = (k - s) * c[0] + (k + s) * c[1] + (cs + k) * c[2];
+}
+/* v through a curve slice */
+static inline float through(const int *curve, float v)
+{
+    if (!curve) return v;
+    int c = curve[(int)(v * 65535 + 0.5f)];
+    return (c < 0 ? 0 : c > 65535 ? 65535 : c) / 65535.0f;
+}
+/* The rendered colour of a pixel. at: its luminance minus the luminance blurred at the Sharpening, Microdetails and
+   Microcontrast radii, and its distance from the image centre (1 at the corners); NULL: none of them. */
+static void render(const Look *l, const PointHDR *p, const float *at, float o[3])
+{
+    const ImageParameters *q = &l->p;
     float c[3];
     compressed(p, c);
-    if (l->original)
+    if (q->Original)
     {
         for (int i = 0; i < 3; i++) o[i] = srgb_enc(clamp01(c[i]));
         return;
     }
+    /* t weighs the Lights values; a hue table gives its value at the pixel's hue bin, times its saturation */
+    float t = p->LY / 65535.0f, mx = fmaxf(c[0], fmaxf(c[1], c[2])), d = mx - fminf(c[0], fminf(c[1], c[2]));
+    float h = d <= 0 ? 0 : mx == c[0] ? (c[1] - c[2]) / d : mx == c[1] ? 2 + (c[2] - c[0]) / d : 4 + (c[0] - c[1]) / d;
+    int bin = (int)(h * 60 + 360) % 360;
+    float s = mx > 0 ? d / mx : 0;
+#define HUE(table) ((table) ? (table)[bin] * s : 0)
+#define TWIN(v, table, lv, ltable) ((v) + HUE(table) + ((lv) + HUE(ltable)) * t)
+    float expo = exp2f(TWIN(q->Brightness, q->BrightnessTable, q->LightsBrightness, q->LightsBrightnessTable) / 50);
+    float warm = q->ColorWarmth + q->ColorLightsWarmth * t;
+    float g[3] = { q->ColorRed + q->ColorLightsRed * t + warm, q->ColorGreen + q->ColorLightsGreen * t,
+                   q->ColorBlue + q->ColorLightsBlue * t - warm };
+    for (int i = 0; i < 3; i++)
+        o[i] = srgb_enc(clamp01(c[i] * (l->wb[i] + (l->lwb[i] - l->wb[i]) * t) * exp2f(g[i] / 100) * expo));
+    turn(o, TWIN(q->ColorHue, q->HueTable, q->ColorLightsHue, q->LightsHueTable));
+    float hi = q->Highlights / 100, sh = q->ShadowProtection / 100, hp = q->HighlightProtection / 100;
+    float mid = q->MidtoneContrast / 100, detail = 0;
+    if (at)
+        detail = (q->Sharpening * at[0] + TWIN(q->Microdetails, q->MicrodetailsTable, q->LightsMicrodetails, q->LightsMicrodetailsTable) * at[1]
+                  + (q->Microcontrast + HUE(q->MicrocontrastTable)) * at[2]) / 50;
+    float contrast = fmaxf(0, 1 + q->Contrast / 100), black = fminf(fmaxf(q->Black / 400, 0), 0.9f);
     for (int i = 0; i < 3; i++)
     {
-        float v = srgb_enc(clamp01(c[i] * l->wb[i] * l->expo));
-        v = (0.5f + (v - 0.5f) * l->contrast - l->black) / (1 - l->black);
+        float v = o[i], u = 1 - v;
+        v += hi * v * v * u + sh * v * u * u + 2 * mid * v * u * (v - 0.5f) - hp * v * v * v * v / 4 + detail;
+        v = (0.5f + (v - 0.5f) * contrast - black) / (1 - black);
         v = clamp01(v);
         o[i] = l->invgamma != 1 ? powf(v, l->invgamma) : v;
     }
     float y = luma(o[0], o[1], o[2]);
+    float sat = fmaxf(0, 1 + TWIN(q->ColorSaturation, q->SaturationTable, q->ColorLightsSaturation, q->LightsSaturationTable) / 100);
+    /* the vignette: from the midpoint to the corners, squared */
+    float a = q->VignetteAmount / 100, m = q->VignetteMidpoint / 100, f = at && at[3] > m ? (at[3] - m) / (1 - m) : 0;
+    f *= f * a;
+#undef TWIN
+#undef HUE
     for (int i = 0; i < 3; i++)
     {
-        o[i] = clamp01(y + (o[i] - y) * l->sat);
-        if (l->curve)
-        {
-            int v = l->curve[(int)(o[i] * 65535 + 0.5f)];
-            o[i] = (v < 0 ? 0 : v > 65535 ? 65535 : v) / 65535.0f;
-        }
+        o[i] = through(l->rgb[i], through(l->curve, clamp01(y + (o[i] - y) * sat)));
+        o[i] = f < 0 ? o[i] * (1 + f) : o[i] + (1 - o[i]) * f;
     }
 }
 
-/* a mask's settings on top of the base image's */
+/* A mask's settings on top of the base image's: the sliders from Brightness to ColorLightsWarmth summed (Gamma
+   multiplied), the white balances multiplied; the hue tables and the vignette stay the base's. */
 static ImageParameters over(const ImageParameters *base, const ImageParameters *m)
 {
     ImageParameters c = *base;
-    c.Brightness += m->Brightness;
-    c.Contrast += m->Contrast;
-    c.Black += m->Black;
-    c.ColorSaturation += m->ColorSaturation;
-    if (m->Gamma > 0.01f) c.Gamma = (base->Gamma > 0.01f ? base->Gamma : 1) * m->Gamma;
-    c.WhiteBalanceR *= m->WhiteBalanceR; c.WhiteBalanceG *= m->WhiteBalanceG; c.WhiteBalanceB *= m->WhiteBalanceB;
+    for (size_t i = 0; i <= offsetof(ImageParameters, ColorLightsWarmth) / sizeof(float); i++)
+        (&c.Brightness)[i] += (&m->Brightness)[i];
+    c.Gamma = m->Gamma > 0.01f ? (base->Gamma > 0.01f ? base->Gamma : 1) * m->Gamma : base->Gamma;
+    for (int i = 0; i < 6; i++) (&c.WhiteBalanceR)[i] *= (&m->WhiteBalanceR)[i];
     c.MaskNumber = m->MaskNumber;
     return c;
+}
+
+/* The whole image b shows, f = x, y, width, height: the scaled image of the view it is, else b itself. */
+static void frame(const BufferHDR *b, int f[4])
+{
+    f[0] = f[1] = 0; f[2] = b->Width; f[3] = b->Height;
+    pthread_mutex_lock(&StateLock);
+    for (StructHDR *S = States; S; S = ((Engine *)S->Engine)->next)
+    {
+        Engine *e = S->Engine;
+        if (e->view == b && e->vx + b->Width <= e->vW && e->vy + b->Height <= e->vH)
+        {
+            f[0] = e->vx; f[1] = e->vy; f[2] = e->vW; f[3] = e->vH;
+        }
+    }
+    pthread_mutex_unlock(&StateLock);
+}
+/* d = L minus L's box blur of radius r (separable, edges clamped) over the w x h plane */
+static void unblurred(const float *L, float *d, int w, int h, int r, int cores)
+{
+    float *b = malloc(sizeof(float) * (size_t)w * h);
+#pragma omp parallel for num_threads(threads(cores))
+    for (int y = 0; y < h; y++)
+    {
+        const float *s = L + (size_t)y * w;
+        double sum = 0;
+        for (int i = -r; i <= r; i++) sum += s[i < 0 ? 0 : i >= w ? w - 1 : i];
+        for (int x = 0; x < w; x++)
+        {
+            b[(size_t)y * w + x] = (float)(sum / (2 * r + 1));
+            sum += s[x + r + 1 < w ? x + r + 1 : w - 1] - s[x - r > 0 ? x - r : 0];
+        }
+    }
+#pragma omp parallel for num_threads(threads(cores))
+    for (int x = 0; x < w; x++)
+    {
+        double sum = 0;
+        for (int j = -r; j <= r; j++) sum += b[(size_t)(j < 0 ? 0 : j >= h ? h - 1 : j) * w + x];
+        for (int y = 0; y < h; y++)
+        {
+            d[(size_t)y * w + x] = L[(size_t)y * w + x] - (float)(sum / (2 * r + 1));
+            sum += b[(size_t)(y + r + 1 < h ? y + r + 1 : h - 1) * w + x] - b[(size_t)(y - r > 0 ? y - r : 0) * w + x];
+        }
+    }
+    free(b);
 }
 
 EXPORT void UpdateParameters(BufferHDR **buffer, ImageParameters p, ImageParameters m1, ImageParameters m2,
@@ -889,32 +989,52 @@ EXPORT void UpdateParameters(BufferHDR **buffer, ImageParameters p, ImageParamet
     const ImageParameters *m[9] = { &m1, &m2, &m3, &m4, &m5, &m6, &m7, &m8, &m9 };
     Look base, lk[9];
     int n = 0, layer[9];
-    look(&base, &p, p.CurveTable);
+    look(&base, &p);
     for (int k = 0; k < 9 && mnumber > 0 && !p.Original; k++)
         if (m[k]->MaskNumber == k + 1 && m[k]->Enable)
         {
             ImageParameters c = over(&p, m[k]);
-            look(&lk[n], &c, m[k]->CurveTable ? m[k]->CurveTable : p.CurveTable);
+            look(&lk[n], &c);
             if (!lk[n].curve) lk[n].curve = base.curve;
+            for (int i = 0; i < 3; i++) if (!lk[n].rgb[i]) lk[n].rgb[i] = base.rgb[i];
             layer[n++] = k + 1;
         }
     BufferHDR *b = *buffer;
+    /* the radii are shares of the long side of the whole image at the buffer's scale: 1/1000 (Sharpening),
+       1/200 (Microdetails), 1/40 (Microcontrast) */
+    int w = b->Width, h = b->Height, f[4], side;
+    size_t np = (size_t)w * h;
+    frame(b, f);
+    side = f[2] > f[3] ? f[2] : f[3];
+    float *D = p.Original ? NULL : malloc(sizeof(float) * np * 4);
+    if (D)
+    {
+        for (size_t i = 0; i < np; i++) D[np * 3 + i] = ((PointHDR *)b->Ptr)[i].LY / 65535.0f;
+        for (int k = 0, div[3] = { 1000, 200, 40 }; k < 3; k++)
+            unblurred(D + np * 3, D + np * k, w, h, side / div[k] > 1 ? side / div[k] : 1, cores);
+    }
 #pragma omp parallel for num_threads(threads(cores))
-    for (int y = 0; y < b->Height; y++)
-        for (int x = 0; x < b->Width; x++)
+    for (int y = 0; y < h; y++)
+        for (int x = 0; x < w; x++)
         {
             PointHDR *q = &b->Data[y][x];
-            float o[3], t[3];
-            render(&base, q, o);
+            size_t i = (size_t)y * w + x;
+            float dx = (f[0] + x + 0.5f) * 2 / f[2] - 1, dy = (f[1] + y + 0.5f) * 2 / f[3] - 1;
+            float at[4] = { D ? D[i] : 0, D ? D[np + i] : 0, D ? D[np * 2 + i] : 0, sqrtf((dx * dx + dy * dy) / 2) };
+            float o[3], s[3], t[3];
+            render(&base, q, at, o);
+            memcpy(s, o, sizeof s);
+            /* each mask adds its change from the base render, weighted by its layer */
             for (int j = 0; j < n; j++)
                 if (q->M[layer[j]])
                 {
-                    float f = q->M[layer[j]] / 255.0f;
-                    render(&lk[j], q, t);
-                    for (int i = 0; i < 3; i++) o[i] += (t[i] - o[i]) * f;
+                    float wt = q->M[layer[j]] / 255.0f;
+                    render(&lk[j], q, at, t);
+                    for (int c = 0; c < 3; c++) o[c] += (t[c] - s[c]) * wt;
                 }
             q->OY = u16(o[0]); q->U = u16(o[1]); q->V = u16(o[2]);
         }
+    free(D);
 }
 
 /* ---- output, colour management ---- */
@@ -1047,19 +1167,16 @@ static inline int inside(BufferHDR **b, int x, int y) { return b && *b && x >= 0
 EXPORT void GetColor(BufferHDR **b, int x, int y, float wr, float wg, float wb, float lwr, float lwg, float lwb,
                      float hue, float lhue, float *r, float *g, float *bl)
 {
-    (void)lwr; (void)lwg; (void)lwb; (void)lhue;
     *r = *g = *bl = 0;
     if (!inside(b, x, y)) return;
-    float c[3], w[3], o[3];
-    compressed(&(*b)->Data[y][x], c);
+    const PointHDR *p = &(*b)->Data[y][x];
+    float c[3], w[3], lw[3], t = p->LY / 65535.0f;
+    compressed(p, c);
     wb_norm(wr, wg, wb, w);
-    for (int i = 0; i < 3; i++) c[i] = srgb_enc(clamp01(c[i] * w[i]));
-    /* hue turned by `hue` degrees: rotation about the grey axis */
-    float a = hue * (float)M_PI / 180, cs = cosf(a), k = (1 - cs) / 3, s = sqrtf(1 / 3.0f) * sinf(a);
-    o[0] = (cs + k) * c[0] + (k - s) * c[1] + (k + s) * c[2];
-    o[1] = (k + s) * c[0] + (cs + k) * c[1] + (k - s) * c[2];
-    o[2] = (k - s) * c[0] + (k + s) * c[1] + (cs + k) * c[2];
-    *r = clamp01(o[0]); *g = clamp01(o[1]); *bl = clamp01(o[2]);
+    wb_norm(lwr, lwg, lwb, lw);
+    for (int i = 0; i < 3; i++) c[i] = srgb_enc(clamp01(c[i] * (w[i] + (lw[i] - w[i]) * t)));
+    turn(c, hue + lhue * t);
+    *r = clamp01(c[0]); *g = clamp01(c[1]); *bl = clamp01(c[2]);
 }
 
 EXPORT void GetWhiteColor(BufferHDR **b, int x, int y, float *r, float *g, float *bl)
@@ -1088,8 +1205,8 @@ EXPORT void GetMaskColor(StructHDR **str, int x, int y, ImageParameters ip, floa
     y = y < 0 ? 0 : y >= S->Height ? S->Height - 1 : y;
     Look l;
     float o[3];
-    look(&l, &ip, ip.CurveTable);
-    render(&l, &S->Buffer->Data[y][x], o);
+    look(&l, &ip);
+    render(&l, &S->Buffer->Data[y][x], NULL, o);
     *r = o[0]; *g = o[1]; *b = o[2];
 }
 
@@ -1113,7 +1230,7 @@ static void refresh(StructHDR *S, BufferHDR *b, unsigned mm)
 static inline float near(const Look *l, const PointHDR *p, const float ref[3])
 {
     float o[3];
-    render(l, p, o);
+    render(l, p, NULL, o);
     float d = sqrtf((o[0] - ref[0]) * (o[0] - ref[0]) + (o[1] - ref[1]) * (o[1] - ref[1]) + (o[2] - ref[2]) * (o[2] - ref[2]));
     return clamp01((0.25f - d) / 0.15f);
 }
@@ -1134,7 +1251,7 @@ EXPORT void SetMask(StructHDR **str, BufferHDR *buffer, BufferHDR *tbuffer, int 
     if (!S) return;
     if (radius < 1) radius = 1;
     Look l;
-    look(&l, &ip, ip.CurveTable);
+    look(&l, &ip);
     float ref[3] = { R, G, B }, dx = (float)(x2 - x1), dy = (float)(y2 - y1), len2 = dx * dx + dy * dy;
     int xa = (x1 < x2 ? x1 : x2) - radius, xb = (x1 > x2 ? x1 : x2) + radius;
     int ya = (y1 < y2 ? y1 : y2) - radius, yb = (y1 > y2 ? y1 : y2) + radius;
@@ -1168,7 +1285,7 @@ EXPORT void FillMask(StructHDR **str, BufferHDR *buffer, BufferHDR *tbuffer,
     StructHDR *S = mask_state(str, layer);
     if (!S) return;
     Look l;
-    look(&l, &ip, ip.CurveTable);
+    look(&l, &ip);
     float ref[3] = { R, G, B };
 #pragma omp parallel for num_threads(threads(S->Cores))
     for (int y = 0; y < S->Height; y++)
