@@ -281,6 +281,51 @@ namespace WELLEVIK.Tests
             });
         }
 
+        /// <summary>
+        /// The colour of an image pixel in the preview, painted as the image panel paints it, with the image fitted.
+        /// </summary>
+        private static Color Preview(MainForm form, int x, int y)
+        {
+            WELLEVIK.GUI.ScrollableControl view = Get<WELLEVIK.GUI.ScrollableControl>(form, "_ImagePanel");
+            using (Bitmap bitmap = new Bitmap(view.Width, view.Height))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    Call(view, "OnPaint", new PaintEventArgs(g, view.ClientRectangle));
+                float s = Zoom.Scale;
+                return bitmap.GetPixel((int)((view.ClientSize.Width - Static.HDR.Size.Width * s) / 2 + x * s),
+                    (int)((view.ClientSize.Height - Static.HDR.Size.Height * s) / 2 + y * s));
+            }
+        }
+
+        [Fact]
+        public void ColorPanelHueSliderTurnsTheColoursOfThePreview()
+        {
+            Window.Show(Scene(), (form, dialogs) =>
+            {
+                // A yellow square: turned toward green, red falls and blue rises.
+                Color before = Preview(form, 1300, 900);
+                Slide(Bound(Get<ColorPanel>(form, "colorPanel1"), "ColorHue"), 60);
+                Color after = Preview(form, 1300, 900);
+
+                Assert.Equal("Hue: 60", HistoryTexts(form).Last());
+                Assert.True(after.R < before.R - 30 && after.B > before.B + 20, before + " became " + after);
+            });
+        }
+
+        [Fact]
+        public void VignetteAmountDarkensTheCornersAndKeepsTheCentre()
+        {
+            Window.Show(Scene(), (form, dialogs) =>
+            {
+                Color corner = Preview(form, 2380, 1580), centre = Preview(form, 1300, 900);
+                Slide(Bound(Get<VignettePanel>(form, "vignettePanel1"), "VignetteAmount"), -80);
+
+                Color darker = Preview(form, 2380, 1580);
+                Assert.True(darker.R + darker.G + darker.B < (corner.R + corner.G + corner.B) / 2, corner + " became " + darker);
+                Assert.Equal(centre, Preview(form, 1300, 900));
+            });
+        }
+
         [Fact]
         public void MaskTilesAreAddedSelectedForPaintingAndDeleted()
         {

@@ -48,17 +48,17 @@
  *     ColorRed/Green/Blue (2^(v/100) on that channel), ColorWarmth (red up, blue down as much); sRGB encoding;
  *     ColorHue (the hue turned by that many degrees); Highlights (h v^2(1-v)), ShadowProtection (s v(1-v)^2),
  *     HighlightProtection (-p v^4/4), MidtoneContrast (2m v(1-v)(v-1/2)), each value/100; Sharpening, Microdetails,
- *     Microcontrast (value/50 times LY minus LY box-blurred with a radius of 1/1000, 1/200, 1/40 of the long side of
- *     the whole image at the buffer's scale: the view's scaled image for the buffer of the last UpdatePosition, else
- *     the buffer); Contrast (around 0.5, 1+C/100); Black (black point B/400); Gamma (v^(1/G)); ColorSaturation
- *     (1+S/100 around the luminance); the curve table slice of MaskNumber (from the table base; slice[0] == -1 is
- *     identity), then the CurveTableR/G/B slices; VignetteAmount (a = A/100, f = a ((r-m)/(1-m))^2 beyond the
- *     VignetteMidpoint m = M/100, r the distance from the centre, 1 at the corners: v(1+f) darker, v+(1-v)f lighter).
- *     Mask k (m_k.MaskNumber == k, Enable, mnumber > 0) is rendered with its settings added to the base's (the
- *     sliders Brightness..ColorLightsWarmth summed, Gamma and white balances multiplied, its curves when set, else
- *     the base's; the hue tables and the vignette are the base's) and its change from the base render is added by
- *     M_k/255, so overlapping masks add up and an untouched mask changes nothing. Original: compression only.
- *     HighlightDetails, NoiseReduction*, UnsharpMask* and GaussianBlur* are ignored.
+ *     Microcontrast (value/25, /50, /50 times LY minus LY box-blurred with a radius of 1/1000, 1/200, 1/40 of the
+ *     long side of the whole image at the buffer's scale: the view's scaled image for the buffer of the last
+ *     UpdatePosition, else the buffer); Contrast (around 0.5, 1+C/100); Black (black point B/400); Gamma (v^(1/G));
+ *     ColorSaturation (1+S/100 around the luminance); the curve table slice of MaskNumber (from the table base;
+ *     slice[0] == -1 is identity), then the CurveTableR/G/B slices; VignetteAmount (a = A/100, f = a ((r-m)/(1-m))^2
+ *     beyond the VignetteMidpoint m = M/100, r the distance from the centre, 1 at the corners: v(1+f) darker,
+ *     v+(1-v)f lighter). Mask k (m_k.MaskNumber == k, Enable, mnumber > 0) is rendered with its settings added to the
+ *     base's (the sliders Brightness..ColorLightsWarmth summed, Gamma and white balances multiplied, its curves when
+ *     set, else the base's; the hue tables and the vignette are the base's) and its change from the base render is
+ *     added by M_k/255, so overlapping masks add up and an untouched mask changes nothing. Original: compression
+ *     only. HighlightDetails, NoiseReduction*, UnsharpMask* and GaussianBlur* are ignored.
  *   UpdateBitmap(&b, bmp, stride): OY,U,V -> 24bpp bitmap through the monitor transform when set.
  *   WriteBitmap8(&b, bmp, stride) / GetTiffFrame1(b, &t): the same through the destination transform into a
  *     24bpp bitmap / 16-bit R,G,B frame.
@@ -898,8 +898,8 @@ static void render(const Look *l, const PointHDR *p, const float *at, float o[3]
     float hi = q->Highlights / 100, sh = q->ShadowProtection / 100, hp = q->HighlightProtection / 100;
     float mid = q->MidtoneContrast / 100, detail = 0;
     if (at)
-        detail = (q->Sharpening * at[0] + TWIN(q->Microdetails, q->MicrodetailsTable, q->LightsMicrodetails, q->LightsMicrodetailsTable) * at[1]
-                  + (q->Microcontrast + HUE(q->MicrocontrastTable)) * at[2]) / 50;
+        detail = (2 * q->Sharpening * at[0] + (q->Microcontrast + HUE(q->MicrocontrastTable)) * at[2]
+                  + TWIN(q->Microdetails, q->MicrodetailsTable, q->LightsMicrodetails, q->LightsMicrodetailsTable) * at[1]) / 50;
     float contrast = fmaxf(0, 1 + q->Contrast / 100), black = fminf(fmaxf(q->Black / 400, 0), 0.9f);
     for (int i = 0; i < 3; i++)
     {
