@@ -2495,6 +2495,7 @@ namespace WELLEVIK.GUI
          // used.
          if(corner.X >= 100 && corner.Y >= 100 && Settings.Default.WindowSize.Width > 100 && Settings.Default.WindowSize.Height > 100)
          {
+            this.StartPosition = FormStartPosition.Manual;
             this.Location = this._Location = Settings.Default.WindowLocation;
             this.Size = this._Size = Settings.Default.WindowSize;
          }
@@ -2621,8 +2622,7 @@ namespace WELLEVIK.GUI
                if(images != null)
                {
                   this._Files = images;
-                  // The drag is accepted as Move even though the check requires Copy.
-                  e.Effect = DragDropEffects.Move;
+                  e.Effect = DragDropEffects.Copy;
                   return;
                }
             }
