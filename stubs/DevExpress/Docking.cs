@@ -41,7 +41,9 @@ namespace DevExpress.XtraBars.Docking
 			get { return this.dockingOptions; }
 		}
 
-		/// <summary>The form whose sides the root panels dock to, and which owns the float forms.</summary>
+		/// <summary>The form whose sides the root panels dock to, and which owns the float forms. Its Shown event
+		/// also counts as becoming visible: Mono raises no VisibleChanged for a form whose WindowState goes from
+		/// Maximized to Normal in OnLoad.</summary>
 		public Control Form
 		{
 			get { return this.form; }
@@ -51,10 +53,18 @@ namespace DevExpress.XtraBars.Docking
 				{
 					this.form.VisibleChanged -= this.OnFormVisibleChanged;
 				}
+				if(this.form is Form)
+				{
+					((Form)this.form).Shown -= this.OnFormVisibleChanged;
+				}
 				this.form = value;
 				if(this.form != null)
 				{
 					this.form.VisibleChanged += this.OnFormVisibleChanged;
+				}
+				if(this.form is Form)
+				{
+					((Form)this.form).Shown += this.OnFormVisibleChanged;
 				}
 			}
 		}
@@ -284,6 +294,7 @@ namespace DevExpress.XtraBars.Docking
 			}
 		}
 
+		/// <summary>Shows the floating panels and lays out every panel once the form is on screen.</summary>
 		private void OnFormVisibleChanged(object sender, EventArgs e)
 		{
 			if(this.form.Visible)
@@ -294,6 +305,7 @@ namespace DevExpress.XtraBars.Docking
 					{
 						this.ShowFloat(panel.FloatForm);
 					}
+					panel.PerformLayout();
 				}
 			}
 		}
