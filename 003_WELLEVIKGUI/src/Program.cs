@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipes;
 using System.Text;
+using System.Threading;
 
 namespace WELLEVIK
 {
@@ -33,6 +35,11 @@ namespace WELLEVIK
         public static readonly Object Event = new Object();
 
         /// <summary>
+        /// The pipe on which the running program takes the arguments of a later start by the same user.
+        /// </summary>
+        private static readonly String PipeName = Name + "-" + Environment.UserName;
+
+        /// <summary>
         /// Set once the engine's static buffers are initialised.
         /// </summary>
         public static volatile bool Init;
@@ -48,12 +55,17 @@ namespace WELLEVIK
         }
 
         /// <summary>
-        /// Starts the program: the splash, the engine's registration data, then the main window.
+        /// Starts the program: the splash, the engine's registration data, then the main window. When the
+        /// program already runs, the arguments go to it instead and this process ends.
         /// </summary>
         [STAThread]
         public static void Main(string[] args)
         {
+            if (HandOff(args))
+                return;
+
             Args = args.Length > 0 ? new List<String>(args) : null;
+            Listen();
 
             System.Windows.Forms.Application.EnableVisualStyles();
             GUI.Static.SplashForm = new GUI.SplashForm();
@@ -64,6 +76,62 @@ namespace WELLEVIK
             Init = true;
 
             System.Windows.Forms.Application.Run(new GUI.MainForm());
+        }
+
+        /// <summary>
+        /// Sends the arguments to the running program, one a line, existing files with their full paths.
+        /// Returns false when no program answers.
+        /// </summary>
+        private static bool HandOff(string[] args)
+        {
+            using (NamedPipeClientStream client = new NamedPipeClientStream(".", PipeName, PipeDirection.Out))
+            {
+                try
+                {
+                    client.Connect(200);
+                }
+                catch (TimeoutException)
+                {
+                    return false;
+                }
+                using (StreamWriter writer = new StreamWriter(client))
+                    foreach (String arg in args)
+                        writer.WriteLine(File.Exists(arg) ? System.IO.Path.GetFullPath(arg) : arg);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Takes the arguments of each later start into Args on a background thread; the main window's timer3
+        /// opens them and brings the window forward.
+        /// </summary>
+        private static void Listen()
+        {
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (NamedPipeServerStream server = new NamedPipeServerStream(PipeName, PipeDirection.In))
+                        {
+                            server.WaitForConnection();
+                            List<String> args = new List<String>();
+                            using (StreamReader reader = new StreamReader(server))
+                                for (String line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                                    args.Add(line);
+                            lock (Event)
+                                Args = args;
+                        }
+                    }
+                }
+                catch (IOException)
+                {
+                    // The pipe is another program's: later starts go to that one.
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         /// <summary>
