@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking;
@@ -13,8 +15,8 @@ using static WELLEVIK.Tests.Window;
 namespace WELLEVIK.Tests
 {
     /// <summary>
-    /// The main window's jobs behind the licence check: start and close, dock layout, RAW colour space, monitor
-    /// profile, language menu and update check, each in a real MainForm shown by Window behind the licence check.
+    /// The main window's jobs behind the licence check: start and close, dock layout, drag and drop, a second start,
+    /// RAW colour space, monitor profile, language menu and update check, each in a real MainForm shown by Window.
     /// </summary>
     public class MainFormTests : IDisposable
     {
@@ -102,6 +104,60 @@ namespace WELLEVIK.Tests
                 Assert.Same(Get<DockPanel>(form, "PresetsPanel"), tabs.ActiveChild);
                 Assert.False(Settings.Default.Thumbnails);
                 Assert.False(Get<WELLEVIK.GUI.Panels.Presets>(form, "_PresetsPanel").Thumbnails);
+            });
+        }
+
+        [Fact]
+        public void DropOfImageFilesOfferedAsCopyOpensThemAndAnyOtherFileIsRefused()
+        {
+            string dir = CoreTests.TempDir();
+            string[] files = { CoreTests.CameraJpeg(dir, "a.jpg"), CoreTests.CameraJpeg(dir, "b.jpg") };
+            File.WriteAllText(Path.Combine(dir, "notes.txt"), "");
+
+            Window.Show(null, (form, dialogs) =>
+            {
+                Control panel = Get<Control>(form, "_ImagePanel");
+                DragEventArgs drag = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { files[0], Path.Combine(dir, "notes.txt") }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+                Call(panel, "OnDragEnter", drag);
+                Assert.Equal(DragDropEffects.None, drag.Effect);
+
+                drag = new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+                Call(panel, "OnDragEnter", drag);
+                Assert.Equal(DragDropEffects.Copy, drag.Effect);
+                Call(panel, "OnDragDrop", drag);
+                for (int i = 0; i < 50 && Static.HDR == null; i++)
+                    Pump(100);
+
+                Assert.NotNull(Static.HDR);
+                Assert.StartsWith(Program.Name + " - " + dir, form.Text);
+            });
+        }
+
+        [Fact]
+        public void SecondStartHandsItsArgumentsToTheRunningWindowAndEnds()
+        {
+            string dir = CoreTests.TempDir();
+            CoreTests.CameraJpeg(dir, "a.jpg");
+            typeof(Program).GetMethod("Listen", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+            Window.Show(null, (form, dialogs) =>
+            {
+                // The licence check, unhooked here, starts timer3.
+                Get<System.Windows.Forms.Timer>(form, "timer3").Start();
+                using (Process second = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Program.Path, "WELLEVIK.exe") + "\" -x2 a.jpg") { WorkingDirectory = dir, UseShellExecute = false }))
+                {
+                    bool ended = second.WaitForExit(30000);
+                    if (!ended)
+                        second.Kill();
+                    Assert.True(ended);
+                }
+                for (int i = 0; i < 50 && Static.HDR == null; i++)
+                    Pump(100);
+
+                Assert.NotNull(Static.HDR);
+                // 32x24, turned upright by its EXIF orientation and halved by -x2.
+                Assert.Equal(new Size(12, 16), Static.HDR.Size);
+                Assert.StartsWith(Program.Name + " - " + dir, form.Text);
             });
         }
 
