@@ -5,8 +5,9 @@ using System.Windows.Forms;
 namespace WELLEVIK.GUI.Panels
 {
 	/// <summary>
-	/// The Color panel: sliders for saturation, hue, the colour channels and warmth with their
-	/// lights twins, and the two white balance pickers, bound to the parameters being edited.
+	/// The Color panel: hue charts for hue and lights hue, sliders for saturation, the colour
+	/// channels and warmth with their lights twins, and the two white balance pickers, bound to the
+	/// parameters being edited. It scrolls where its dock is lower than its controls.
 	/// </summary>
 	public class ColorPanel : DevExpress.XtraEditors.XtraUserControl
 	{
@@ -16,6 +17,8 @@ namespace WELLEVIK.GUI.Panels
 		private ToolTip _ToolTip;
 		private Label _WhiteBalance;
 		private Label _LightsWhiteBalance;
+		private HueControl _Hue;
+		private HueControl _LightsHue;
 
 		public ColorPanel()
 		{
@@ -29,11 +32,19 @@ namespace WELLEVIK.GUI.Panels
 			string[] names = { "Saturation", "Hue", "Red", "Green", "Blue", "Warmth" };
 			foreach (string name in names)
 			{
+				if (name == "Hue")
+				{
+					this._Hue = ParameterControl.Add(this, new HueControl(), this._ParametersDataBind, this._LanguageDataBind, "ColorHue", "HueLabel", -100);
+					this._LightsHue = ParameterControl.Add(this, new HueControl() { Lights = true }, this._ParametersDataBind, this._LanguageDataBind, "ColorLightsHue", "LightsHueLabel", -100);
+					continue;
+				}
 				ParameterControl.Add(this, new ParameterControl() { Height = 25 }, this._ParametersDataBind, this._LanguageDataBind, "Color" + name, name + "Label", -100);
 				ParameterControl.Add(this, new ParameterControl() { Height = 25 }, this._ParametersDataBind, this._LanguageDataBind, "ColorLights" + name, "Lights" + name + "Label", -100);
 			}
 			this._WhiteBalance = this.AddWhiteBalance("WhiteBalanceLabel", false);
 			this._LightsWhiteBalance = this.AddWhiteBalance("LightsWhiteBalanceLabel", true);
+			this._Hue.ChartEnabled = this._LightsHue.ChartEnabled = true;
+			this.AutoScroll = true;
 			this.AutoScaleMode = AutoScaleMode.None;
 			this.CausesValidation = false;
 			this.DoubleBuffered = true;
@@ -44,6 +55,7 @@ namespace WELLEVIK.GUI.Panels
 			Static.SourceParametersChangedEvent += new Parameters.ParameterEventHandler(this.Static_SourceParametersChangedEvent);
 			Language.LanguageChangedEvent += new EventHandler(this.Language_LanguageChangedEvent);
 			this.Language_LanguageChangedEvent(null, null);
+			this.ParamatersChangedEvent(null, null);
 		}
 
 		/// <summary>
@@ -86,14 +98,20 @@ namespace WELLEVIK.GUI.Panels
 			this._ToolTip.SetToolTip(this._LightsWhiteBalance, Language.Current.LightsWhiteBalanceTip);
 		}
 
+		/// <summary>
+		/// The sliders edit the new source; the charts only the base image's values.
+		/// </summary>
 		private void Static_SourceParametersChangedEvent(Parameters parameters)
 		{
 			this._ParametersDataBind.DataSource = parameters;
+			this._Hue.ChartEnabled = this._LightsHue.ChartEnabled = (parameters.MaskNumber == 0);
 		}
 
 		private void ParamatersChangedEvent(object sender, EventArgs e)
 		{
 			this._ParametersDataBind.ResetBindings(true);
+			this._Hue.Points = Parameters.Current.HuePoints;
+			this._LightsHue.Points = Parameters.Current.LightsHuePoints;
 		}
 
 		protected override void Dispose(bool disposing)
