@@ -201,6 +201,8 @@ namespace WELLEVIK.GUI.Panels
 					_FlowLayout.Controls.Add(preset);
 				}
 				preset.Location = new Point(4, (index++) * (preset.Height + 4) + 4);
+				// A row that only moves keeps its old picture, and its name may be in another language now.
+				preset.Invalidate();
 			}
 			// With an empty PresetsList, preset is still null here and reading its Height throws.
 			_FlowLayout.Height = index * (preset.Height + 4) + 4;
