@@ -497,6 +497,13 @@ namespace DevExpress.XtraEditors
 				TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
 		}
 
+		/// <summary>Redraws every row: a DrawItem handler may draw a row by where it stands to the selection.</summary>
+		protected override void OnSelectedIndexChanged(EventArgs e)
+		{
+			this.Invalidate();
+			base.OnSelectedIndexChanged(e);
+		}
+
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			if(this.HotTrackItems)
