@@ -47,8 +47,9 @@ namespace DevExpress.XtraEditors
 		}
 	}
 
-	/// <summary>A panel that scrolls its content (AutoScroll on by default).</summary>
-	public class XtraScrollableControl : Panel
+	/// <summary>A panel that scrolls its content (AutoScroll on by default), also with the mouse wheel while the
+	/// mouse is over it: Mono hands the wheel to the focused control only, Windows to the one under the mouse.</summary>
+	public class XtraScrollableControl : Panel, IMessageFilter
 	{
 		private readonly AppearanceObject appearance = new AppearanceObject();
 
@@ -61,6 +62,49 @@ namespace DevExpress.XtraEditors
 		public AppearanceObject Appearance
 		{
 			get { return this.appearance; }
+		}
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			Application.AddMessageFilter(this);
+			base.OnHandleCreated(e);
+		}
+
+		protected override void OnHandleDestroyed(EventArgs e)
+		{
+			Application.RemoveMessageFilter(this);
+			base.OnHandleDestroyed(e);
+		}
+
+		/// <summary>A wheel turn over the panel scrolls the innermost scrolling control under the mouse, unless
+		/// the focused control is under the mouse and gets it anyway.</summary>
+		bool IMessageFilter.PreFilterMessage(ref Message m)
+		{
+			Point mouse = Control.MousePosition;
+			if(m.Msg != 0x020A || !this.Visible || !this.RectangleToScreen(this.ClientRectangle).Contains(mouse))
+			{
+				return false;
+			}
+			ScrollableControl target = null;
+			for(Control control = this; control != null; control = control.GetChildAtPoint(control.PointToClient(mouse), GetChildAtPointSkip.Invisible))
+			{
+				if(control.Focused)
+				{
+					return false;
+				}
+				if(control is ScrollableControl && ((ScrollableControl)control).VerticalScroll.Visible)
+				{
+					target = (ScrollableControl)control;
+				}
+			}
+			if(target == null)
+			{
+				return false;
+			}
+			// The wheel's turn, 120 a notch, is in the high word; a notch away from the user scrolls up.
+			Point position = target.AutoScrollPosition;
+			target.AutoScrollPosition = new Point(-position.X, -position.Y - (short)((long)m.WParam >> 16));
+			return true;
 		}
 	}
 
