@@ -25,6 +25,9 @@ namespace DevExpress.XtraEditors
 		{
 			this.properties.PropertiesChanged += delegate { this.ApplyProperties(); };
 			this.ApplyProperties();
+			// Mono docks the text box first, under the spin buttons, where a centred or right-aligned number is
+			// hidden; in front, it is docked after them and fills what they leave.
+			this.TextBox.BringToFront();
 		}
 
 		public RepositoryItemSpinEdit Properties

@@ -29,6 +29,19 @@ namespace DevExpress.XtraEditors
 			Palette.ApplyDark(this);
 			base.OnHandleCreated(e);
 		}
+
+		/// <summary>Keeps the client size when a form without a control box gets its text: Mono gives it no title
+		/// bar while the text is empty (the designer sets the client size then) and keeps the outer size when the
+		/// title bar comes, so the bottom of the form would be cut off by the title bar's height.</summary>
+		protected override void OnTextChanged(EventArgs e)
+		{
+			Size client = this.ClientSize;
+			base.OnTextChanged(e);
+			if(!this.ControlBox)
+			{
+				this.ClientSize = client;
+			}
+		}
 	}
 
 	/// <summary>A user control with an appearance.</summary>
