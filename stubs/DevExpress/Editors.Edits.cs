@@ -25,6 +25,9 @@ namespace DevExpress.XtraEditors
 		{
 			this.properties.PropertiesChanged += delegate { this.ApplyProperties(); };
 			this.ApplyProperties();
+			// Mono docks the text box first, under the spin buttons, where a centred or right-aligned number is
+			// hidden; in front, it is docked after them and fills what they leave.
+			this.TextBox.BringToFront();
 		}
 
 		public RepositoryItemSpinEdit Properties
@@ -495,6 +498,13 @@ namespace DevExpress.XtraEditors
 			}
 			TextRenderer.DrawText(e.Graphics, Convert.ToString(base.Items[e.Index]), look.Font ?? this.Font, e.Bounds, look.ForeColor,
 				TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+		}
+
+		/// <summary>Redraws every row: a DrawItem handler may draw a row by where it stands to the selection.</summary>
+		protected override void OnSelectedIndexChanged(EventArgs e)
+		{
+			this.Invalidate();
+			base.OnSelectedIndexChanged(e);
 		}
 
 		protected override void OnMouseMove(MouseEventArgs e)
