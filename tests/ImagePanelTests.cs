@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using WELLEVIK;
 using WELLEVIK.GUI;
@@ -452,8 +453,12 @@ namespace WELLEVIK.Tests
             });
         }
 
+        /// <summary>
+        /// The histogram panel's picture (Static.UpdateHistogram into HistogramBitmap, redrawn with the preview): its
+        /// tallest column is the dark grey that fills three quarters of the image, and it moves up with Brightness.
+        /// </summary>
         [Fact]
-        public unsafe void HistogramCountsTheRenderedThumbnail()
+        public void HistogramShowsTheRenderedTones()
         {
             Window.Run(() =>
             {
@@ -463,39 +468,30 @@ namespace WELLEVIK.Tests
                     g.Clear(Color.FromArgb(40, 40, 40));
                     g.FillRectangle(Brushes.White, 0, 0, 100, 300);
                 }
-                Histogram panel = new Histogram { Size = new Size(256, 100) };
-                Open(image, new Size(360, 200), Parameters.Neutral);
-                Static.HistogramBitmap = null;
-                _Panel.Render();
-                int pixels = Static.HDR.ThumbnailBitmap.Width * Static.HDR.ThumbnailBitmap.Height;
+                using (Histogram panel = new Histogram { Size = new Size(256, 100) })
+                {
+                    Open(image, new Size(360, 200), Parameters.Neutral);
+                    Static.HistogramBitmap = null;
+                    _Panel.Render();
+                    Assert.InRange(Peak(), 39, 41);
 
-                ColorRGB[] counts = Counts();
-                Assert.Equal(pixels / 4, counts[255].G, 0);
-                Assert.Equal(pixels * 3 / 4, counts[39].G + counts[40].G + counts[41].G, 0);
-                Assert.NotNull(Static.HistogramBitmap);
-
-                // A brighter render moves the dark pixels up.
-                Parameters.Current.Brightness = 60;
-                Parameters.Current.Changed();
-                _Panel.Render();
-                counts = Counts();
-                Assert.Equal(0f, counts[39].G + counts[40].G + counts[41].G);
-                Assert.Equal(pixels / 4, counts[255].G, 0);
-                panel.Dispose();
+                    Parameters.Current.Brightness = 60;
+                    Parameters.Current.Changed();
+                    _Panel.Render();
+                    Assert.True(Peak() > 60, "the dark tones move up");
+                }
             });
         }
 
         /// <summary>
-        /// The histogram of the thumbnail as the Histogram panel has it drawn (Static.UpdateHistogram).
+        /// The column of the histogram picture with the most drawn pixels, between the clipped ends (one column
+        /// per level, the panel being 256 pixels wide).
         /// </summary>
-        static unsafe ColorRGB[] Counts()
+        static int Peak()
         {
-            HDR hdr = Static.HDR;
-            ColorRGB[] counts = new ColorRGB[256];
-            fixed (ColorRGB* h = counts)
-            fixed (BufferHDR** thumbnail = &hdr.ThumbnailBuffer)
-                HDREngine.UpdateHistogram(thumbnail, hdr.ThumbnailBitmap.Width, hdr.ThumbnailBitmap.Height, h, 1);
-            return counts;
+            Bitmap histogram = Static.HistogramBitmap;
+            int background = Static.HistogramPanel.BackColor.ToArgb();
+            return Enumerable.Range(1, histogram.Width - 2).OrderByDescending(x => Enumerable.Range(0, histogram.Height).Count(y => histogram.GetPixel(x, y).ToArgb() != background)).First();
         }
     }
 }

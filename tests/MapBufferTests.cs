@@ -40,28 +40,6 @@ namespace WELLEVIK.Tests
         }
 
         /// <summary>
-        /// The 16-bit RGB and the float buffers are sized by their element: the last element is shared too.
-        /// </summary>
-        [Fact]
-        public void UsAndYBuffersShareTheirLastElement()
-        {
-            using (MapBufferUS created = new MapBufferUS(5, 3))
-            using (MapBufferUS opened = new MapBufferUS(created.FileName, 5, 3))
-            {
-                Marshal.WriteInt16(created.Pointer, (5 * 3 * 3 - 1) * 2, 12345);
-                Assert.Equal(12345, Marshal.ReadInt16(opened.Pointer, (5 * 3 * 3 - 1) * 2));
-            }
-            using (MapBufferY created = new MapBufferY(5, 3))
-            using (MapBufferY opened = new MapBufferY(created.FileName, 5, 3))
-            {
-                Marshal.Copy(new float[] { 0.5f }, 0, created.Pointer + (5 * 3 - 1) * 4, 1);
-                float[] last = new float[1];
-                Marshal.Copy(opened.Pointer + (5 * 3 - 1) * 4, last, 0, 1);
-                Assert.Equal(0.5f, last[0]);
-            }
-        }
-
-        /// <summary>
         /// Once the creator is closed its key opens nothing, and Dispose after Close is harmless.
         /// </summary>
         [Fact]

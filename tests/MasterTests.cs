@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using BitMiracle.LibTiff.Classic;
 using WELLEVIK;
@@ -40,9 +41,9 @@ namespace WELLEVIK.Tests
         /// A textured scene (squares of several greys and colours) brightened by a factor, as a JPEG
         /// with camera EXIF.
         /// </summary>
-        string Exposure(string name, float factor)
+        internal static string Exposure(string dir, string name, float factor)
         {
-            string file = Path.Combine(_Dir, name);
+            string file = Path.Combine(dir, name);
             using (Bitmap bitmap = new Bitmap(160, 120, PixelFormat.Format24bppRgb))
             {
                 for (int y = 0; y < 120; y++)
@@ -57,29 +58,107 @@ namespace WELLEVIK.Tests
             return file;
         }
 
+        string Exposure(string name, float factor)
+        {
+            return Exposure(this._Dir, name, factor);
+        }
+
         string[] Exposures()
         {
             return new[] { Exposure("a.jpg", 0.5f), Exposure("b.jpg", 1f), Exposure("c.jpg", 2f) };
         }
 
-        static Tiff ReadTiff(string file, out int bits)
+        internal static Tiff ReadTiff(string file, out int bits)
         {
             Tiff tiff = Tiff.Open(file, "r");
             bits = tiff.GetField(TiffTag.BITSPERSAMPLE)[0].ToInt();
             return tiff;
         }
 
+        /// <summary>
+        /// The first entry of a JPEG's first quantization table: libjpeg scales its base value 16 by 200 - 2 *
+        /// quality percent (5000 / quality below 50).
+        /// </summary>
+        internal static int FirstQuantizer(string file)
+        {
+            byte[] jpeg = File.ReadAllBytes(file);
+            int dqt = 2;
+            while (!(jpeg[dqt] == 0xFF && jpeg[dqt + 1] == 0xDB))
+                dqt += 2 + (jpeg[dqt + 2] << 8 | jpeg[dqt + 3]);
+            return jpeg[dqt + 5];
+        }
+
+        /// <summary>
+        /// A shell script standing in for an external editor: it writes its first argument into record.
+        /// </summary>
+        internal static string Editor(string dir, string record)
+        {
+            string editor = Path.Combine(dir, "editor.sh");
+            File.WriteAllText(editor, "#!/bin/sh\necho \"$1\" > '" + record + "'\n");
+            CoreTests.Run("chmod", "+x \"" + editor + "\"");
+            return editor;
+        }
+
+        /// <summary>
+        /// Waits up to five seconds for a started process to write file, then reads it.
+        /// </summary>
+        internal static string Recorded(string file)
+        {
+            for (int i = 0; i < 100 && !File.Exists(file); i++)
+                System.Threading.Thread.Sleep(50);
+            return File.ReadAllText(file).Trim();
+        }
+
+        /// <summary>
+        /// The sRGB code of a linear value, clipped to 0..255.
+        /// </summary>
+        static int Srgb(float linear)
+        {
+            float v = Math.Min(1f, linear);
+            return (int)Math.Round(255 * (v <= 0.0031308f ? 12.92f * v : 1.055f * Math.Pow(v, 1 / 2.4) - 0.055f));
+        }
+
+        static int Sum(Color c)
+        {
+            return c.R + c.G + c.B;
+        }
+
+        /// <summary>
+        /// Three grey exposures, four times apart, of a scene of a dark pair (left), a bright pair and two mid-tones
+        /// (strips on the right): the short one loses the dark pair to black, the others the bright pair to white.
+        /// Merged, both pairs keep their difference.
+        /// </summary>
         [Fact]
         public void OpenImagesMergesThreeExposures()
         {
+            float[] scene = { 0.0002f, 0.0004f, 0.25f, 0.5f, 0.05f, 0.01f };
+            Rectangle[] regions = { new Rectangle(0, 0, 80, 60), new Rectangle(0, 60, 80, 60), new Rectangle(80, 0, 80, 30), new Rectangle(80, 30, 80, 30), new Rectangle(80, 60, 80, 30), new Rectangle(80, 90, 80, 30) };
+            List<string> files = new List<string>();
+            foreach (float exposure in new[] { 1f, 4f, 16f })
+            {
+                int[] codes = scene.Select(l => Srgb(l * exposure)).ToArray();
+                Assert.True(codes[0] == codes[1] || codes[2] == codes[3]);
+                files.Add(Path.Combine(_Dir, "x" + exposure + ".png"));
+                using (Bitmap bitmap = new Bitmap(160, 120, PixelFormat.Format24bppRgb))
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                        for (int i = 0; i < scene.Length; i++)
+                            using (SolidBrush brush = new SolidBrush(Color.FromArgb(codes[i], codes[i], codes[i])))
+                                g.FillRectangle(brush, regions[i]);
+                    bitmap.Save(files.Last(), ImageFormat.Png);
+                }
+            }
+
             Window.Show(null, (form, dialogs) =>
             {
-                Window.Open(form, Exposures());
+                Window.Open(form, files.ToArray());
 
-                Assert.NotNull(Static.HDR);
                 Assert.Equal(new Size(160, 120), Static.HDR.Size);
-                Assert.Equal(ImageType.Jpeg, MasterOf(form).ImageType);
                 Assert.Empty(dialogs.Boxes);
+                Bitmap merged = Static.HDR.ThumbnailBitmap;
+                Color[] seen = regions.Select(r => merged.GetPixel((r.Left + r.Width / 2) * merged.Width / 160, (r.Top + r.Height / 2) * merged.Height / 120)).ToArray();
+                Assert.True(Sum(seen[1]) > Sum(seen[0]) + 9, "dark pair " + seen[0] + " " + seen[1]);
+                Assert.True(Sum(seen[3]) > Sum(seen[2]) + 9, "bright pair " + seen[2] + " " + seen[3]);
             });
         }
 
@@ -121,12 +200,7 @@ namespace WELLEVIK.Tests
 
                 Assert.True(Save(form, file));
 
-                // libjpeg scales the luminance table's first entry (16) by 200 - 2 * quality percent.
-                byte[] jpeg = File.ReadAllBytes(file);
-                int dqt = 2;
-                while (!(jpeg[dqt] == 0xFF && jpeg[dqt + 1] == 0xDB))
-                    dqt += 2 + (jpeg[dqt + 2] << 8 | jpeg[dqt + 3]);
-                Assert.Equal((16 * (200 - 2 * 70) + 50) / 100, jpeg[dqt + 5]);
+                Assert.Equal((16 * (200 - 2 * 70) + 50) / 100, FirstQuantizer(file));
                 string tags = CoreTests.Run("exiftool", "-s -Make -Model -ExposureTime -ColorSpace -Software \"" + file + "\"");
                 Assert.Contains("TestCam", tags);
                 Assert.Contains("1/125", tags);
@@ -175,16 +249,49 @@ namespace WELLEVIK.Tests
             });
         }
 
+        /// <summary>
+        /// Which corner of the rendered thumbnail is the brightest: "TL", "TR", "BR" or "BL".
+        /// </summary>
+        static string BrightCorner()
+        {
+            Bitmap t = Static.HDR.ThumbnailBitmap;
+            int l = t.Width / 8, r = t.Width * 7 / 8, u = t.Height / 8, d = t.Height * 7 / 8;
+            Dictionary<string, Color> corners = new Dictionary<string, Color> { { "TL", t.GetPixel(l, u) }, { "TR", t.GetPixel(r, u) }, { "BR", t.GetPixel(r, d) }, { "BL", t.GetPixel(l, d) } };
+            return corners.OrderByDescending(c => Sum(c.Value)).First().Key;
+        }
+
+        /// <summary>
+        /// A white patch in the top left corner goes where each turn or flip takes it: rotating right or left
+        /// and flipping horizontally or vertically each leave it in a different corner.
+        /// </summary>
         [Fact]
-        public void RotateRightSwapsTheSize()
+        public void RotateAndFlipMoveTheImageTheirWay()
         {
             Window.Show(null, (form, dialogs) =>
             {
-                Window.Open(form, Exposures());
+                string file = Path.Combine(_Dir, "corner.png");
+                using (Bitmap bitmap = new Bitmap(160, 120, PixelFormat.Format24bppRgb))
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                    {
+                        g.Clear(Color.FromArgb(60, 60, 60));
+                        g.FillRectangle(Brushes.White, 0, 0, 40, 30);
+                    }
+                    bitmap.Save(file, ImageFormat.Png);
+                }
+                Window.Open(form, file);
+                Assert.Equal("TL", BrightCorner());
 
                 Call(form, "_RotateRightItem_ItemClick", null, null);
-
                 Assert.Equal(new Size(120, 160), Static.HDR.Size);
+                Assert.Equal("TR", BrightCorner());
+                Call(form, "_FlipVerticalItem_ItemClick", null, null);
+                Assert.Equal("BR", BrightCorner());
+                Call(form, "_FlipHorizontalItem_ItemClick", null, null);
+                Assert.Equal("BL", BrightCorner());
+                Call(form, "_RotateLeftItem_ItemClick", null, null);
+                Assert.Equal(new Size(160, 120), Static.HDR.Size);
+                Assert.Equal("BR", BrightCorner());
             });
         }
 
@@ -208,9 +315,7 @@ namespace WELLEVIK.Tests
         {
             Window.Show(null, (form, dialogs) =>
             {
-                string editor = Path.Combine(_Dir, "editor.sh"), record = Path.Combine(_Dir, "editor.txt"), output = Path.Combine(_Dir, "cmd.tif");
-                File.WriteAllText(editor, "#!/bin/sh\necho \"$1\" > '" + record + "'\n");
-                CoreTests.Run("chmod", "+x \"" + editor + "\"");
+                string record = Path.Combine(_Dir, "editor.txt"), output = Path.Combine(_Dir, "cmd.tif"), editor = Editor(_Dir, record);
                 string[] files = Exposures();
                 Program.Args = new List<string> { "-tiff16", "-x2", "-dramatic", "-o", output, "-ee", editor, files[0], files[1], files[2] };
 
@@ -223,9 +328,7 @@ namespace WELLEVIK.Tests
                 int bits;
                 using (Tiff tiff = ReadTiff(output, out bits))
                     Assert.Equal(16, bits);
-                for (int i = 0; i < 100 && !File.Exists(record); i++)
-                    System.Threading.Thread.Sleep(50);
-                Assert.Equal(output, File.ReadAllText(record).Trim());
+                Assert.Equal(output, Recorded(record));
             });
         }
 
@@ -276,7 +379,8 @@ namespace WELLEVIK.Tests
         }
 
         /// <summary>
-        /// A linear DNG (three 16-bit samples per pixel), developed by dcraw into the chosen colour space.
+        /// A linear DNG (three 16-bit samples per pixel) of a reddish ramp, brighter to the right, developed by dcraw
+        /// into the colour space of the settings: the same red is less saturated in the wider ProPhoto space.
         /// </summary>
         [Fact]
         public void RawIsDevelopedIntoTheSettingsColourSpace()
@@ -301,19 +405,27 @@ namespace WELLEVIK.Tests
                     byte[] line = new byte[64 * 6];
                     for (int y = 0; y < 48; y++)
                     {
-                        for (int x = 0; x < line.Length; x += 2)
-                            BitConverter.GetBytes((ushort)(x * 150 + y * 300)).CopyTo(line, x);
+                        for (int x = 0; x < 64; x++)
+                            for (int c = 0; c < 3; c++)
+                                BitConverter.GetBytes((ushort)((4000 + x * 800) / (c == 0 ? 1 : 3))).CopyTo(line, x * 6 + c * 2);
                         tiff.WriteScanline(line, y);
                     }
                 }
-                Settings.Default.RAWColorSpace = ColorSpace.ProPhoto;
+                Func<ColorSpace, float> saturation = space =>
+                {
+                    Settings.Default.RAWColorSpace = space;
+                    Window.Open(form, file);
+                    Assert.Equal(new Size(64, 48), Static.HDR.Size);
+                    Assert.Equal(ImageType.Tiff16Raw, MasterOf(form).ImageType);
+                    Bitmap thumbnail = Static.HDR.ThumbnailBitmap;
+                    Assert.True(Sum(thumbnail.GetPixel(thumbnail.Width - 4, 24)) > Sum(thumbnail.GetPixel(4, 24)) + 60, "brighter to the right");
+                    ColorRGB c = Static.HDR.GetWhiteColor(32, 24).Value;
+                    Assert.True(c.R > c.G && c.R > c.B, "red: " + c.R + " " + c.G + " " + c.B);
+                    return 1 - Math.Max(c.G, c.B) / c.R;
+                };
 
-                Window.Open(form, file);
-
-                Assert.Equal(new Size(64, 48), Static.HDR.Size);
-                Master master = MasterOf(form);
-                Assert.Equal(ImageType.Tiff16Raw, master.ImageType);
-                Assert.Equal(ICC.ProPhoto.Data, master.ColorProfileData);
+                float srgb = saturation(ColorSpace.sRGB), prophoto = saturation(ColorSpace.ProPhoto);
+                Assert.True(srgb > prophoto + 0.03f, "sRGB " + srgb + ", ProPhoto " + prophoto);
             });
         }
 
