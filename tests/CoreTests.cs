@@ -11,7 +11,8 @@ using Xunit;
 namespace WELLEVIK.Tests
 {
     /// <summary>
-    /// The core library's jobs the window tests don't reach the same way: command line, file types and EXIF.
+    /// The core library's jobs the window tests don't reach the same way: command line, file types, EXIF, and the
+    /// calls with no window of their own (job 40): hue curve resampling and image sharpening.
     /// </summary>
     public class CoreTests
     {
@@ -112,6 +113,71 @@ namespace WELLEVIK.Tests
                 Assert.Equal((125UL << 32) + 1, e.ExposureTime.Value);
             }
             Assert.Equal("1/125", exif.ExposureTime.ToString());
+        }
+
+        /// <summary>
+        /// Hue chart points become triangular bumps over the hue circle, resampled to 360 values.
+        /// </summary>
+        [Fact]
+        public void ResampleTurnsHuePointsIntoBumpsAroundTheCircle()
+        {
+            // Radius 50 spreads a point over 51 * 180 / 101 = 90 degrees on either side.
+            float[] hues = new float[360];
+            ResamplingService.Resample(new List<PointLCH> { new PointLCH(180, 50f, 50) }, hues);
+            Assert.Equal(50f, hues[180], 1);
+            Assert.True(hues[120] < hues[150] && hues[150] < hues[180]);
+            Assert.True(Math.Abs(hues[150] - hues[210]) < 1.5f);
+            Assert.All(new[] { 0, 85, 275, 359 }, h => Assert.Equal(0f, hues[h]));
+
+            // A point near 0 reaches past it to the end of the circle.
+            ResamplingService.Resample(new List<PointLCH> { new PointLCH(10, -40f, 20) }, hues);
+            Assert.Equal(-40f, hues[10], 1);
+            Assert.True(hues[350] < -10);
+            Assert.Equal(0f, hues[60]);
+            Assert.Equal(0f, hues[320]);
+        }
+
+        /// <summary>
+        /// Sharpening steepens an edge (a dip before it, a peak after it) and leaves flat areas alone; GetImage
+        /// cuts out its configuration's crop, each channel sharpened when asked.
+        /// </summary>
+        [Fact]
+        public void SharpenSteepensEdgesAndGetImageCropsAndSharpens()
+        {
+            byte[,] plane = new byte[20, 20];
+            for (int y = 0; y < 20; y++)
+                for (int x = 0; x < 20; x++)
+                    plane[y, x] = (byte)(x < 10 ? 100 : 150);
+            byte[,] sharp = ImageEx.Sharpen(plane, 20, 20, 1f);
+            for (int y = 0; y < 20; y++)
+            {
+                Assert.True(sharp[y, 9] < 100 && sharp[y, 10] > 150);
+                Assert.Equal(100, sharp[y, 0]);
+                Assert.Equal(150, sharp[y, 19]);
+            }
+
+            Color left = Color.FromArgb(100, 60, 30), right = Color.FromArgb(150, 110, 80);
+            using (Bitmap source = new Bitmap(40, 30, PixelFormat.Format24bppRgb))
+            {
+                using (Graphics g = Graphics.FromImage(source))
+                using (SolidBrush brush = new SolidBrush(right))
+                {
+                    g.Clear(left);
+                    g.FillRectangle(brush, 20, 0, 20, 30);
+                }
+                Configuration crop = new Configuration { Crop = new Rectangle(10, 5, 20, 10) };
+                using (Bitmap plain = ImageEx.GetImage(source, crop, false))
+                using (Bitmap sharpened = ImageEx.GetImage(source, crop, true))
+                {
+                    Assert.Equal(new Size(20, 10), plain.Size);
+                    Assert.Equal(left.ToArgb(), plain.GetPixel(9, 5).ToArgb());
+                    Assert.Equal(right.ToArgb(), plain.GetPixel(10, 5).ToArgb());
+                    Color dip = sharpened.GetPixel(9, 5), peak = sharpened.GetPixel(10, 5);
+                    Assert.True(dip.R < left.R && dip.G < left.G && dip.B < left.B, "dip " + dip);
+                    Assert.True(peak.R > right.R && peak.G > right.G && peak.B > right.B, "peak " + peak);
+                    Assert.Equal(right.ToArgb(), sharpened.GetPixel(19, 5).ToArgb());
+                }
+            }
         }
     }
 }
