@@ -123,6 +123,8 @@ namespace WELLEVIK.Tests
                                 Assert.NotNull(Static.HDR);
                             }
                             body(form, dialogs);
+                            if (dialogs.Error != null)
+                                ExceptionDispatchInfo.Capture(dialogs.Error).Throw();
                         }
                         finally
                         {
@@ -346,21 +348,28 @@ namespace WELLEVIK.Tests
     }
 
     /// <summary>
-    /// Answers the modal windows from a timer on the window thread: the load dialog with OK, the progress box with
-    /// Cancel when asked, text dialogs with the queued names (Cancel when none is left), Mono's file dialogs with the
-    /// queued paths, the update dialog with UpdateAnswer (its text is kept), message boxes with No when they ask,
-    /// otherwise by closing them (their captions are kept).
+    /// Answers the modal windows from a timer on the window thread: the progress box with Cancel when asked, Mono's
+    /// file dialogs with the queued paths (the name each offered is kept), message boxes with No when they ask,
+    /// otherwise by closing them (their captions and texts are kept), any other dialog with the next queued answer
+    /// when there is one, else the load dialog with OK, text dialogs with the queued names (Cancel when none is
+    /// left) and the update dialog with UpdateAnswer (its text is kept).
     /// </summary>
     internal sealed class Dialogs : IDisposable
     {
         public readonly Queue<string> Names = new Queue<string>();
         public readonly Queue<string> Files = new Queue<string>();
         public readonly List<string> Boxes = new List<string>();
+        public readonly List<string> Texts = new List<string>();
+        public readonly List<string> Offered = new List<string>();
+        public readonly Queue<Action<Form>> Answers = new Queue<Action<Form>>();
         public readonly List<string> Updates = new List<string>();
         public DialogResult UpdateAnswer = DialogResult.Cancel;
         public bool Cancel;
+        public Exception Error;
         public int Prompts;
         private readonly System.Windows.Forms.Timer _Timer = new System.Windows.Forms.Timer { Interval = 20 };
+        private readonly List<Form> _Answering = new List<Form>();
+        private readonly Dictionary<Form, DateTime> _Shown = new Dictionary<Form, DateTime>();
 
         public Dialogs()
         {
@@ -383,9 +392,34 @@ namespace WELLEVIK.Tests
             }
             // Mono shows a file dialog's form again without clearing its DialogResult.
             bool file = dialog.GetType().FullName.Contains("CommonDialog");
-            if (!dialog.Modal || dialog.DialogResult != DialogResult.None && !file)
+            if (!dialog.Modal || dialog.DialogResult != DialogResult.None && !file || this._Answering.Contains(dialog))
                 return;
-            if (dialog is LoadImage)
+            bool box = dialog.GetType().Name == "MessageBoxForm";
+            if (this.Answers.Count > 0 && !file && !box)
+            {
+                // The answer runs after the tick, so that dialogs it opens are answered too (Mono's timer doesn't
+                // tick again while its handler runs); its own dialog is left alone meanwhile. An answer that fails
+                // cancels its dialog and keeps the error for Window.Show.
+                Action<Form> answer = this.Answers.Dequeue();
+                this._Answering.Add(dialog);
+                dialog.BeginInvoke((Action)(() =>
+                {
+                    try
+                    {
+                        answer(dialog);
+                    }
+                    catch (Exception ex)
+                    {
+                        this.Error = this.Error ?? ex;
+                        dialog.DialogResult = DialogResult.Cancel;
+                    }
+                    finally
+                    {
+                        this._Answering.Remove(dialog);
+                    }
+                }));
+            }
+            else if (dialog is LoadImage)
                 dialog.DialogResult = DialogResult.OK;
             else if (dialog is TextEditDialog)
             {
@@ -403,9 +437,10 @@ namespace WELLEVIK.Tests
                 this.Updates.Add(string.Join("\n", Window.AllControls(dialog).OfType<TextBoxBase>().Select(t => t.Text)));
                 dialog.DialogResult = this.UpdateAnswer;
             }
-            else if (dialog.GetType().Name == "MessageBoxForm")
+            else if (box)
             {
                 this.Boxes.Add(dialog.Text);
+                this.Texts.Add(Window.Get<string>(dialog, "msgbox_text"));
                 Button no = Window.AllControls(dialog).OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.No || b.Text.Replace("&", "") == "No");
                 if (no != null)
                     no.PerformClick();
@@ -414,8 +449,18 @@ namespace WELLEVIK.Tests
             }
             else if (file && this.Files.Count > 0)
             {
-                // Mono's file dialog: the file name box, then Save or Open.
-                Window.AllControls(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = this.Files.Dequeue();
+                // Mono's file dialog makes thumbnails of the images in its folder on a thread of its own, which
+                // deadlocks with closing the dialog while it works: the dialog is answered after half a second.
+                DateTime shown;
+                if (!this._Shown.TryGetValue(dialog, out shown))
+                    this._Shown[dialog] = shown = DateTime.Now;
+                if (DateTime.Now < shown.AddMilliseconds(500))
+                    return;
+                this._Shown.Remove(dialog);
+                // The file name box, then Save or Open.
+                ComboBox name = Window.AllControls(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                this.Offered.Add(name.Text);
+                name.Text = this.Files.Dequeue();
                 Window.AllControls(dialog).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
             }
         }

@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraBars;
+using DevExpress.XtraEditors;
+using WELLEVIK.GUI;
+using Xunit;
+using static WELLEVIK.Tests.Window;
+
+namespace WELLEVIK.Tests
+{
+    /// <summary>
+    /// The main window's jobs that go through its dialogs (jobs 2, 6, 10, 12, 13, 38, 39): each dialog is answered
+    /// through its own controls while the window's own handler waits for it.
+    /// </summary>
+    public class DialogTests : IDisposable
+    {
+        private readonly string _Dir = CoreTests.TempDir();
+
+        public void Dispose()
+        {
+            Window.Reset();
+        }
+
+        /// <summary>
+        /// Presses the dialog's button that gives result.
+        /// </summary>
+        private static void Press(Form dialog, DialogResult result)
+        {
+            AllControls(dialog).OfType<Button>().First(b => b.DialogResult == result).PerformClick();
+        }
+
+        /// <summary>
+        /// The licence check of the first tick with the engine unregistered: the answer is written to code.txt
+        /// without dashes, the key is refused and the dialog comes back; Cancel then closes the window.
+        /// </summary>
+        [Fact]
+        public void LicenceKeyIsStoredRefusedAndCancelClosesTheWindow()
+        {
+            string code = Program.AppDataPath + "\\code.txt";
+            Window.Show(null, (form, dialogs) =>
+            {
+                dialogs.Answers.Enqueue(d =>
+                {
+                    Assert.IsType<RegistrationDialog>(d);
+                    List<TextBox> boxes = AllControls(d).OfType<TextBox>().ToList();
+                    boxes[0].Text = "Ann Smith";
+                    boxes[1].Text = "AB12-CD34-EF56";
+                    Press(d, DialogResult.OK);
+                });
+                dialogs.Answers.Enqueue(d => Press(d, DialogResult.Cancel));
+
+                Call(form, "timer2_Tick", null, EventArgs.Empty);
+
+                Assert.Equal(new[] { "Ann Smith", "AB12CD34EF56" }, File.ReadAllLines(code));
+                Assert.Equal(new[] { Language.Current.RegistrationLabel }, dialogs.Boxes);
+                Assert.Equal(new[] { Language.Current.InvalidLicenseKeyMessage }, dialogs.Texts);
+                Assert.Empty(dialogs.Answers);
+                Assert.True(form.IsDisposed);
+                Assert.Null(Program.User);
+            });
+        }
+
+        /// <summary>
+        /// The Load images dialog: its size reduction reaches the merge, alignment and deghosting are off for a
+        /// single file, and for an HDR file a colour profile is added (listed and saved) and removed again.
+        /// </summary>
+        [Fact]
+        public void LoadImagesOptionsReachTheMergeAndProfilesAreAddedAndRemoved()
+        {
+            string[] files = { MasterTests.Exposure(_Dir, "a.jpg", 0.5f), MasterTests.Exposure(_Dir, "b.jpg", 1f), MasterTests.Exposure(_Dir, "c.jpg", 2f) };
+            string icc = Path.Combine(_Dir, "Mine.icc"), hdr = Path.Combine(_Dir, "x.hdr");
+            File.WriteAllBytes(icc, ICC.AdobeRGB.Data);
+            File.WriteAllText(hdr, "");
+            Window.Show(null, (form, dialogs) =>
+            {
+                dialogs.Answers.Enqueue(d =>
+                {
+                    Get<SpinEdit>(d, "Resize").Value = 2;
+                    Press(d, DialogResult.OK);
+                });
+                Window.Open(form, files);
+                Assert.Equal(new Size(80, 60), Static.HDR.Size);
+
+                List<object> single = null;
+                dialogs.Answers.Enqueue(d =>
+                {
+                    CheckEdit align = Get<CheckEdit>(d, "Alignment"), deghost = Get<CheckEdit>(d, "Deghosting");
+                    single = new List<object> { align.Enabled, align.Checked, deghost.Enabled, deghost.Checked, Get<SpinEdit>(d, "Resize").Value };
+                    Press(d, DialogResult.Cancel);
+                });
+                Window.Open(form, files[1]);
+                Assert.Equal(new List<object> { false, false, false, false, 2m }, single);
+
+                List<string> listed = null, after = null, saved = null;
+                dialogs.Answers.Enqueue(d =>
+                {
+                    ComboBoxEdit profiles = Get<ComboBoxEdit>(d, "_ColorProfile");
+                    ComboBox list = AllControls(profiles).OfType<ComboBox>().Single();
+                    Func<string, Button> side = arrow => AllControls(profiles).OfType<Button>().Single(b => b.Text == arrow);
+                    dialogs.Files.Enqueue(icc);
+                    side("\u25B2").PerformClick();
+                    listed = list.Items.Cast<object>().Select(p => p.ToString()).ToList();
+                    saved = Settings.Load().ColorProfiles.ToList();
+                    profiles.SelectedIndex = 3;
+                    side("\u25BC").PerformClick();
+                    after = list.Items.Cast<object>().Select(p => p.ToString()).ToList();
+                    Press(d, DialogResult.Cancel);
+                });
+                Window.Open(form, hdr);
+
+                Assert.Equal(new[] { ICC.sRGB_IEC61966_2_1.ToString(), ICC.AdobeRGB.ToString(), ICC.ProPhoto.ToString(), "Mine" }, listed);
+                Assert.Equal(new[] { icc }, saved);
+                Assert.Equal(listed.Take(3), after);
+                Assert.Empty(Settings.Load().ColorProfiles);
+                Assert.Empty(ICC.Profiles);
+            });
+        }
+
+        /// <summary>
+        /// Save As proposes "-HDR" for a new result from one file, writes the format and options chosen in its
+        /// dialogs, names the file in the title and opens the next time in the folder saved to.
+        /// </summary>
+        [Fact]
+        public void SaveAsWritesTheChosenFormatAndRemembersNameAndFolder()
+        {
+            Window.Show(null, (form, dialogs) =>
+            {
+                Window.Open(form, MasterTests.Exposure(_Dir, "b.jpg", 1f));
+                string tif = Path.Combine(_Dir, "out.tif"), jpg = Path.Combine(_Dir, "out.jpg");
+                dialogs.Files.Enqueue(tif);
+                dialogs.Answers.Enqueue(d =>
+                {
+                    AllControls(d).OfType<RadioButton>().Single(r => r.Text == "TIFF 8 bit").Checked = true;
+                    Press(d, DialogResult.OK);
+                });
+
+                Call(form, "_SaveAsItem_ItemClick", null, null);
+
+                int bits;
+                using (BitMiracle.LibTiff.Classic.Tiff tiff = MasterTests.ReadTiff(tif, out bits))
+                    Assert.Equal(8, bits);
+                Assert.Equal(Program.Name + " - " + tif, form.Text);
+
+                // JPEG at "Low" quality (50).
+                dialogs.Files.Enqueue(jpg);
+                dialogs.Answers.Enqueue(d =>
+                {
+                    AllControls(d).OfType<ComboBox>().Single().SelectedIndex = 3;
+                    Press(d, DialogResult.OK);
+                });
+                Call(form, "_SaveAsItem_ItemClick", null, null);
+
+                Assert.Equal(new[] { "b-HDR", "out" }, dialogs.Offered);
+                Assert.Equal(_Dir, Get<SaveFileDialog>(form, "_SaveFileDialog").InitialDirectory);
+                Assert.Equal(16, MasterTests.FirstQuantizer(jpg));
+                Assert.Equal(Program.Name + " - " + jpg, form.Text);
+            });
+        }
+
+        /// <summary>
+        /// Export with no editor set asks for the editor first (the setting and the tooltip take it), then writes
+        /// a 16-bit TIFF and starts the editor with its path.
+        /// </summary>
+        [Fact]
+        public void ExportAsksForTheEditorAndOpensTheTiffInIt()
+        {
+            Window.Show(null, (form, dialogs) =>
+            {
+                Window.Open(form, MasterTests.Exposure(_Dir, "b.jpg", 1f));
+                string record = Path.Combine(_Dir, "editor.txt"), editor = MasterTests.Editor(_Dir, record), export = Path.Combine(_Dir, "export.tif");
+                Settings.Default.ExternalEditorPatch = null;
+                dialogs.Files.Enqueue(editor);
+                dialogs.Files.Enqueue(export);
+
+                Call(form, "_ExportImageItem_ItemClick", null, null);
+
+                Assert.Equal(editor, Settings.Load().ExternalEditorPatch);
+                SuperToolTip tip = Get<BarButtonItem>(form, "_ExportImageItem").SuperTip;
+                Assert.Equal("editor", tip.Items.OfType<ToolTipItem>().Single(i => i.GetType() == typeof(ToolTipItem)).Text);
+                int bits;
+                using (BitMiracle.LibTiff.Classic.Tiff tiff = MasterTests.ReadTiff(export, out bits))
+                    Assert.Equal(16, bits);
+                Assert.Equal(export, MasterTests.Recorded(record));
+                Assert.Empty(dialogs.Boxes);
+            });
+        }
+
+        /// <summary>
+        /// The About box names the version and the registered user.
+        /// </summary>
+        [Fact]
+        public void AboutShowsTheVersionAndTheRegisteredUser()
+        {
+            Window.Show(null, (form, dialogs) =>
+            {
+                Program.User = "Ann Smith";
+                string text = null;
+                dialogs.Answers.Enqueue(d =>
+                {
+                    text = string.Join("\n", AllControls(d).OfType<Label>().Select(l => l.Text));
+                    Press(d, DialogResult.OK);
+                });
+
+                Call(form, "_AboutItem_ItemClick", null, null);
+
+                Assert.Contains(typeof(MainForm).Assembly.GetName().Version.ToString(3), text);
+                Assert.Contains(Language.Current.RegisteredToText + " Ann Smith", text);
+            });
+        }
+
+        /// <summary>
+        /// The mail icon starts the mailto: address; where nothing can open it, a box titled "MailTo" says so.
+        /// Mono first tries an address as a program in the working directory, so a script of that name there
+        /// stands in for the mail program.
+        /// </summary>
+        [Fact]
+        public void MailIconStartsTheMailtoAddressOrReportsTheFailure()
+        {
+            string cwd = Environment.CurrentDirectory, record = Path.Combine(_Dir, "mail.txt");
+            string mailer = Path.Combine(_Dir, "mailto:support@photo-tool.example?subject=BRIVAVIK-HDR Pro");
+            File.WriteAllText(mailer, "#!/bin/sh\necho started > '" + record + "'\n");
+            CoreTests.Run("chmod", "+x \"" + mailer + "\"");
+            Window.Show(null, (form, dialogs) =>
+            {
+                try
+                {
+                    Environment.CurrentDirectory = _Dir;
+                    Call(form, "barButtonItem1_ItemClick", null, null);
+                    Assert.Equal("started", MasterTests.Recorded(record));
+                    Assert.Empty(dialogs.Boxes);
+
+                    File.Delete(mailer);
+                    Call(form, "barButtonItem1_ItemClick", null, null);
+                    Assert.Equal(new[] { "MailTo" }, dialogs.Boxes);
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = cwd;
+                }
+            });
+        }
+    }
+}
