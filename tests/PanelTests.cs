@@ -213,6 +213,40 @@ namespace WELLEVIK.Tests
             });
         }
 
+        /// <summary>
+        /// Update stores the current values in the highlighted built-in preset (which may then be restored);
+        /// Restore brings back its defaults.
+        /// </summary>
+        [Fact]
+        public void UpdatedPresetKeepsTheNewValuesUntilRestored()
+        {
+            Window.Show(Scene(), (form, dialogs) =>
+            {
+                Presets presets = Get<Presets>(form, "_PresetsPanel");
+                BarButtonItem restore = Get<BarButtonItem>(presets, "_RestorePresetItemB");
+                float contrast = Parameters.Dramatic.Contrast;
+                Call(presets.GetPreset(Parameters.Dramatic), "OnMouseClick", Left);
+                Slide(Bound(Get<LightPanel>(form, "light1"), "Contrast"), 35);
+                Assert.False(restore.Enabled);
+
+                Call(presets, "_UpdatePresetItemB_ItemClick", null, null);
+
+                Parameters updated = Parameters.PresetsList.Single(p => p.Name == "Dramatic");
+                Assert.Equal(35, updated.Contrast);
+                Assert.True(updated.Modify);
+                Assert.Same(presets.GetPreset(updated), Preset.Current);
+                Assert.True(restore.Enabled);
+
+                Call(presets, "_RestorePresetItemB_ItemClick", null, null);
+
+                Parameters restored = Parameters.PresetsList.Single(p => p.Name == "Dramatic");
+                Assert.Equal(contrast, restored.Contrast);
+                Assert.False(restored.Modify);
+                Assert.Equal(contrast, Parameters.Current.Contrast);
+                Assert.False(restore.Enabled);
+            });
+        }
+
         [Fact]
         public void UndoAndRedoStepThroughTheHistoryAndANewEditDropsTheRedoSteps()
         {
