@@ -455,7 +455,8 @@ namespace WELLEVIK.Tests
 
         /// <summary>
         /// The histogram panel's picture (Static.UpdateHistogram into HistogramBitmap, redrawn with the preview): its
-        /// tallest column is the dark grey that fills three quarters of the image, and it moves up with Brightness.
+        /// tallest column is the rendered dark grey that fills three quarters of the image, wherever Brightness
+        /// takes it.
         /// </summary>
         [Fact]
         public void HistogramShowsTheRenderedTones()
@@ -472,13 +473,14 @@ namespace WELLEVIK.Tests
                 {
                     Open(image, new Size(360, 200), Parameters.Neutral);
                     Static.HistogramBitmap = null;
-                    _Panel.Render();
-                    Assert.InRange(Peak(), 39, 41);
+                    int dark = Pixel(_Panel.Render(), 300, 150).G;
+                    Assert.InRange(Peak(), dark - 2, dark + 2);
 
                     Parameters.Current.Brightness = 60;
                     Parameters.Current.Changed();
-                    _Panel.Render();
-                    Assert.True(Peak() > 60, "the dark tones move up");
+                    int brighter = Pixel(_Panel.Render(), 300, 150).G;
+                    Assert.True(brighter > dark + 20);
+                    Assert.InRange(Peak(), brighter - 2, brighter + 2);
                 }
             });
         }

@@ -155,9 +155,12 @@ namespace WELLEVIK.Tests
 
                 Assert.Equal(new Size(160, 120), Static.HDR.Size);
                 Assert.Empty(dialogs.Boxes);
+                // Seen without a preset's look (black point, local contrast), which would hide the dark pair.
+                Parameters.SetValues(Parameters.Neutral);
+                Static.HDR.UpdateThumbnail();
                 Bitmap merged = Static.HDR.ThumbnailBitmap;
                 Color[] seen = regions.Select(r => merged.GetPixel((r.Left + r.Width / 2) * merged.Width / 160, (r.Top + r.Height / 2) * merged.Height / 120)).ToArray();
-                Assert.True(Sum(seen[1]) > Sum(seen[0]) + 9, "dark pair " + seen[0] + " " + seen[1]);
+                Assert.True(Sum(seen[1]) > Sum(seen[0]) + 9, "dark pair (of " + string.Join(" ", seen.Select(Sum)) + ") " + seen[0] + " " + seen[1]);
                 Assert.True(Sum(seen[3]) > Sum(seen[2]) + 9, "bright pair " + seen[2] + " " + seen[3]);
             });
         }
