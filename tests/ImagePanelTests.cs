@@ -124,7 +124,7 @@ namespace WELLEVIK.Tests
             return bitmap.GetPixel(p.X, p.Y);
         }
 
-        static int Sum(Color c) { return c.R + c.G + c.B; }
+        internal static int Sum(Color c) { return c.R + c.G + c.B; }
 
         static void Near(Color expected, Color actual, int tolerance)
         {

@@ -118,11 +118,6 @@ namespace WELLEVIK.Tests
             return (int)Math.Round(255 * (v <= 0.0031308f ? 12.92f * v : 1.055f * Math.Pow(v, 1 / 2.4) - 0.055f));
         }
 
-        static int Sum(Color c)
-        {
-            return c.R + c.G + c.B;
-        }
-
         /// <summary>
         /// Three grey exposures, four times apart, of a scene of a dark pair (left), a bright pair and two mid-tones
         /// (strips on the right): the short one loses the dark pair to black, the others the bright pair to white.
@@ -160,8 +155,8 @@ namespace WELLEVIK.Tests
                 Static.HDR.UpdateThumbnail();
                 Bitmap merged = Static.HDR.ThumbnailBitmap;
                 Color[] seen = regions.Select(r => merged.GetPixel((r.Left + r.Width / 2) * merged.Width / 160, (r.Top + r.Height / 2) * merged.Height / 120)).ToArray();
-                Assert.True(Sum(seen[1]) > Sum(seen[0]) + 9, "dark pair (of " + string.Join(" ", seen.Select(Sum)) + ") " + seen[0] + " " + seen[1]);
-                Assert.True(Sum(seen[3]) > Sum(seen[2]) + 9, "bright pair " + seen[2] + " " + seen[3]);
+                Assert.True(ImagePanelTests.Sum(seen[1]) > ImagePanelTests.Sum(seen[0]) + 9, "dark pair (of " + string.Join(" ", seen.Select(ImagePanelTests.Sum)) + ") " + seen[0] + " " + seen[1]);
+                Assert.True(ImagePanelTests.Sum(seen[3]) > ImagePanelTests.Sum(seen[2]) + 9, "bright pair " + seen[2] + " " + seen[3]);
             });
         }
 
@@ -260,7 +255,7 @@ namespace WELLEVIK.Tests
             Bitmap t = Static.HDR.ThumbnailBitmap;
             int l = t.Width / 8, r = t.Width * 7 / 8, u = t.Height / 8, d = t.Height * 7 / 8;
             Dictionary<string, Color> corners = new Dictionary<string, Color> { { "TL", t.GetPixel(l, u) }, { "TR", t.GetPixel(r, u) }, { "BR", t.GetPixel(r, d) }, { "BL", t.GetPixel(l, d) } };
-            return corners.OrderByDescending(c => Sum(c.Value)).First().Key;
+            return corners.OrderByDescending(c => ImagePanelTests.Sum(c.Value)).First().Key;
         }
 
         /// <summary>
@@ -421,7 +416,7 @@ namespace WELLEVIK.Tests
                     Assert.Equal(new Size(64, 48), Static.HDR.Size);
                     Assert.Equal(ImageType.Tiff16Raw, MasterOf(form).ImageType);
                     Bitmap thumbnail = Static.HDR.ThumbnailBitmap;
-                    Assert.True(Sum(thumbnail.GetPixel(thumbnail.Width - 4, 24)) > Sum(thumbnail.GetPixel(4, 24)) + 60, "brighter to the right");
+                    Assert.True(ImagePanelTests.Sum(thumbnail.GetPixel(thumbnail.Width - 4, 24)) > ImagePanelTests.Sum(thumbnail.GetPixel(4, 24)) + 60, "brighter to the right");
                     ColorRGB c = Static.HDR.GetWhiteColor(32, 24).Value;
                     Assert.True(c.R > c.G && c.R > c.B, "red: " + c.R + " " + c.G + " " + c.B);
                     return 1 - Math.Max(c.G, c.B) / c.R;
