@@ -298,6 +298,17 @@ namespace WELLEVIK.Tests
                 Assert.Equal(Parameters.Default.Contrast, Parameters.Current.Contrast);
                 Assert.Equal("Contrast: set default", HistoryTexts(form).Last());
 
+                // A number typed into the box and confirmed with Return is recorded as a drag is, so Save has it.
+                ParameterChartControl brightness = Bound(light, "Brightness");
+                SpinEdit box = Get<SpinEdit>(brightness, "_TextEdit");
+                box.Focus();
+                box.SelectAll();
+                box.SendKey(new KeyPressEventArgs('4'));
+                box.SendKey(new KeyPressEventArgs('0'));
+                Call(brightness, "_TextEdit_KeyDown", box, new KeyEventArgs(Keys.Return));
+                Assert.Equal("Brightness: 40", HistoryTexts(form).Last());
+                Assert.Equal(40, Static.CurrentParameters.Brightness);
+
                 // With a local mask selected the sliders edit the mask; the hue charts are off.
                 Call(Get<Masks>(form, "_MasksPanel"), "_NewMaskItem_ItemClick", null, null);
                 Parameters mask = Parameters.Source;

@@ -902,6 +902,8 @@ namespace WELLEVIK.GUI
 
         private void _TextEdit_Enter(object sender, EventArgs e)
         {
+            // Baseline for VParameterChanged when the box is left, as on entering the slider.
+            _Value = _TrackBar.Value;
             _TextEdit.SelectAll();
         }
 
@@ -916,6 +918,10 @@ namespace WELLEVIK.GUI
         private void _TextEdit_Leave(object sender, EventArgs e)
         {
             _TextEdit.Select(0, 0);
+            // A value confirmed in the box (Return moves the focus to the slider) is recorded as a drag is; the
+            // comparison reads the box's value, which takes in the typed text first.
+            _TextEdit_ValueChanged(sender, e);
+            VParameterChanged();
         }
 
         bool k;
