@@ -36,6 +36,7 @@ namespace WELLEVIK.Tests
             File.Delete(AppData("Layout3.xml"));
             File.Delete(AppData("Settings.xml"));
             Point curves = new Point(321, 234);
+            Rectangle bounds = new Rectangle(100, 60, 1200, 800);
             Size size = Size.Empty;
 
             Window.Show(null, (form, dialogs) =>
@@ -49,6 +50,9 @@ namespace WELLEVIK.Tests
                 Get<DockPanel>(form, "CurvesPanel").FloatLocation = curves;
                 Get<DockPanel>(form, "panelContainer3").ActiveChild = Get<DockPanel>(form, "HistoryPanel");
 
+                form.WindowState = FormWindowState.Normal;
+                form.Bounds = bounds;
+                Pump(100);
                 size = Get<Size>(form, "_Size");
                 form.Close();
                 Assert.True(form.IsDisposed);
@@ -60,6 +64,8 @@ namespace WELLEVIK.Tests
             Window.Show(null, (form, dialogs) =>
             {
                 Assert.Equal(size, Settings.Load().WindowSize);
+                // The next start comes back where the window was, at its size.
+                Assert.Equal(bounds, form.Bounds);
                 Assert.Equal(curves, Get<DockPanel>(form, "CurvesPanel").FloatLocation);
                 Assert.Same(Get<DockPanel>(form, "HistoryPanel"), Get<DockPanel>(form, "panelContainer3").ActiveChild);
             });
@@ -134,7 +140,7 @@ namespace WELLEVIK.Tests
         }
 
         [Fact]
-        public void SecondStartHandsItsArgumentsToTheRunningWindowAndEnds()
+        public unsafe void SecondStartHandsItsArgumentsToTheRunningWindowAndEnds()
         {
             string dir = CoreTests.TempDir();
             CoreTests.CameraJpeg(dir, "a.jpg");
@@ -142,8 +148,21 @@ namespace WELLEVIK.Tests
 
             Window.Show(null, (form, dialogs) =>
             {
-                // The licence check, unhooked here, starts timer3.
-                Get<System.Windows.Forms.Timer>(form, "timer3").Start();
+                // The licence check starts timer3 once the engine reports a registration, set in memory for this call.
+                File.WriteAllLines(AppData("code.txt"), new[] { "Ann Smith", "AB12CD34EF56" });
+                StatusOperation* status;
+                HDREngine.GetStatusPointer(&status);
+                status->Registered = 1;
+                try
+                {
+                    Call(form, "timer2_Tick", null, EventArgs.Empty);
+                }
+                finally
+                {
+                    status->Registered = 0;
+                }
+                Assert.Empty(dialogs.Boxes);
+                Assert.Equal("Ann Smith", Program.User);
                 using (Process second = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Program.Path, "WELLEVIK.exe") + "\" -x2 a.jpg") { WorkingDirectory = dir, UseShellExecute = false }))
                 {
                     bool ended = second.WaitForExit(30000);

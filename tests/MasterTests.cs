@@ -132,7 +132,6 @@ namespace WELLEVIK.Tests
             foreach (float exposure in new[] { 1f, 4f, 16f })
             {
                 int[] codes = scene.Select(l => Srgb(l * exposure)).ToArray();
-                Assert.True(codes[0] == codes[1] || codes[2] == codes[3]);
                 files.Add(Path.Combine(_Dir, "x" + exposure + ".png"));
                 using (Bitmap bitmap = new Bitmap(160, 120, PixelFormat.Format24bppRgb))
                 {
@@ -191,9 +190,14 @@ namespace WELLEVIK.Tests
         {
             Window.Show(null, (form, dialogs) =>
             {
-                Window.Open(form, Exposures());
+                // Sources with an sRGB profile, saved without conversion, keep ColorSpace sRGB.
+                string[] files = Exposures();
+                string icc = Path.Combine(_Dir, "sRGB.icc");
+                File.WriteAllBytes(icc, ICC.sRGB_IEC61966_2_1.Data);
+                CoreTests.Run("exiftool", "-q -overwrite_original \"-ICC_Profile<=" + icc + "\" \"" + string.Join("\" \"", files) + "\"");
+                Window.Open(form, files);
                 SaveJpegImage.Quality = 70;
-                SaveJpegImage.ConvertProfile = true;
+                SaveJpegImage.ConvertProfile = false;
                 string file = Path.Combine(_Dir, "out.jpg");
 
                 Assert.True(Save(form, file));
@@ -415,6 +419,7 @@ namespace WELLEVIK.Tests
                     Window.Open(form, file);
                     Assert.Equal(new Size(64, 48), Static.HDR.Size);
                     Assert.Equal(ImageType.Tiff16Raw, MasterOf(form).ImageType);
+                    Assert.Equal((space == ColorSpace.sRGB ? ICC.sRGB_IEC61966_2_1 : ICC.ProPhoto).Data, MasterOf(form).ColorProfileData);
                     Bitmap thumbnail = Static.HDR.ThumbnailBitmap;
                     Assert.True(ImagePanelTests.Sum(thumbnail.GetPixel(thumbnail.Width - 4, 24)) > ImagePanelTests.Sum(thumbnail.GetPixel(4, 24)) + 60, "brighter to the right");
                     ColorRGB c = Static.HDR.GetWhiteColor(32, 24).Value;

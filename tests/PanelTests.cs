@@ -224,7 +224,7 @@ namespace WELLEVIK.Tests
             {
                 Presets presets = Get<Presets>(form, "_PresetsPanel");
                 BarButtonItem restore = Get<BarButtonItem>(presets, "_RestorePresetItemB");
-                float contrast = Parameters.Dramatic.Contrast;
+                float contrast = Parameters.Dramatic.Contrast, highlights = Parameters.Dramatic.Highlights;
                 Call(presets.GetPreset(Parameters.Dramatic), "OnMouseClick", Left);
                 Slide(Bound(Get<LightPanel>(form, "light1"), "Contrast"), 35);
                 Assert.False(restore.Enabled);
@@ -240,9 +240,9 @@ namespace WELLEVIK.Tests
                 Call(presets, "_RestorePresetItemB_ItemClick", null, null);
 
                 Parameters restored = Parameters.PresetsList.Single(p => p.Name == "Dramatic");
-                Assert.Equal(contrast, restored.Contrast);
+                Assert.Equal(new[] { contrast, highlights }, new[] { restored.Contrast, restored.Highlights });
                 Assert.False(restored.Modify);
-                Assert.Equal(contrast, Parameters.Current.Contrast);
+                Assert.Equal(new[] { contrast, highlights }, new[] { Parameters.Current.Contrast, Parameters.Current.Highlights });
                 Assert.False(restore.Enabled);
             });
         }
@@ -317,6 +317,7 @@ namespace WELLEVIK.Tests
                 Assert.Equal(-30, mask.Contrast);
                 Assert.Equal(Parameters.Default.Contrast, Parameters.Current.Contrast);
                 Assert.False(((BrightnessControl)Bound(light, "Brightness")).ChartEnabled);
+                Assert.False(Bound(Get<ColorPanel>(form, "colorPanel1"), "ColorHue").ChartEnabled);
                 Assert.False(Get<VignettePanel>(form, "vignettePanel1").Enabled);
 
                 Call(Mask.BaseImage, "OnMouseClick", Left);
@@ -348,12 +349,29 @@ namespace WELLEVIK.Tests
             Window.Show(Scene(), (form, dialogs) =>
             {
                 // A yellow square: turned toward green, red falls and blue rises.
-                Color before = Preview(form, 1300, 900);
-                Slide(Bound(Get<ColorPanel>(form, "colorPanel1"), "ColorHue"), 60);
+                Color before = Preview(form, 1300, 900), cyan = Preview(form, 100, 1500);
+                ParameterChartControl hue = Bound(Get<ColorPanel>(form, "colorPanel1"), "ColorHue");
+                Slide(hue, 60);
                 Color after = Preview(form, 1300, 900);
 
                 Assert.Equal("Hue: 60", HistoryTexts(form).Last());
                 Assert.True(after.R < before.R - 30 && after.B > before.B + 20, before + " became " + after);
+
+                // A point raised on the chart at the yellow's hue (60) turns the yellow alone; undo takes it off the chart.
+                KeyDown(form, Keys.Control | Keys.Z);
+                Control chart = Get<Control>(hue, "_Panel");
+                Rectangle area = Get<Rectangle>(hue, "_Rectangle");
+                MouseEventArgs top = new MouseEventArgs(MouseButtons.Left, 1, area.X + 60 * (area.Width - 1) / 359, area.Y, 0);
+                Call(hue, "_Panel_MouseDown", chart, top);
+                Call(hue, "_Panel_MouseUp", chart, top);
+                after = Preview(form, 1300, 900);
+
+                Assert.Equal("Hue: add point", HistoryTexts(form).Last());
+                Assert.True(Math.Abs(after.R - before.R) + Math.Abs(after.G - before.G) > 30, before + " became " + after);
+                Assert.Equal(cyan, Preview(form, 100, 1500));
+                KeyDown(form, Keys.Control | Keys.Z);
+                Assert.Empty(hue.Points);
+                Assert.Equal(before, Preview(form, 1300, 900));
             });
         }
 
