@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -66,8 +67,31 @@ namespace WELLEVIK.Tests
         }
 
         /// <summary>
-        /// The Load images dialog: its size reduction reaches the merge, alignment and deghosting are off for a
-        /// single file, and for an HDR file a colour profile is added (listed and saved) and removed again.
+        /// Flat saturated red, green, blue and yellow patches on grey, exposed by a linear factor, as a PNG.
+        /// </summary>
+        static string Patches(string dir, string name, float factor)
+        {
+            string file = Path.Combine(dir, name);
+            Func<float, float, float, Color> code = (r, g, b) => Color.FromArgb(MasterTests.Srgb(r * factor), MasterTests.Srgb(g * factor), MasterTests.Srgb(b * factor));
+            Color[] patches = { code(1, 0, 0), code(0, 1, 0), code(0, 0, 1), code(1, 1, 0) };
+            using (Bitmap bitmap = new Bitmap(160, 120, PixelFormat.Format24bppRgb))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    g.Clear(code(0.2f, 0.2f, 0.2f));
+                    for (int i = 0; i < patches.Length; i++)
+                        using (SolidBrush brush = new SolidBrush(patches[i]))
+                            g.FillRectangle(brush, 8 + i * 38, 30, 30, 60);
+                }
+                bitmap.Save(file, ImageFormat.Png);
+            }
+            return file;
+        }
+
+        /// <summary>
+        /// The Load images dialog: its size reduction reaches the merge, alignment and deghosting are on for several
+        /// files (an unshifted bracket whose saturated patches clip keeps its whole size) and off for a single file,
+        /// and for an HDR file a colour profile is added (listed and saved) and removed again.
         /// </summary>
         [Fact]
         public void LoadImagesOptionsReachTheMergeAndProfilesAreAddedAndRemoved()
@@ -78,6 +102,17 @@ namespace WELLEVIK.Tests
             File.WriteAllText(hdr, "");
             Window.Show(null, (form, dialogs) =>
             {
+                List<object> several = null;
+                dialogs.Answers.Enqueue(d =>
+                {
+                    CheckEdit align = Get<CheckEdit>(d, "Alignment"), deghost = Get<CheckEdit>(d, "Deghosting");
+                    several = new List<object> { align.Enabled, align.Checked, deghost.Enabled, deghost.Checked };
+                    Press(d, DialogResult.OK);
+                });
+                Window.Open(form, Patches(_Dir, "a.png", 0.25f), Patches(_Dir, "b.png", 1f), Patches(_Dir, "c.png", 4f));
+                Assert.Equal(new List<object> { true, true, true, true }, several);
+                Assert.Equal(new Size(160, 120), Static.HDR.Size);
+
                 dialogs.Answers.Enqueue(d =>
                 {
                     Get<SpinEdit>(d, "Resize").Value = 2;

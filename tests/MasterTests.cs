@@ -112,7 +112,7 @@ namespace WELLEVIK.Tests
         /// <summary>
         /// The sRGB code of a linear value, clipped to 0..255.
         /// </summary>
-        static int Srgb(float linear)
+        internal static int Srgb(float linear)
         {
             float v = Math.Min(1f, linear);
             return (int)Math.Round(255 * (v <= 0.0031308f ? 12.92f * v : 1.055f * Math.Pow(v, 1 / 2.4) - 0.055f));

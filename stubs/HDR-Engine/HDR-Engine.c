@@ -20,9 +20,10 @@
  *   GetExposureFromHdrFile/GetExposureFromExrFile(file, scale): reads .hdr (stb_image) / .exr (OpenEXR) into a
  *     new BufferRGB of linear values, box-reduced by the integer scale; NULL on failure.
  *   Align(ref, mov, &c): BufferRGB* pair; integer shift search on median-threshold bitmaps of the reduced
- *     luminance, coarse to fine (thresholds from the overlap, reach 1/16 of the smaller side); shifts mov in
- *     place onto ref (edges copied from the nearest pixel) and writes the corners of mov in ref's frame and
- *     the margins left without data into c.
+ *     luminance, coarse to fine (thresholds from the overlap, reach 1/16 of the smaller side; a pixel with a
+ *     channel clipped, <= 0 or >= 1, in either frame is left out of the comparison); shifts mov in place onto
+ *     ref (edges copied from the nearest pixel) and writes the corners of mov in ref's frame and the margins
+ *     left without data into c.
  *   Deghosting(ref, mov, negation): where mov, brought to ref's exposure, differs from ref by more than 30 %,
  *     mov's pixel becomes ref's brought to mov's exposure (negation: the other way round).
  *   NewHDR(w,h,left,right,top,bottom,hdr,raw,single,panorama,&str): a state for w x h inputs cropped by the
@@ -326,19 +327,26 @@ EXPORT BufferRGB *GetExposureFromExrFile(const char *file, int scale)
 /* ---- alignment and deghosting ---- */
 static inline float rgb_luma(const ColorRGB *c) { return luma(c->R, c->G, c->B); }
 
-/* Grey bytes (sRGB-encoded luminance) of a BufferRGB. */
-static uint8_t *grey(const BufferRGB *b)
+/* Grey bytes (sRGB-encoded luminance) of a BufferRGB; *k gets 1 where a channel is clipped (<= 0 or >= 1). */
+static uint8_t *grey(const BufferRGB *b, uint8_t **k)
 {
     uint8_t *g = malloc((size_t)b->Width * b->Height);
+    *k = malloc((size_t)b->Width * b->Height);
     for (int y = 0; y < b->Height; y++)
         for (int x = 0; x < b->Width; x++)
-            g[(size_t)y * b->Width + x] = (uint8_t)(srgb_enc(clamp01(rgb_luma(&b->Data[y][x]))) * 255 + 0.5f);
+        {
+            const ColorRGB *c = &b->Data[y][x];
+            g[(size_t)y * b->Width + x] = (uint8_t)(srgb_enc(clamp01(rgb_luma(c))) * 255 + 0.5f);
+            (*k)[(size_t)y * b->Width + x] = c->R <= 0 || c->G <= 0 || c->B <= 0 || c->R >= 1 || c->G >= 1 || c->B >= 1;
+        }
     return g;
 }
 
 /* Share of the overlap where the median-threshold bitmaps of a and b (shifted by dx,dy) differ, leaving out
-   values near the median; the share without leaving them out breaks ties. */
-static double mtb_error(const uint8_t *a, const uint8_t *b, int w, int h, int ma, int mb, int dx, int dy)
+   values near the median; the share without leaving them out breaks ties. Pixels clipped (ka, kb) in either
+   are left out of both. */
+static double mtb_error(const uint8_t *a, const uint8_t *b, const uint8_t *ka, const uint8_t *kb, int w, int h,
+                        int ma, int mb, int dx, int dy)
 {
     long e = 0, all = 0;
     for (int y = 0; y < h; y++)
@@ -348,7 +356,7 @@ static double mtb_error(const uint8_t *a, const uint8_t *b, int w, int h, int ma
         for (int x = 0; x < w; x++)
         {
             int xb = x - dx;
-            if (xb < 0 || xb >= w) continue;
+            if (xb < 0 || xb >= w || ka[(size_t)y * w + x] || kb[(size_t)yb * w + xb]) continue;
             int va = a[(size_t)y * w + x], vb = b[(size_t)yb * w + xb];
             int d = (va > ma) != (vb > mb);
             all += d;
@@ -366,7 +374,8 @@ static int median(const uint8_t *g, int w, int h, int dx, int dy)
     for (int v = 0; v < 256; v++) if ((s += hist[v]) * 2 >= n) return v;
     return 128;
 }
-static uint8_t *halve(const uint8_t *g, int w, int h)
+/* the mean of each 2x2 block; any: whether one of the four is set */
+static uint8_t *halve(const uint8_t *g, int w, int h, int any)
 {
     int dw = w / 2, dh = h / 2;
     uint8_t *d = malloc((size_t)dw * dh);
@@ -374,7 +383,7 @@ static uint8_t *halve(const uint8_t *g, int w, int h)
         for (int x = 0; x < dw; x++)
         {
             const uint8_t *s = g + (size_t)y * 2 * w + x * 2;
-            d[(size_t)y * dw + x] = (uint8_t)((s[0] + s[1] + s[w] + s[w + 1] + 2) / 4);
+            d[(size_t)y * dw + x] = any ? s[0] || s[1] || s[w] || s[w + 1] : (uint8_t)((s[0] + s[1] + s[w] + s[w + 1] + 2) / 4);
         }
     return d;
 }
@@ -385,17 +394,19 @@ EXPORT void Align(BufferRGB *ref, BufferRGB *mov, Coordinates *c, int cores)
     memset(c, 0, sizeof *c);
     if (!ref || !mov || ref->Width != mov->Width || ref->Height != mov->Height) { fail("Align: sizes differ"); return; }
     int w = ref->Width, h = ref->Height, levels = 0;
-    uint8_t *a[8], *b[8];
+    uint8_t *a[8], *b[8], *ka[8], *kb[8];
     int lw[8], lh[8];
-    a[0] = grey(ref);
-    b[0] = grey(mov);
+    a[0] = grey(ref, &ka[0]);
+    b[0] = grey(mov, &kb[0]);
     lw[0] = w; lh[0] = h;
     /* ±3 pixels on the top level l, ±1 below: a reach of 2^(l+2)-1 pixels, kept within 1/16 of the smaller side */
     int reach = (w < h ? w : h) / 16;
     while (levels < 7 && lw[levels] / 2 >= 16 && lh[levels] / 2 >= 16 && (4 << (levels + 1)) - 1 <= (reach > 7 ? reach : 7))
     {
-        a[levels + 1] = halve(a[levels], lw[levels], lh[levels]);
-        b[levels + 1] = halve(b[levels], lw[levels], lh[levels]);
+        a[levels + 1] = halve(a[levels], lw[levels], lh[levels], 0);
+        b[levels + 1] = halve(b[levels], lw[levels], lh[levels], 0);
+        ka[levels + 1] = halve(ka[levels], lw[levels], lh[levels], 1);
+        kb[levels + 1] = halve(kb[levels], lw[levels], lh[levels], 1);
         lw[levels + 1] = lw[levels] / 2; lh[levels + 1] = lh[levels] / 2;
         levels++;
     }
@@ -405,12 +416,12 @@ EXPORT void Align(BufferRGB *ref, BufferRGB *mov, Coordinates *c, int cores)
         /* thresholds over the overlap of the estimate so far; a level whose search moved it is searched again */
         int ma = median(a[l], lw[l], lh[l], dx, dy), mb = median(b[l], lw[l], lh[l], -dx, -dy);
         int bx = dx, by = dy;
-        double centre = mtb_error(a[l], b[l], lw[l], lh[l], ma, mb, dx, dy), best = centre;
+        double centre = mtb_error(a[l], b[l], ka[l], kb[l], lw[l], lh[l], ma, mb, dx, dy), best = centre;
         int r = l == levels ? 3 : 1;
         for (int j = -r; j <= r; j++)
             for (int i = -r; i <= r; i++)
             {
-                double e = i || j ? mtb_error(a[l], b[l], lw[l], lh[l], ma, mb, dx + i, dy + j) : centre;
+                double e = i || j ? mtb_error(a[l], b[l], ka[l], kb[l], lw[l], lh[l], ma, mb, dx + i, dy + j) : centre;
                 /* equal errors keep the smaller move */
                 int nearer = abs(i) + abs(j) < abs(bx - dx) + abs(by - dy);
                 if (e < best * (1 - 1e-12) || (nearer && e <= best * (1 + 1e-12))) { best = e; bx = dx + i; by = dy + j; }
@@ -421,7 +432,7 @@ EXPORT void Align(BufferRGB *ref, BufferRGB *mov, Coordinates *c, int cores)
         again = 1;
         if (l > 0) { dx *= 2; dy *= 2; }
     }
-    for (int l = 0; l <= levels; l++) { free(a[l]); free(b[l]); }
+    for (int l = 0; l <= levels; l++) { free(a[l]); free(b[l]); free(ka[l]); free(kb[l]); }
     /* mov's content moves by (dx,dy): new(x,y) = old(x-dx, y-dy), edges from the nearest pixel. */
     BufferRGB *old = rgb_alloc(w, h);
     for (int y = 0; y < h; y++) memcpy(old->Data[y], mov->Data[y], sizeof(ColorRGB) * w);
