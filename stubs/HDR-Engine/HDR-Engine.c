@@ -21,9 +21,9 @@
  *     new BufferRGB of linear values, box-reduced by the integer scale; NULL on failure.
  *   Align(ref, mov, &c): BufferRGB* pair; integer shift search on median-threshold bitmaps of the reduced
  *     luminance, coarse to fine (thresholds from the overlap, reach 1/16 of the smaller side; a pixel with a
- *     channel clipped, <= 0 or >= 1, in either frame is left out of the comparison); shifts mov in place onto
- *     ref (edges copied from the nearest pixel) and writes the corners of mov in ref's frame and the margins
- *     left without data into c.
+ *     channel clipped (within 2 % of 0 or 1) in either frame is left out of the comparison, and a move must
+ *     lower the error by 0.1 % of the overlap); shifts mov in place onto ref (edges copied from the nearest
+ *     pixel) and writes the corners of mov in ref's frame and the margins left without data into c.
  *   Deghosting(ref, mov, negation): where mov, brought to ref's exposure, differs from ref by more than 30 %,
  *     mov's pixel becomes ref's brought to mov's exposure (negation: the other way round).
  *   NewHDR(w,h,left,right,top,bottom,hdr,raw,single,panorama,&str): a state for w x h inputs cropped by the
@@ -327,7 +327,8 @@ EXPORT BufferRGB *GetExposureFromExrFile(const char *file, int scale)
 /* ---- alignment and deghosting ---- */
 static inline float rgb_luma(const ColorRGB *c) { return luma(c->R, c->G, c->B); }
 
-/* Grey bytes (sRGB-encoded luminance) of a BufferRGB; *k gets 1 where a channel is clipped (<= 0 or >= 1). */
+/* Grey bytes (sRGB-encoded luminance) of a BufferRGB; *k gets 1 where a channel is clipped (within 2 % of 0 or of
+   full scale, so that the codec's and the reduction's noise on clipped colours counts too). */
 static uint8_t *grey(const BufferRGB *b, uint8_t **k)
 {
     uint8_t *g = malloc((size_t)b->Width * b->Height);
@@ -337,7 +338,7 @@ static uint8_t *grey(const BufferRGB *b, uint8_t **k)
         {
             const ColorRGB *c = &b->Data[y][x];
             g[(size_t)y * b->Width + x] = (uint8_t)(srgb_enc(clamp01(rgb_luma(c))) * 255 + 0.5f);
-            (*k)[(size_t)y * b->Width + x] = c->R <= 0 || c->G <= 0 || c->B <= 0 || c->R >= 1 || c->G >= 1 || c->B >= 1;
+            (*k)[(size_t)y * b->Width + x] = c->R <= 0.02f || c->G <= 0.02f || c->B <= 0.02f || c->R >= 0.98f || c->G >= 0.98f || c->B >= 0.98f;
         }
     return g;
 }
@@ -422,9 +423,9 @@ EXPORT void Align(BufferRGB *ref, BufferRGB *mov, Coordinates *c, int cores)
             for (int i = -r; i <= r; i++)
             {
                 double e = i || j ? mtb_error(a[l], b[l], ka[l], kb[l], lw[l], lh[l], ma, mb, dx + i, dy + j) : centre;
-                /* equal errors keep the smaller move */
+                /* errors within 0.1 % of the overlap count as equal and keep the smaller move */
                 int nearer = abs(i) + abs(j) < abs(bx - dx) + abs(by - dy);
-                if (e < best * (1 - 1e-12) || (nearer && e <= best * (1 + 1e-12))) { best = e; bx = dx + i; by = dy + j; }
+                if (e < best - 1e-3 || (nearer && e <= best + 1e-3)) { best = e; bx = dx + i; by = dy + j; }
             }
         int moved = bx != dx || by != dy;
         dx = bx; dy = by;
