@@ -67,7 +67,7 @@ namespace WELLEVIK.Tests
         }
 
         /// <summary>
-        /// Flat saturated red, green, blue and yellow patches on grey, exposed by a linear factor, as a PNG.
+        /// Flat saturated red, green, blue and yellow patches on grey, exposed by a linear factor, as a JPEG.
         /// </summary>
         static string Patches(string dir, string name, float factor)
         {
@@ -83,7 +83,7 @@ namespace WELLEVIK.Tests
                         using (SolidBrush brush = new SolidBrush(patches[i]))
                             g.FillRectangle(brush, 8 + i * 38, 30, 30, 60);
                 }
-                bitmap.Save(file, ImageFormat.Png);
+                bitmap.Save(file, ImageFormat.Jpeg);
             }
             return file;
         }
@@ -109,7 +109,7 @@ namespace WELLEVIK.Tests
                     several = new List<object> { align.Enabled, align.Checked, deghost.Enabled, deghost.Checked };
                     Press(d, DialogResult.OK);
                 });
-                Window.Open(form, Patches(_Dir, "a.png", 0.25f), Patches(_Dir, "b.png", 1f), Patches(_Dir, "c.png", 4f));
+                Window.Open(form, Patches(_Dir, "p1.jpg", 0.25f), Patches(_Dir, "p2.jpg", 1f), Patches(_Dir, "p3.jpg", 4f));
                 Assert.Equal(new List<object> { true, true, true, true }, several);
                 Assert.Equal(new Size(160, 120), Static.HDR.Size);
 
