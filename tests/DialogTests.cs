@@ -96,7 +96,7 @@ namespace WELLEVIK.Tests
         [Fact]
         public void LoadImagesOptionsReachTheMergeAndProfilesAreAddedAndRemoved()
         {
-            string[] files = { MasterTests.Exposure(_Dir, "a.jpg", 0.5f), MasterTests.Exposure(_Dir, "b.jpg", 1f), MasterTests.Exposure(_Dir, "c.jpg", 2f) };
+            string[] files = { MasterTests.Exposure(_Dir, "a.jpg", 0.5f), MasterTests.Exposure(_Dir, "b.jpg", 1f, 6, 4), MasterTests.Exposure(_Dir, "c.jpg", 2f, 12, 8) };
             string icc = Path.Combine(_Dir, "Mine.icc"), hdr = Path.Combine(_Dir, "x.hdr");
             File.WriteAllBytes(icc, ICC.AdobeRGB.Data);
             File.WriteAllText(hdr, "");
@@ -119,7 +119,8 @@ namespace WELLEVIK.Tests
                     Press(d, DialogResult.OK);
                 });
                 Window.Open(form, files);
-                Assert.Equal(new Size(80, 60), Static.HDR.Size);
+                // Brought into register (3 and 2 pixels apart at half size) and cropped to the common part.
+                Assert.Equal(new Size(74, 56), Static.HDR.Size);
 
                 List<object> single = null;
                 dialogs.Answers.Enqueue(d =>

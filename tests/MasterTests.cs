@@ -38,10 +38,10 @@ namespace WELLEVIK.Tests
         }
 
         /// <summary>
-        /// A textured scene (squares of several greys and colours) brightened by a factor, as a JPEG
-        /// with camera EXIF.
+        /// A textured scene (squares of several greys and colours) brightened by a factor and moved right and down
+        /// by dx, dy pixels, as a JPEG with camera EXIF.
         /// </summary>
-        internal static string Exposure(string dir, string name, float factor)
+        internal static string Exposure(string dir, string name, float factor, int dx = 0, int dy = 0)
         {
             string file = Path.Combine(dir, name);
             using (Bitmap bitmap = new Bitmap(160, 120, PixelFormat.Format24bppRgb))
@@ -49,8 +49,8 @@ namespace WELLEVIK.Tests
                 for (int y = 0; y < 120; y++)
                     for (int x = 0; x < 160; x++)
                     {
-                        int v = ((x / 8 * 37 + y / 8 * 91) % 200) + 20;
-                        bitmap.SetPixel(x, y, Color.FromArgb(Math.Min(255, (int)(v * factor)), Math.Min(255, (int)(v * factor * ((x / 16) % 2 == 0 ? 0.6f : 1))), Math.Min(255, (int)((255 - v) * factor * 0.8f))));
+                        int sx = Math.Max(0, x - dx), sy = Math.Max(0, y - dy), v = ((sx / 8 * 37 + sy / 8 * 91) % 200) + 20;
+                        bitmap.SetPixel(x, y, Color.FromArgb(Math.Min(255, (int)(v * factor)), Math.Min(255, (int)(v * factor * ((sx / 16) % 2 == 0 ? 0.6f : 1))), Math.Min(255, (int)((255 - v) * factor * 0.8f))));
                     }
                 bitmap.Save(file, ImageFormat.Jpeg);
             }
