@@ -37,7 +37,6 @@ namespace WELLEVIK.Tests
             File.Delete(AppData("Settings.xml"));
             Point curves = new Point(321, 234);
             Rectangle bounds = new Rectangle(100, 60, 1200, 800);
-            Size size = Size.Empty;
 
             Window.Show(null, (form, dialogs) =>
             {
@@ -53,7 +52,6 @@ namespace WELLEVIK.Tests
                 form.WindowState = FormWindowState.Normal;
                 form.Bounds = bounds;
                 Pump(100);
-                size = Get<Size>(form, "_Size");
                 form.Close();
                 Assert.True(form.IsDisposed);
             });
@@ -63,7 +61,7 @@ namespace WELLEVIK.Tests
 
             Window.Show(null, (form, dialogs) =>
             {
-                Assert.Equal(size, Settings.Load().WindowSize);
+                Assert.Equal(bounds.Size, Settings.Load().WindowSize);
                 // The next start comes back where the window was, at its size.
                 Assert.Equal(bounds, form.Bounds);
                 Assert.Equal(curves, Get<DockPanel>(form, "CurvesPanel").FloatLocation);
