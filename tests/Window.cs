@@ -85,6 +85,10 @@ namespace WELLEVIK.Tests
                 }
                 finally
                 {
+                    // What the body left, such as a closed window's fonts, is finalized now, while this thread waits:
+                    // Mono's finalizer deleting fonts in libgdiplus while this thread draws text has aborted the process.
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
                     done.Set();
                 }
             });
