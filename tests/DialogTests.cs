@@ -89,6 +89,31 @@ namespace WELLEVIK.Tests
         }
 
         /// <summary>
+        /// A brightness gradient from right to left times a colour gradient from red to blue downwards, with saturated,
+        /// white and black squares, seen from dx, dy of a larger scene and exposed by a linear factor, as a JPEG.
+        /// </summary>
+        static string Gradients(string dir, string name, float factor, int dx, int dy)
+        {
+            string file = Path.Combine(dir, name);
+            Rectangle[] squares = { new Rectangle(18, 19, 26, 27), new Rectangle(62, 22, 26, 28), new Rectangle(106, 15, 26, 28), new Rectangle(26, 74, 27, 28), new Rectangle(85, 72, 24, 24), new Rectangle(123, 74, 27, 38) };
+            Color[] colours = { Color.FromArgb(224, 48, 48), Color.FromArgb(48, 192, 48), Color.FromArgb(48, 64, 224), Color.FromArgb(240, 224, 32), Color.White, Color.Black };
+            Func<double, int> expose = v => MasterTests.Srgb((float)Math.Pow((v + 0.055) / 1.055, 2.4) * factor);
+            using (Bitmap bitmap = new Bitmap(160, 120, PixelFormat.Format24bppRgb))
+            {
+                for (int y = 0; y < 120; y++)
+                    for (int x = 0; x < 160; x++)
+                    {
+                        double l = (240 - 208 * (x + dx) / 176.0) / 255, t = (y + dy) / 130.0;
+                        int i = Array.FindIndex(squares, r => r.Contains(x + dx, y + dy));
+                        Color c = i >= 0 ? colours[i] : Color.FromArgb((int)(l * (255 - 127 * t)), (int)(l * 128), (int)(l * (128 + 127 * t)));
+                        bitmap.SetPixel(x, y, Color.FromArgb(expose(c.R / 255.0), expose(c.G / 255.0), expose(c.B / 255.0)));
+                    }
+                bitmap.Save(file, ImageFormat.Jpeg);
+            }
+            return file;
+        }
+
+        /// <summary>
         /// The Load images dialog: its size reduction reaches the merge, alignment and deghosting are on for several
         /// files (an unshifted bracket whose saturated patches clip keeps its whole size) and off for a single file,
         /// and for an HDR file a colour profile is added (listed and saved) and removed again.
@@ -112,6 +137,11 @@ namespace WELLEVIK.Tests
                 Window.Open(form, Patches(_Dir, "p1.jpg", 0.25f), Patches(_Dir, "p2.jpg", 1f), Patches(_Dir, "p3.jpg", 4f));
                 Assert.Equal(new List<object> { true, true, true, true }, several);
                 Assert.Equal(new Size(160, 120), Static.HDR.Size);
+
+                // A bracket shifted by 8/5 and 16/10 pixels whose brightest frame clips in about half its pixels.
+                dialogs.Answers.Enqueue(d => Press(d, DialogResult.OK));
+                Window.Open(form, Gradients(_Dir, "g1.jpg", 0.25f, 0, 0), Gradients(_Dir, "g2.jpg", 1f, 8, 5), Gradients(_Dir, "g3.jpg", 4f, 16, 10));
+                Assert.Equal(new Size(144, 110), Static.HDR.Size);
 
                 dialogs.Answers.Enqueue(d =>
                 {

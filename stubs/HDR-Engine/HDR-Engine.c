@@ -20,10 +20,11 @@
  *   GetExposureFromHdrFile/GetExposureFromExrFile(file, scale): reads .hdr (stb_image) / .exr (OpenEXR) into a
  *     new BufferRGB of linear values, box-reduced by the integer scale; NULL on failure.
  *   Align(ref, mov, &c): BufferRGB* pair; integer shift search on median-threshold bitmaps of the reduced
- *     luminance, coarse to fine (thresholds from the overlap, reach 1/16 of the smaller side; a pixel with a
- *     channel clipped (within 2 % of 0 or 1) in either frame is left out of the comparison, and a move must
- *     lower the error by 0.1 % of the overlap); shifts mov in place onto ref (edges copied from the nearest
- *     pixel) and writes the corners of mov in ref's frame and the margins left without data into c.
+ *     luminance, coarse to fine (reach 1/16 of the smaller side; a pixel with a channel clipped (within 2 % of
+ *     0 or 1) in either frame is left out of the comparison and of the thresholds, which are taken over the
+ *     overlap; a level where fewer than 1 % of the overlap's pixels are compared away from the thresholds keeps
+ *     its estimate); shifts mov in place onto ref (edges copied from the nearest pixel) and writes the corners of
+ *     mov in ref's frame and the margins left without data into c.
  *   Deghosting(ref, mov, negation): where mov, brought to ref's exposure, differs from ref by more than 30 %,
  *     mov's pixel becomes ref's brought to mov's exposure (negation: the other way round).
  *   NewHDR(w,h,left,right,top,bottom,hdr,raw,single,panorama,&str): a state for w x h inputs cropped by the
@@ -345,11 +346,12 @@ static uint8_t *grey(const BufferRGB *b, uint8_t **k)
 
 /* Share of the overlap where the median-threshold bitmaps of a and b (shifted by dx,dy) differ, leaving out
    values near the median; the share without leaving them out breaks ties. Pixels clipped (ka, kb) in either
-   are left out of both. */
+   are left out of both. *n gets the number of pixels compared away from the medians. */
 static double mtb_error(const uint8_t *a, const uint8_t *b, const uint8_t *ka, const uint8_t *kb, int w, int h,
-                        int ma, int mb, int dx, int dy)
+                        int ma, int mb, int dx, int dy, long *n)
 {
     long e = 0, all = 0;
+    *n = 0;
     for (int y = 0; y < h; y++)
     {
         int yb = y - dy;
@@ -361,17 +363,19 @@ static double mtb_error(const uint8_t *a, const uint8_t *b, const uint8_t *ka, c
             int va = a[(size_t)y * w + x], vb = b[(size_t)yb * w + xb];
             int d = (va > ma) != (vb > mb);
             all += d;
-            if (abs(va - ma) > 4 && abs(vb - mb) > 4) e += d;
+            if (abs(va - ma) > 4 && abs(vb - mb) > 4) { e += d; ++*n; }
         }
     }
     return (e + all * 1e-3) / ((double)(w - abs(dx)) * (h - abs(dy)));
 }
-/* median of g over the part that overlaps the other image shifted by (dx,dy) */
-static int median(const uint8_t *g, int w, int h, int dx, int dy)
+/* median of g over the part that overlaps the other image shifted by (dx,dy), leaving out the pixels clipped
+   (kg, ko) in either */
+static int median(const uint8_t *g, const uint8_t *kg, const uint8_t *ko, int w, int h, int dx, int dy)
 {
     size_t hist[256] = { 0 }, s = 0, n = 0;
     for (int y = dy > 0 ? dy : 0; y < (dy < 0 ? h + dy : h); y++)
-        for (int x = dx > 0 ? dx : 0; x < (dx < 0 ? w + dx : w); x++, n++) hist[g[(size_t)y * w + x]]++;
+        for (int x = dx > 0 ? dx : 0; x < (dx < 0 ? w + dx : w); x++)
+            if (!kg[(size_t)y * w + x] && !ko[(size_t)(y - dy) * w + x - dx]) { hist[g[(size_t)y * w + x]]++; n++; }
     for (int v = 0; v < 256; v++) if ((s += hist[v]) * 2 >= n) return v;
     return 128;
 }
@@ -414,18 +418,20 @@ EXPORT void Align(BufferRGB *ref, BufferRGB *mov, Coordinates *c, int cores)
     int dx = 0, dy = 0;
     for (int l = levels, again = 1; l >= 0; l--)
     {
-        /* thresholds over the overlap of the estimate so far; a level whose search moved it is searched again */
-        int ma = median(a[l], lw[l], lh[l], dx, dy), mb = median(b[l], lw[l], lh[l], -dx, -dy);
+        /* thresholds over the overlap of the estimate so far; a level whose search moved it is searched again,
+           one with almost nothing to compare away from the thresholds not at all */
+        int ma = median(a[l], ka[l], kb[l], lw[l], lh[l], dx, dy), mb = median(b[l], kb[l], ka[l], lw[l], lh[l], -dx, -dy);
         int bx = dx, by = dy;
-        double centre = mtb_error(a[l], b[l], ka[l], kb[l], lw[l], lh[l], ma, mb, dx, dy), best = centre;
-        int r = l == levels ? 3 : 1;
+        long n;
+        double centre = mtb_error(a[l], b[l], ka[l], kb[l], lw[l], lh[l], ma, mb, dx, dy, &n), best = centre;
+        int r = n * 100 < (long)(lw[l] - abs(dx)) * (lh[l] - abs(dy)) ? 0 : l == levels ? 3 : 1;
         for (int j = -r; j <= r; j++)
             for (int i = -r; i <= r; i++)
             {
-                double e = i || j ? mtb_error(a[l], b[l], ka[l], kb[l], lw[l], lh[l], ma, mb, dx + i, dy + j) : centre;
-                /* errors within 0.1 % of the overlap count as equal and keep the smaller move */
+                double e = i || j ? mtb_error(a[l], b[l], ka[l], kb[l], lw[l], lh[l], ma, mb, dx + i, dy + j, &n) : centre;
+                /* equal errors keep the smaller move */
                 int nearer = abs(i) + abs(j) < abs(bx - dx) + abs(by - dy);
-                if (e < best - 1e-3 || (nearer && e <= best + 1e-3)) { best = e; bx = dx + i; by = dy + j; }
+                if (e < best * (1 - 1e-12) || (nearer && e <= best * (1 + 1e-12))) { best = e; bx = dx + i; by = dy + j; }
             }
         int moved = bx != dx || by != dy;
         dx = bx; dy = by;
