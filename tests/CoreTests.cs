@@ -67,6 +67,8 @@ namespace WELLEVIK.Tests
             Assert.False(command.OutputFile);
             // A bare name goes into the last input's folder and takes the output format's extension.
             Assert.Equal(Path.Combine(dir, "out.tif"), command.GetOutputFilePath("out.jpg"));
+            // A closing -o with no name keeps every file.
+            Assert.Equal(new List<string> { a, b }, new CommandLine(new[] { b, a, "-o" }).Files);
         }
 
         [Fact]
@@ -113,6 +115,15 @@ namespace WELLEVIK.Tests
                 Assert.Equal((125UL << 32) + 1, e.ExposureTime.Value);
             }
             Assert.Equal("1/125", exif.ExposureTime.ToString());
+
+            // A negative bias printed as a fraction, two seconds printed as "2", and an altitude with no reference
+            // printed before the position.
+            Run("exiftool", "-q -overwrite_original -ExposureCompensation=-1/3 -ExposureTime=2 -GPSAltitude=120 -GPSLatitude=52.37 -GPSLatitudeRef=N \"" + file + "\"");
+            exif = new Exif(file, true);
+            Assert.Equal("-0.3", exif.ExposureBias.ToString());
+            Assert.Equal("2/1", exif.ExposureTime.ToString());
+            Assert.Equal("120", exif.GPSAltitude.ToString());
+            Assert.Equal("N", exif.GPSLatitudeRef);
         }
 
         /// <summary>
@@ -135,6 +146,10 @@ namespace WELLEVIK.Tests
             Assert.True(hues[350] < -10);
             Assert.Equal(0f, hues[60]);
             Assert.Equal(0f, hues[320]);
+
+            // With a last point at 360 there is no leading point for a first bump below 0 to replace.
+            ResamplingService.Resample(new List<PointLCH> { new PointLCH(10, -40f, 20), new PointLCH(360, 30f, 10) }, hues);
+            Assert.Equal(-40f, hues[10], 0);
         }
 
         /// <summary>

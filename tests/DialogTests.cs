@@ -198,6 +198,16 @@ namespace WELLEVIK.Tests
             {
                 Window.Open(form, MasterTests.Exposure(_Dir, "b.jpg", 1f));
                 string tif = Path.Combine(_Dir, "out.tif"), jpg = Path.Combine(_Dir, "out.jpg");
+
+                // Closing with the image unsaved, Yes to saving it, then Cancel in the TIFF options: the window stays.
+                dialogs.Box = DialogResult.Yes;
+                dialogs.Files.Enqueue(tif);
+                dialogs.Answers.Enqueue(d => Press(d, DialogResult.Cancel));
+                form.Close();
+                dialogs.Box = DialogResult.No;
+                Assert.False(form.IsDisposed);
+                Assert.False(File.Exists(tif));
+
                 dialogs.Files.Enqueue(tif);
                 dialogs.Answers.Enqueue(d =>
                 {
@@ -221,7 +231,7 @@ namespace WELLEVIK.Tests
                 });
                 Call(form, "_SaveAsItem_ItemClick", null, null);
 
-                Assert.Equal(new[] { "b-HDR", "out" }, dialogs.Offered);
+                Assert.Equal(new[] { "b-HDR", "b-HDR", "out" }, dialogs.Offered);
                 Assert.Equal(_Dir, Get<SaveFileDialog>(form, "_SaveFileDialog").InitialDirectory);
                 Assert.Equal(16, MasterTests.FirstQuantizer(jpg));
                 Assert.Equal(Program.Name + " - " + jpg, form.Text);

@@ -348,6 +348,17 @@ namespace WELLEVIK.Tests
                 Bitmap native = _Panel.Render();
                 Near(Grey, native.GetPixel(At(199, 10).X, At(199, 10).Y), 3);
                 Near(Blue, native.GetPixel(At(201, 10).X, At(201, 10).Y), 3);
+
+                // A fit that is a step of the ladder (2/3) is that step; when a larger view shortens the ladder, the
+                // top step stays the top.
+                Zoom.UpdateSize(new Size(600, 450), new Size(400, 300));
+                Zoom.SetWindowScale();
+                Assert.Equal(2 / 3f, Zoom.Scale, 4);
+                for (int i = 0; i < 20; i++)
+                    Zoom.UpdateScale(1);
+                Zoom.UpdateSize(new Size(600, 450), new Size(1200, 900));
+                Zoom.UpdateScale(1);
+                Assert.Equal(Zoom.Maximum, Zoom.Scale);
             });
         }
 

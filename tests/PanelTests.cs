@@ -274,6 +274,12 @@ namespace WELLEVIK.Tests
                 Assert.Equal(new[] { Language.Current.PresetLabel + ": " + Language.Current.DefaultPresetLabel, "Contrast: 40", "Sharpening: 60" }, HistoryTexts(form));
                 KeyDown(form, Keys.Control | Keys.Shift | Keys.Z);
                 Assert.Equal(Parameters.Default.Black, Parameters.Current.Black);
+
+                // An emptied history has no entry for "-" to reapply, and the next edit is recorded.
+                Static.ParameterChanged(null);
+                Static.ParameterChanged("-");
+                Slide(Bound(light, "Highlights"), 20);
+                Assert.Equal(new[] { "Highlights: 20" }, HistoryTexts(form));
             });
         }
 
@@ -372,6 +378,12 @@ namespace WELLEVIK.Tests
                 KeyDown(form, Keys.Control | Keys.Z);
                 Assert.Empty(hue.Points);
                 Assert.Equal(before, Preview(form, 1300, 900));
+
+                // A chart with the default table draws its curve over all 360 hues.
+                using (ParameterChartControl plain = new ParameterChartControl { Size = new Size(200, 120) })
+                using (Bitmap bitmap = new Bitmap(200, 120))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    Call(plain, "_Panel_Paint", null, new PaintEventArgs(g, new Rectangle(0, 0, 200, 120)));
             });
         }
 
@@ -423,6 +435,20 @@ namespace WELLEVIK.Tests
                 Window.Open(form, Scene());
                 Assert.Single(tiles.Controls);
                 Assert.Empty(Parameters.Masks);
+
+                // A cleared tile keeps no image to size itself by when thumbnails are turned on.
+                Call(masks, "_NewMaskItem_ItemClick", null, null);
+                Mask tile = (Mask)tiles.Controls[1];
+                tile.UpdateImage(new Bitmap(30, 20), false);
+                masks.Thumbnails = false;
+                Call(masks, "_ClearMaskItemB_ItemClick", null, null);
+                masks.Thumbnails = true;
+
+                // With no image, a selected tile is still copied.
+                Static.HDR = null;
+                Call(tile, "OnMouseClick", Left);
+                Call(masks, "_CopyMaskItem_ItemClick", null, null);
+                Assert.Equal(3, tiles.Controls.Count);
             });
         }
 

@@ -353,7 +353,7 @@ namespace WELLEVIK.Tests
 
     /// <summary>
     /// Answers the modal windows from a timer on the window thread: the progress box with Cancel when asked, Mono's
-    /// file dialogs with the queued paths (the name each offered is kept), message boxes with No when they ask,
+    /// file dialogs with the queued paths (the name each offered is kept), message boxes with Box (No) when they ask,
     /// otherwise by closing them (their captions and texts are kept), any other dialog with the next queued answer
     /// when there is one, else the load dialog with OK, text dialogs with the queued names (Cancel when none is
     /// left) and the update dialog with UpdateAnswer (its text is kept).
@@ -368,6 +368,7 @@ namespace WELLEVIK.Tests
         public readonly Queue<Action<Form>> Answers = new Queue<Action<Form>>();
         public readonly List<string> Updates = new List<string>();
         public DialogResult UpdateAnswer = DialogResult.Cancel;
+        public DialogResult Box = DialogResult.No;
         public bool Cancel;
         public Exception Error;
         public int Prompts;
@@ -445,7 +446,7 @@ namespace WELLEVIK.Tests
             {
                 this.Boxes.Add(dialog.Text);
                 this.Texts.Add(Window.Get<string>(dialog, "msgbox_text"));
-                Button no = Window.AllControls(dialog).OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.No || b.Text.Replace("&", "") == "No");
+                Button no = Window.AllControls(dialog).OfType<Button>().FirstOrDefault(b => b.DialogResult == this.Box || b.Text.Replace("&", "") == this.Box.ToString());
                 if (no != null)
                     no.PerformClick();
                 else

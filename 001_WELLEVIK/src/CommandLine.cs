@@ -180,10 +180,10 @@ namespace WELLEVIK
                             count++;
                             break;
                         default:
-                            // An empty argument makes [0] throw IndexOutOfRangeException; any
-                            // other unknown token that does not start with '-' is taken as an
-                            // input file in the second pass.
-                            if (arg.ToLower()[0] == '-')
+                            // An empty argument is a wrong parameter too; any other unknown
+                            // token that does not start with '-' is taken as an input file in
+                            // the second pass.
+                            if (arg.Length == 0 || arg.ToLower()[0] == '-')
                             {
                                 Error = "Wrong parameter.";
                                 return;
@@ -223,6 +223,9 @@ namespace WELLEVIK
             }
             FileInfo fi = null;
             bool hdrFound = false;
+            // A trailing -ee or -o with no value leaves its flag set after the first pass.
+            extEditor = false;
+            outFile = false;
             foreach (string arg in args)
             {
                 // extEditor and outFile are always false here after the first pass, so this pass

@@ -102,11 +102,11 @@ namespace WELLEVIK
                     try
                     {
                         // Example: "1/250" is packed as (250 << 32) + 1. Text without a slash is
-                        // stored as 1 over that number, so "60" becomes 1/60.
+                        // a whole number over 1, so "2" (seconds) becomes 2/1.
                         if (values.Length == 2)
                             Value = (ulong.Parse(values[1]) << 32) + ulong.Parse(values[0]);
                         else
-                            Value = (ulong.Parse(values[0]) << 32) + 1;
+                            Value = (1UL << 32) + ulong.Parse(values[0]);
                     }
                     catch { }
                 }
@@ -234,8 +234,9 @@ namespace WELLEVIK
                     try
                     {
                         // Requires "n/d" form. Text without a slash throws on values[1] and leaves
-                        // Value null.
-                        Value = (long.Parse(values[1]) << 32) + long.Parse(values[0]);
+                        // Value null. The numerator is kept to the low 32 bits, so a negative one
+                        // leaves the denominator alone.
+                        Value = (long.Parse(values[1]) << 32) + (uint)long.Parse(values[0]);
                     }
                     catch { }
                 }
@@ -257,8 +258,11 @@ namespace WELLEVIK
                         }
 
                         // Example: "+0.3" gives long.Parse("+03") = 3 and denominator 10, which
-                        // shows as 0.3 with precision 1.
-                        Value = long.Parse(value.Replace(".", "").Replace(",", "")) + ((long)Math.Pow(10, idx) << 32);
+                        // shows as 0.3 with precision 1. "-1/3" is read as a fraction.
+                        if (values.Length == 2)
+                            Value = (long.Parse(values[1]) << 32) + (uint)long.Parse(values[0]);
+                        else
+                            Value = (uint)long.Parse(value.Replace(".", "").Replace(",", "")) + ((long)Math.Pow(10, idx) << 32);
                     }
                     catch { }
                 }
@@ -1287,14 +1291,14 @@ namespace WELLEVIK
                     try
                     {
                         // Example: "123.4 m Above Sea Level" splits into "123.4" and "Above Sea
-                        // Level". Text without " m " yields one element, and values[1] then
-                        // throws, which ends the whole constructor.
+                        // Level". Text without " m ", such as "123.4 m" when the file has no
+                        // reference, yields one element and leaves the reference unset.
                         values = tag.Value.value.Split(new string[] { " m " }, StringSplitOptions.RemoveEmptyEntries);
                     }
                     catch { }
                     
                     GPSAltitude = new Rational(values[0], 0);
-                    GPSAltitudeRef = new GPSAltitudeRefType(values[1]);
+                    GPSAltitudeRef = new GPSAltitudeRefType(values.Length > 1 ? values[1] : null);
                 }
 
                 tag = exif.Find("GPSLatitude");
@@ -1385,7 +1389,7 @@ namespace WELLEVIK
 
             SetInfo(CameraMaker, metadata, 271);
             SetInfo(CameraModel, metadata, 272);
-            SetInfo(ApertureValue.Value, metadata, 33437);
+            SetInfo(FNumber.Value, metadata, 33437);
             SetInfo(ExposureTime.Value, metadata, 33434);
             SetInfo(ISO, metadata, 34855);
             SetInfo(ExposureBias.Value, metadata, 37380);
@@ -1430,7 +1434,7 @@ namespace WELLEVIK
 
             TifSetInfo(CameraMaker, metadata, 271);
             TifSetInfo(CameraModel, metadata, 272);
-            TifSetInfo(ApertureValue.Value, metadata, 33437);
+            TifSetInfo(FNumber.Value, metadata, 33437);
             TifSetInfo(ExposureTime.Value, metadata, 33434);
             TifSetInfo(ISO, metadata, 34855);
             TifSetInfo(ExposureBias.Value, metadata, 37380);

@@ -36,6 +36,7 @@ namespace WELLEVIK
             extool.StartInfo.WorkingDirectory = Program.Path;
             extool.Start();
             extool.WaitForExit();
+            extool.Dispose();
         }
 
         private static Byte[] BinaryData(String tmpFile)

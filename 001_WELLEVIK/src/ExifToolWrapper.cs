@@ -45,6 +45,7 @@ namespace WELLEVIK
                     _Tags.Add(fields[1], new ExifTagItem { group = fields[0], name = fields[1], value = fields[2] });
             }
             process.WaitForExit();
+            process.Dispose();
         }
 
         /// <summary>

@@ -747,16 +747,16 @@ namespace WELLEVIK
 
         /// <summary>
         /// Writes this language as indented UTF-16 XML. UICulture is not written, so the target
-        /// file name decides the culture when the file is loaded again. Any failure is swallowed,
-        /// and the caller gets no signal that the file was not written.
+        /// file name decides the culture when the file is loaded again. A failure is thrown on to
+        /// the caller.
         /// </summary>
         public void Save(string fileName)
         {
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(Language));
             try
             {
-                // If the writer cannot be created, the outer catch returns without writing
-                // anything.
+                // If the writer cannot be created, the outer catch throws that on without
+                // writing anything.
                 XmlTextWriter xmlTextWriter = new XmlTextWriter(fileName, System.Text.Encoding.Unicode);
                 xmlTextWriter.Formatting = System.Xml.Formatting.Indented;
                 try
@@ -765,6 +765,7 @@ namespace WELLEVIK
                 }
                 catch
                 {
+                    throw;
                 }
                 finally
                 {
@@ -775,6 +776,7 @@ namespace WELLEVIK
             }
             catch
             {
+                throw;
             }
         }
 

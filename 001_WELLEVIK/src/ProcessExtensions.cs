@@ -18,11 +18,11 @@ namespace WELLEVIK
             for (int index = 0; index < processesByName.Length; index++)
             {
                 processIndexdName = index == 0 ? processName : processName + "#" + index;
-                // A counter created for a matching instance is returned from without being
-                // disposed.
+                // A counter created for a matching instance is disposed before returning.
                 var processId = new PerformanceCounter("Process", "ID Process", processIndexdName);
                 if ((int)processId.NextValue() == pid)
                 {
+                    processId.Dispose();
                     return processIndexdName;
                 }
                 processId.Dispose();
@@ -37,8 +37,8 @@ namespace WELLEVIK
         /// </summary>
         private static Process FindPidFromIndexedProcessName(string indexedProcessName)
         {
-            var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName);
-            return Process.GetProcessById((int)parentId.NextValue());
+            using (var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName))
+                return Process.GetProcessById((int)parentId.NextValue());
         }
 
         public static Process Parent(this Process process)

@@ -233,12 +233,13 @@ namespace WELLEVIK.GUI
 			else if (e.Button.Index == 1)
 			{
 				//Remove profile.
+				int index = _ColorProfile.SelectedIndex;
 				ICC.Profiles.RemoveAt(_ColorProfile.SelectedIndex - 3);
 				Settings.Default.ColorProfiles.RemoveAt(_ColorProfile.SelectedIndex - 3);
 				_ColorProfile.Properties.Items.RemoveAt(_ColorProfile.SelectedIndex);
 				_ColorProfile.SelectedIndex = 0;
 				Settings.Save();
-				Static.RemoveHdrProfile(_ColorProfile.SelectedIndex);
+				Static.RemoveHdrProfile(index);
 			}
 		}
 

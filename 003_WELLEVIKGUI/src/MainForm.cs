@@ -1816,6 +1816,8 @@ namespace WELLEVIK.GUI
                if(result == DialogResult.Yes)
                {
                   this._SaveImageItem_ItemClick(null, null);
+                  // A cancelled or failed save keeps the window and its image.
+                  e.Cancel = !_Save;
                }
                else if(result == DialogResult.Cancel)
                {
@@ -1920,6 +1922,10 @@ namespace WELLEVIK.GUI
          Zoom.ScaleChanged -= new EventHandler(this.Zoom_ScaleChanged);
 
          Language.LanguageChangedEvent -= new EventHandler(this.Language_LanguageChangedEvent);
+         Static.ControlsEnableChangedEvent -= new EventHandler(this.Static_ControlsEnableChangedEvent);
+         BatchProcess.ValueChangedEvent -= new EventHandler(this.BatchProcess_ValueChangedEvent);
+         BatchProcess.StatusChangedEvent -= new EventHandler(this.BatchProcess_StatusChangedEvent);
+         Static.MaskStatusChangedEvent -= new EventHandler(this.Static_MaskStatusChangedEvent);
 
          if(!this.Restart && this._Master != null)
          {
@@ -2051,13 +2057,14 @@ namespace WELLEVIK.GUI
       private void Zoom_ScaleChanged(object sender, EventArgs e)
       {
          this._Zoom.EditValue = Zoom.Position;
+         this._ZoomValue = Zoom.Position;
          // Scale is a factor, so 1.5 is shown as "150%".
          this._ZoomText.Caption = String.Format("{0:F0}%", Zoom.Scale * 100);
       }
 
       /// <summary>
-      /// Toggling ReadOnly forces the zoom track bar to drop its in-progress edit. The last value
-      /// accepted while dragging is then written back.
+      /// Toggling ReadOnly forces the zoom track bar to drop its in-progress edit. The last zoom
+      /// step, reached by dragging or otherwise, is then written back.
       /// </summary>
       private void Edit_MouseLeave(object sender, EventArgs e)
       {
@@ -2081,8 +2088,9 @@ namespace WELLEVIK.GUI
 
          this._ZoomValue = e.NewValue;
 
-         Int32 value1 = (Int32)e.NewValue;
-         Int32 value2 = (Int32)e.OldValue;
+         // The designer's first value is the text "100".
+         Int32 value1 = Convert.ToInt32(e.NewValue);
+         Int32 value2 = Convert.ToInt32(e.OldValue);
 
          // Passes the step difference rather than an absolute position. Moving from step 5 to step
          // 7 sends +2.
@@ -2679,7 +2687,10 @@ namespace WELLEVIK.GUI
                SeriesProcess.Parameters = Parameters.Current.Clone();
                SeriesProcess.Pause = true;
 
-               this._Master.MemFree();
+               if(this._Master != null)
+               {
+                  this._Master.MemFree();
+               }
                this._Master = null;
                Static.HDR = null;
             }
@@ -2695,6 +2706,10 @@ namespace WELLEVIK.GUI
             if(result == DialogResult.Yes)
             {
                this._SaveImageItem_ItemClick(null, null);
+               if(!_Save)
+               {
+                  return;
+               }
             }
             else if(result == DialogResult.Cancel)
             {
@@ -2983,7 +2998,10 @@ namespace WELLEVIK.GUI
                SeriesProcess.Parameters = Parameters.Current.Clone();
                SeriesProcess.Pause = true;
 
-               this._Master.MemFree();
+               if(this._Master != null)
+               {
+                  this._Master.MemFree();
+               }
                this._Master = null;
                Static.HDR = null;
             }
@@ -2999,6 +3017,10 @@ namespace WELLEVIK.GUI
             if(result == DialogResult.Yes)
             {
                this._SaveImageItem_ItemClick(null, null);
+               if(!_Save)
+               {
+                  return;
+               }
             }
             else if(result == DialogResult.Cancel)
             {
@@ -3825,18 +3847,21 @@ namespace WELLEVIK.GUI
 
                if(root != null)
                {
-                  Microsoft.Win32.RegistryKey adobe = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(String.Format("SOFTWARE\\Wow6432Node\\Adobe\\Photoshop\\{0:F1}", version));
+                  root.Close();
+                  Microsoft.Win32.RegistryKey adobe = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(String.Format(System.Globalization.CultureInfo.InvariantCulture, "SOFTWARE\\Wow6432Node\\Adobe\\Photoshop\\{0:F1}", version));
                   if(adobe != null)
                   {
                      path = adobe.GetValue("ApplicationPath").ToString() + "Photoshop.exe";
+                     adobe.Close();
                   }
                }
                else
                {
-                  Microsoft.Win32.RegistryKey adobe = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(String.Format("SOFTWARE\\Adobe\\Photoshop\\{0:F1}", version));
+                  Microsoft.Win32.RegistryKey adobe = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(String.Format(System.Globalization.CultureInfo.InvariantCulture, "SOFTWARE\\Adobe\\Photoshop\\{0:F1}", version));
                   if(adobe != null)
                   {
                      path = adobe.GetValue("ApplicationPath").ToString() + "Photoshop.exe";
+                     adobe.Close();
                   }
                }
 

@@ -156,7 +156,7 @@ namespace WELLEVIK.GUI
         {
             // One entry per hue step. Derived controls supply the real curve, and this default is
             // all zeros.
-            get { return new float[359]; }
+            get { return new float[360]; }
         }
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
@@ -361,7 +361,7 @@ namespace WELLEVIK.GUI
                 {
                     // Turns the current colour into a hue index so its spot on the curve can be
                     // marked.
-                    int xx = ColorRGBA.GetH((int)(_CurrentColor.Value.R * 65536), (int)(_CurrentColor.Value.G * 65535), (int)(_CurrentColor.Value.B * 65535));
+                    int xx = ColorRGBA.GetH((int)(_CurrentColor.Value.R * 65535), (int)(_CurrentColor.Value.G * 65535), (int)(_CurrentColor.Value.B * 65535));
                     var point = new Point((int)(xx / k + _Rectangle.X), (int)(_Rectangle.Y + (Tables[xx] - 100) * _Rectangle.Height / -200));
                     graphics.FillRectangle(focusedBrush, point.X - 1, point.Y - 1, 3, 3);
                 }

@@ -169,10 +169,11 @@ namespace WELLEVIK.GUI
                     if (current_height > 0)
                         _ScrollY.Value = (int)(_ScrollY.Value * (double)_VirtualSize.Height / current_height);
                     // LargeChange is the viewport length plus 1, so this limit is the virtual
-                    // length minus the viewport. Example: 2000 - 801 + 1 = 1200.
-                    if (_ScrollX.Value > VirtualSize.Width - _ScrollX.LargeChange + 1)
+                    // length minus the viewport. Example: 2000 - 801 + 1 = 1200. A disabled bar
+                    // keeps an old LargeChange and stays at 0.
+                    if (_ScrollX.Enabled && _ScrollX.Value > VirtualSize.Width - _ScrollX.LargeChange + 1)
                         _ScrollX.Value = VirtualSize.Width - _ScrollX.LargeChange + 1;
-                    if (_ScrollY.Value > VirtualSize.Height - _ScrollY.LargeChange + 1)
+                    if (_ScrollY.Enabled && _ScrollY.Value > VirtualSize.Height - _ScrollY.LargeChange + 1)
                         _ScrollY.Value = VirtualSize.Height - _ScrollY.LargeChange + 1;
                 }
             }

@@ -17,10 +17,12 @@ namespace WELLEVIK.GUI
     /// </summary>
     public static DialogResult Show(string text)
     {
-      UpdateDialog UpdateDialog = new UpdateDialog();
-      UpdateDialog._TextBox.Text = text;
+      using (UpdateDialog UpdateDialog = new UpdateDialog())
+      {
+        UpdateDialog._TextBox.Text = text;
 
-      return UpdateDialog.ShowDialog(Static.MainForm);
+        return UpdateDialog.ShowDialog(Static.MainForm);
+      }
     }
 
     private void UpdateDialog_KeyDown(object sender, KeyEventArgs e)

@@ -111,7 +111,8 @@ namespace WELLEVIK.GUI
 					x /= 1.5F;
 					if ( Math.Abs(x - Window) < 0.00001 )
 					{
-						WindowPosition = i;
+						// x goes into the next index down.
+						WindowPosition = i - 1;
 						window = true;
 					}
 					// Puts the fit scale between its two ladder neighbours, one index above x.
@@ -136,6 +137,9 @@ namespace WELLEVIK.GUI
 				NativePosition = Count - 5;
 				WindowPosition = Count - 5;
 			}
+
+			// A shorter ladder takes a position past its end back to its top step.
+			if ( Position >= Count ) { Position = Count - 1; Scale = _Buffer[Position]; }
 
 			if ( SizeChanged != null ) SizeChanged(null,null);
 

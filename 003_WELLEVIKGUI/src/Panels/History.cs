@@ -126,10 +126,9 @@ namespace WELLEVIK.GUI.Panels
           _ListBox.Items.Add(new Item() { Text = text, Parameter = Parameters.Current.Clone(), CopyParameter = Parameters.CurrentCopy.Clone() });
           _ListBox.SelectedIndex = _ListBox.ItemCount - 1;
         }
-        else
+        else if (_ListBox.SelectedIndex != -1)
         {
-          // Assumes a selected row exists; with an empty list SelectedIndex is -1 and the cast
-          // indexes out of range.
+          // An empty list has no selected row to reapply.
           Item item = (Item)_ListBox.Items[_ListBox.SelectedIndex];
           Parameters.SetValues(item.Parameter, item.CopyParameter);
         }

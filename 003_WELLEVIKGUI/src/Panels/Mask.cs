@@ -49,6 +49,7 @@ namespace WELLEVIK.GUI.Panels
 			if (disposing && (components != null)) {
 				components.Dispose();
 			}
+			Language.LanguageChangedEvent -= new EventHandler(this.Language_LanguageChangedEvent);
 			base.Dispose(disposing);
 		}
 		private System.ComponentModel.IContainer components;
@@ -180,6 +181,7 @@ namespace WELLEVIK.GUI.Panels
 		public void Clear()
 		{
 			if (this._Image != null) this._Image.Dispose();
+			this._Image = null;
 		}
 
 		public void ImageResize()

@@ -469,9 +469,8 @@ namespace WELLEVIK.GUI.Panels
       // Creating the new mask makes it current, so Number must be read before this call;
       // afterwards Mask.Current.Number is the copy target.
       _NewMaskItem_ItemClick(null, null);
-      // Static.HDR is not checked here; the copy buttons are disabled whenever HDR changes and are
-      // only enabled again once a local mask is current.
-      Static.HDR.CopyMask(Number, Mask.Current.Number);
+      // Selecting a local mask enables the copy buttons again even while there is no image.
+      if (Static.HDR != null) { Static.HDR.CopyMask(Number, Mask.Current.Number); }
 
       //Restore original cursor
       Cursor = OldCursor;

@@ -60,6 +60,8 @@ namespace WELLEVIK.GUI.Panels
 		{
 			if( disposing && components != null)
 				components.Dispose();
+			Parameters.ParamatersChangedEvent -= new EventHandler(ParamatersChangedEvent);
+			Static.SourceParametersChangedEvent -= Static_ParametersSourceChangedEvent;
 			base.Dispose( disposing );
 		}
 

@@ -456,7 +456,8 @@ namespace WELLEVIK
 			float support = 1f;
 			float scale = (float)dest_len / (float)src_len;
 
-			float[] weights = new float[dest_len];
+			// A shrinking kernel takes up to src_len taps, more than dest_len.
+			float[] weights = new float[Math.Max(dest_len, src_len)];
 
 			int counter, l;
 			float sum;

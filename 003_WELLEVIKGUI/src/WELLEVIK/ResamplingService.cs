@@ -142,8 +142,8 @@ namespace WELLEVIK
 
 				int x1 = points[i].X - radius;
 				// When the first triangle begins below zero, it overwrites the leading (0,0)
-				// point.
-				if (i == 0 && x1 < 0) 
+				// point, if there is one.
+				if (i == 0 && x1 < 0 && count > 0) 
 					count--;
 
 				int x2 = points[i].X;
