@@ -446,9 +446,9 @@ namespace WELLEVIK.Tests
             {
                 this.Boxes.Add(dialog.Text);
                 this.Texts.Add(Window.Get<string>(dialog, "msgbox_text"));
-                Button no = Window.AllControls(dialog).OfType<Button>().FirstOrDefault(b => b.DialogResult == this.Box || b.Text.Replace("&", "") == this.Box.ToString());
-                if (no != null)
-                    no.PerformClick();
+                Button answer = Window.AllControls(dialog).OfType<Button>().FirstOrDefault(b => b.DialogResult == this.Box || b.Text.Replace("&", "") == this.Box.ToString());
+                if (answer != null)
+                    answer.PerformClick();
                 else
                     dialog.Close();
             }
