@@ -10,6 +10,6 @@ namespace DevExpress.UserSkins
 		/// <summary>
 		/// New array on every call, so caller edits never persist.
 		/// </summary>
-		public string [] SkinInfo1 { get { return new string[2]{ "Skin", "skin."}; } }
+		public string [] SkinInfo { get { return new string[2]{ "Skin", "skin."}; } }
 	}
 }
