@@ -91,11 +91,11 @@ namespace WELLEVIK.Tests
         {
             string[] files = { "a.JPG", "b.jpeg", "c.tif", "d.TIFF", "e.cr2", "f.nef", "g.hdr", "h.exr", "i.brivavik", "j.png" };
 
-            Assert.Equal(new[] { "a.JPG", "b.jpeg" }, Types.GetFiles(files, ImageType2.JPEG));
-            Assert.Equal(new[] { "c.tif", "d.TIFF" }, Types.GetFiles(files, ImageType2.TIFF));
-            Assert.Equal(new[] { "e.cr2", "f.nef" }, Types.GetFiles(files, ImageType2.RAW));
-            Assert.Equal(new[] { "g.hdr", "h.exr" }, Types.GetFiles(files, ImageType2.HDR));
-            Assert.Equal(new[] { "i.brivavik" }, Types.GetFiles(files, ImageType2.BRIVAVIK));
+            Assert.Equal(new[] { "a.JPG", "b.jpeg" }, Types.GetFiles(files, InputFormat.JPEG));
+            Assert.Equal(new[] { "c.tif", "d.TIFF" }, Types.GetFiles(files, InputFormat.TIFF));
+            Assert.Equal(new[] { "e.cr2", "f.nef" }, Types.GetFiles(files, InputFormat.RAW));
+            Assert.Equal(new[] { "g.hdr", "h.exr" }, Types.GetFiles(files, InputFormat.HDR));
+            Assert.Equal(new[] { "i.brivavik" }, Types.GetFiles(files, InputFormat.BRIVAVIK));
         }
 
         [Fact]

@@ -201,21 +201,21 @@ namespace WELLEVIK
         }
 
         /// <summary>
-        /// Values of ImageType2 that have no case here return an empty array instead of throwing.
+        /// Values of InputFormat that have no case here return an empty array instead of throwing.
         /// </summary>
-        public static String[] GetFiles(IEnumerable<String> files, ImageType2 type)
+        public static String[] GetFiles(IEnumerable<String> files, InputFormat type)
         {
             switch (type)
             {
-                case ImageType2.JPEG:
+                case InputFormat.JPEG:
                     return GetJpegFiles(files);
-                case ImageType2.TIFF:
+                case InputFormat.TIFF:
                     return GetTiffFiles(files);
-                case ImageType2.RAW:
+                case InputFormat.RAW:
                     return GetRawFiles(files);
-                case ImageType2.BRIVAVIK:
+                case InputFormat.BRIVAVIK:
                     return GetBrivavikFiles(files);
-                case ImageType2.HDR:
+                case InputFormat.HDR:
                     return GetHdrFiles(files);
             }
             return new String[0];

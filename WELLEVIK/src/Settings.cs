@@ -18,7 +18,7 @@ namespace WELLEVIK
         public bool BatchPanoramaMode;
         public int BatchNoiseReduction;
         public int BatchResize = 1;
-        public ImageType2 BatchInputFormat = ImageType2.RAW;
+        public InputFormat BatchInputFormat = InputFormat.RAW;
         public ImageType BatchOutputFormat;
         public int BatchOutputQuality = 90;
         public int BatchExposures = 3;
@@ -31,7 +31,7 @@ namespace WELLEVIK
         public bool SeriesPanoramaMode;
         public int SeriesNoiseReduction;
         public int SeriesResize = 1;
-        public ImageType2 SeriesInputFormat = ImageType2.RAW;
+        public InputFormat SeriesInputFormat = InputFormat.RAW;
         public ImageType SeriesOutputFormat;
         public int SeriesOutputQuality = 90;
         public int SeriesExposures = 3;

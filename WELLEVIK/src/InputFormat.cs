@@ -5,7 +5,7 @@ namespace WELLEVIK {
 /// Implicit numbering from zero makes member order part of the stored value.
 /// </summary>
 [Serializable]
-public enum ImageType2 {
+public enum InputFormat {
 
     JPEG,
     TIFF,
