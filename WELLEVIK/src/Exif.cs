@@ -322,7 +322,7 @@ namespace WELLEVIK
                 }
                 // Rounds with Math.Round and formats with the default format, so trailing zeros
                 // drop: 10/10 with precision 1 shows "1".
-                return string.Format("{0}", Math.Round((double)(((float)(int)Value.Value) / ((int)(Value >> 32))), _Precision));
+                return string.Format("{0}", Math.Round(((float)(int)Value.Value) / ((int)(Value >> 32)), _Precision));
             }
         }
 
@@ -1572,15 +1572,15 @@ namespace WELLEVIK
                     using (MemoryStream m = new MemoryStream(buffer))
                     {
                         XmlSerializer ser = new XmlSerializer(typeof(Exif));
-                        XmlTextReader xtw = new XmlTextReader(m);
+                        XmlTextReader xtr = new XmlTextReader(m);
                         try
                         {
-                            return (Exif)ser.Deserialize(xtw);
+                            return (Exif)ser.Deserialize(xtr);
                         }
                         catch { }
                         finally
                         {
-                            xtw.Close();
+                            xtr.Close();
                         }
                     }
                 }

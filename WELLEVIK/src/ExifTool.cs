@@ -108,7 +108,7 @@ namespace WELLEVIK
             finally
             {
                 if (writer != null)
-                    (writer as IDisposable).Dispose();
+                    writer.Dispose();
             }
 
             Execute(parameters);
@@ -171,7 +171,7 @@ namespace WELLEVIK
             finally
             {
                 if (writer != null)
-                    (writer as IDisposable).Dispose();
+                    writer.Dispose();
             }
 
             Execute(parameters);
@@ -180,15 +180,15 @@ namespace WELLEVIK
 
         public static void WriteMetadata(Byte[] data, Byte[] icc, String imagePath, String programName)
         {
-            String tmpFile1 = NewTmpFile + ".xmp";
-            using (BinaryWriter writer = new BinaryWriter(File.Open(tmpFile1, FileMode.Create)))
+            String xmpFile = NewTmpFile + ".xmp";
+            using (BinaryWriter writer = new BinaryWriter(File.Open(xmpFile, FileMode.Create)))
             {
                 writer.Write(data);
                 writer.Close();
             }
 
-            String tmpFile2 = NewTmpFile + ".icc";
-            using (BinaryWriter writer = new BinaryWriter(File.Open(tmpFile2, FileMode.Create)))
+            String iccFile = NewTmpFile + ".icc";
+            using (BinaryWriter writer = new BinaryWriter(File.Open(iccFile, FileMode.Create)))
             {
                 writer.Write(icc);
                 writer.Close();
@@ -196,11 +196,11 @@ namespace WELLEVIK
 
             // Applies the metadata and the ICC profile in a single run of the tool, so the image
             // is rewritten only once.
-            String parameters = "-overwrite_original_in_place -Tagsfromfile \"" + tmpFile1 + "\" " + "-icc_profile<=\"" + tmpFile2 + "\" " +
+            String parameters = "-overwrite_original_in_place -Tagsfromfile \"" + xmpFile + "\" " + "-icc_profile<=\"" + iccFile + "\" " +
                                     "-software=\"" + programName + "\" \"" + imagePath + "\"";
             Execute(parameters);
-            File.Delete(tmpFile1);
-            File.Delete(tmpFile2);
+            File.Delete(xmpFile);
+            File.Delete(iccFile);
         }
 
         public static int GetOrientation(Byte[] data)
