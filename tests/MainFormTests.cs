@@ -222,7 +222,7 @@ namespace WELLEVIK.Tests
 
                     Call(form, "_MoinitorProfileItem_ItemClick", null, null);
                     Assert.NotNull(ICC.MonitorProfile);
-                    Assert.Equal(ICC.MonitorPrifileName, Settings.Default.MonitorProfile);
+                    Assert.Equal(ICC.MonitorProfileName, Settings.Default.MonitorProfile);
                     Assert.Equal(2, redraws);
                 }
                 finally

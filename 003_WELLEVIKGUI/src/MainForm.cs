@@ -1489,7 +1489,7 @@ namespace WELLEVIK.GUI
          
          if(!String.IsNullOrEmpty(Settings.Default.MonitorProfile))
          {
-            this.SetMonitorProfile(ICC.MonitorPrifileName);
+            this.SetMonitorProfile(ICC.MonitorProfileName);
          }
          else
          {
@@ -3438,7 +3438,7 @@ namespace WELLEVIK.GUI
          // otherwise.
          if(ICC.MonitorProfile == null)
          {
-            this.SetMonitorProfile(ICC.MonitorPrifileName);
+            this.SetMonitorProfile(ICC.MonitorProfileName);
          }
          else
          {

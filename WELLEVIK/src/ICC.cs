@@ -41,7 +41,7 @@ namespace WELLEVIK
         /// The system monitor profile. Linux has no standard one, so this is the sRGB profile
         /// shipped beside the program, the usual assumption for an uncalibrated monitor.
         /// </summary>
-        public static String MonitorPrifileName
+        public static String MonitorProfileName
         {
             get { return Path.Combine(Program.Path, "sRGB.icc"); }
         }
