@@ -31,11 +31,11 @@ namespace WELLEVIK
             if (max == 0 || delta == 0)
                 h = 0;
             else if (r == max)
-                h = ((float)(g - b)) / delta;
+                h = (g - b) / delta;
             else if (g == max)
-                h = 2 + ((float)(b - r)) / delta;
+                h = 2 + (b - r) / delta;
             else //b
-                h = 4 + ((float)(r - g)) / delta;
+                h = 4 + (r - g) / delta;
 
             // h is at least -60 here. After adding 360 it stays below 360, so no modulo is needed.
             h *= 60;
@@ -54,13 +54,13 @@ namespace WELLEVIK
             float R = 0, G = 0, B = 0;
             float H = Hue % 360;
             float S = Saturation / 100.0f;
-            var flt_V = Value / 100.0f;
+            var V = Value / 100.0f;
             
             if (S == 0)
             {
-                R = flt_V;
-                G = flt_V;
-                B = flt_V;
+                R = V;
+                G = V;
+                B = V;
             }
             else
             {
@@ -71,38 +71,38 @@ namespace WELLEVIK
                 float scale = H / 60.0f;
                 int i = (int)Math.Floor(scale);
                 float diff = scale - i;
-                up = flt_V * (1 - S);
-                middle = flt_V * (1 - S * diff);
-                down = flt_V * (1 - S * (1 - diff));
+                up = V * (1 - S);
+                middle = V * (1 - S * diff);
+                down = V * (1 - S * (1 - diff));
                 switch (i)
                 {
                     case 0:
-                        R = flt_V;
+                        R = V;
                         G = down;
                         B = up;
                         break;
                     case 1:
                         R = middle;
-                        G = flt_V;
+                        G = V;
                         B = up;
                         break;
                     case 2:
                         R = up;
-                        G = flt_V;
+                        G = V;
                         B = down;
                         break;
                     case 3:
                         R = up;
                         G = middle;
-                        B = flt_V;
+                        B = V;
                         break;
                     case 4:
                         R = down;
                         G = up;
-                        B = flt_V;
+                        B = V;
                         break;
                     case 5:
-                        R = flt_V;
+                        R = V;
                         G = up;
                         B = middle;
                         break;
