@@ -420,12 +420,12 @@ namespace WELLEVIK
         par.ColorLightsWarmth = ColorLightsWarmth;
         // White balance is scaled so its largest channel becomes 1, and negative channels clamp to
         // 0. For example R=2, G=1, B=0.5 gives 1, 0.5, 0.25.
-        float max = (float)Math.Max(WhiteBalanceR, Math.Max(WhiteBalanceG, WhiteBalanceB));
+        float max = Math.Max(WhiteBalanceR, Math.Max(WhiteBalanceG, WhiteBalanceB));
         if (max > 0f)
         {
-          par.WhiteBalanceR = (float)Math.Max(0, WhiteBalanceR) / max;
-          par.WhiteBalanceG = (float)Math.Max(0, WhiteBalanceG) / max;
-          par.WhiteBalanceB = (float)Math.Max(0, WhiteBalanceB) / max;
+          par.WhiteBalanceR = Math.Max(0, WhiteBalanceR) / max;
+          par.WhiteBalanceG = Math.Max(0, WhiteBalanceG) / max;
+          par.WhiteBalanceB = Math.Max(0, WhiteBalanceB) / max;
         }
         else
         {
@@ -433,12 +433,12 @@ namespace WELLEVIK
           par.WhiteBalanceG = 1f;
           par.WhiteBalanceB = 1f;
         }
-        max = (float)Math.Max(LightsWhiteBalanceR, Math.Max(LightsWhiteBalanceG, LightsWhiteBalanceB));
+        max = Math.Max(LightsWhiteBalanceR, Math.Max(LightsWhiteBalanceG, LightsWhiteBalanceB));
         if (max > 0f)
         {
-          par.LightsWhiteBalanceR = (float)Math.Max(0, LightsWhiteBalanceR) / max;
-          par.LightsWhiteBalanceG = (float)Math.Max(0, LightsWhiteBalanceG) / max;
-          par.LightsWhiteBalanceB = (float)Math.Max(0, LightsWhiteBalanceB) / max;
+          par.LightsWhiteBalanceR = Math.Max(0, LightsWhiteBalanceR) / max;
+          par.LightsWhiteBalanceG = Math.Max(0, LightsWhiteBalanceG) / max;
+          par.LightsWhiteBalanceB = Math.Max(0, LightsWhiteBalanceB) / max;
         }
         else
         {
@@ -957,7 +957,7 @@ namespace WELLEVIK
     {
       get
       {
-        Parameters d = new Parameters
+        return new Parameters
         {
           Name = ("Default"),
           User = (false),
@@ -1009,7 +1009,6 @@ namespace WELLEVIK
           CurvePointsG = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
           CurvePointsB = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
         };
-        return d;
       }
     }
 
@@ -1017,7 +1016,7 @@ namespace WELLEVIK
     {
       get
       {
-        Parameters d = new Parameters
+        return new Parameters
         {
           Name = ("Dramatic"),
           User = (false),
@@ -1069,7 +1068,6 @@ namespace WELLEVIK
           CurvePointsG = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
           CurvePointsB = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
         };
-        return d;
       }
     }
 
@@ -1077,7 +1075,7 @@ namespace WELLEVIK
     {
       get
       {
-        Parameters d = new Parameters
+        return new Parameters
         {
           Name = ("Interior"),
           User = (false),
@@ -1129,7 +1127,6 @@ namespace WELLEVIK
           CurvePointsG = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
           CurvePointsB = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
         };
-        return d;
       }
     }
 
@@ -1137,7 +1134,7 @@ namespace WELLEVIK
     {
       get
       {
-        Parameters d = new Parameters
+        return new Parameters
         {
           Name = ("LDR"),
           User = (false),
@@ -1189,7 +1186,6 @@ namespace WELLEVIK
           CurvePointsG = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
           CurvePointsB = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
         };
-        return d;
       }
     }
 
@@ -1197,7 +1193,7 @@ namespace WELLEVIK
     {
       get
       {
-        Parameters d = new Parameters
+        return new Parameters
         {
           Name = ("Natural"),
           User = (false),
@@ -1249,7 +1245,6 @@ namespace WELLEVIK
           CurvePointsG = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
           CurvePointsB = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
         };
-        return d;
       }
     }
 
@@ -1257,7 +1252,7 @@ namespace WELLEVIK
     {
       get
       {
-        Parameters d = new Parameters
+        return new Parameters
         {
           Name = ("Neutral"),
           User = (false),
@@ -1309,7 +1304,6 @@ namespace WELLEVIK
           CurvePointsG = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
           CurvePointsB = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
         };
-        return d;
       }
     }
 
@@ -1317,7 +1311,7 @@ namespace WELLEVIK
     {
       get
       {
-        Parameters d = new Parameters
+        return new Parameters
         {
           Name = ("Night"),
           User = (false),
@@ -1369,7 +1363,6 @@ namespace WELLEVIK
           CurvePointsG = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
           CurvePointsB = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
         };
-        return d;
       }
     }
 
@@ -1377,7 +1370,7 @@ namespace WELLEVIK
     {
       get
       {
-        Parameters d = new Parameters
+        return new Parameters
         {
           Name = ("Soft"),
           User = (false),
@@ -1429,7 +1422,6 @@ namespace WELLEVIK
           CurvePointsG = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
           CurvePointsB = new System.Collections.Generic.List<PointC> { new PointC(0, 0), new PointC(1, 1) },
         };
-        return d;
       }
     }
     /// <summary>
@@ -1447,7 +1439,6 @@ namespace WELLEVIK
 
     public void Serialize(string fileName)
     {
-      StringBuilder sb = new StringBuilder();
       XmlSerializer serializer = new XmlSerializer(typeof(Parameters));
 
       XmlTextWriter writer = new XmlTextWriter(fileName, Encoding.UTF8);
@@ -1464,7 +1455,7 @@ namespace WELLEVIK
 
     public static Parameters Deserialize(string fileName)
     {
-      Parameters lw = null;
+      Parameters parameters = null;
       XmlSerializer serializer = new XmlSerializer(typeof(Parameters));
       // Read file
       XmlTextReader reader = new XmlTextReader(fileName);
@@ -1473,13 +1464,13 @@ namespace WELLEVIK
       reader.XmlResolver = null;
       try
       {
-        lw = (Parameters)serializer.Deserialize(reader);
+        parameters = (Parameters)serializer.Deserialize(reader);
       }
       finally
       {
         reader.Close();
       }
-      return lw;
+      return parameters;
     }
 
     /// <summary>
