@@ -29,7 +29,7 @@ namespace WELLEVIK.GUI
 
             Initialize();
             Parameters.Current.ParameterChanged += new EventHandler(Current_ParameterChanged);
-            Parameters.ParamatersChangedEvent += new EventHandler(Current_ParameterChanged);
+            Parameters.ParametersChangedEvent += new EventHandler(Current_ParameterChanged);
             Static.ThumbnailPaintEvent += new PaintEventHandler(Thumbnail_Paint);
             Static.HDRChangedEvent += new EventHandler(HDRChanged);
             Static.MaskStatusChangedEvent += new EventHandler(Static_MaskStatusChangedEvent);
@@ -45,7 +45,7 @@ namespace WELLEVIK.GUI
 
             Initialize();
             Parameters.Current.ParameterChanged += new EventHandler(Current_ParameterChanged);
-            Parameters.ParamatersChangedEvent += new EventHandler(Current_ParameterChanged);
+            Parameters.ParametersChangedEvent += new EventHandler(Current_ParameterChanged);
             Static.ThumbnailPaintEvent += new PaintEventHandler(Thumbnail_Paint);
             Static.HDRChangedEvent += new EventHandler(HDRChanged);
             Static.MaskStatusChangedEvent += new EventHandler(Static_MaskStatusChangedEvent);

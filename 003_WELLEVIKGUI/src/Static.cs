@@ -12,7 +12,7 @@ namespace WELLEVIK.GUI
 		#region Delegates
 
 		/// <summary>
-		/// Handler of ParamaterChangedEvent: the text of the history entry, or null for a new image.
+		/// Handler of ParameterChangedEvent: the text of the history entry, or null for a new image.
 		/// </summary>
 		public delegate void ParameterEventHandler(string name);
 
@@ -27,7 +27,7 @@ namespace WELLEVIK.GUI
 		public static event EventHandler WBCheckEvent;
 		public static event EventHandler FocusedParametersChangedEvent;
 		public static event PaintEventHandler ThumbnailPaintEvent;
-		public static event ParameterEventHandler ParamaterChangedEvent;
+		public static event ParameterEventHandler ParameterChangedEvent;
 		public static event Parameters.ParameterEventHandler SourceParametersChangedEvent;
 
 		#endregion
@@ -167,8 +167,8 @@ namespace WELLEVIK.GUI
 		/// </summary>
 		public static void ParameterChanged(string text)
 		{
-			if (ParamaterChangedEvent != null)
-				ParamaterChangedEvent(text);
+			if (ParameterChangedEvent != null)
+				ParameterChangedEvent(text);
 		}
 
 		public static void FocusedParametersChanged()

@@ -845,11 +845,11 @@ namespace WELLEVIK
     {
       SetValues(GetParameters(name));
     }
-    public static event EventHandler ParamatersChangedEvent;
+    public static event EventHandler ParametersChangedEvent;
     public static void ParametersChanged()
     {
-      if (ParamatersChangedEvent != null)
-        ParamatersChangedEvent(null, null);
+      if (ParametersChangedEvent != null)
+        ParametersChangedEvent(null, null);
     }
     /// <summary>
     /// Copies every value into the existing Current object, not into a new one, so references to

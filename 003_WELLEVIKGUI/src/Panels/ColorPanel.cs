@@ -51,11 +51,11 @@ namespace WELLEVIK.GUI.Panels
 			this.Size = new Size(200, 351);
 			this.ResumeLayout(false);
 
-			Parameters.ParamatersChangedEvent += new EventHandler(this.ParamatersChangedEvent);
+			Parameters.ParametersChangedEvent += new EventHandler(this.ParametersChangedEvent);
 			Static.SourceParametersChangedEvent += new Parameters.ParameterEventHandler(this.Static_SourceParametersChangedEvent);
 			Language.LanguageChangedEvent += new EventHandler(this.Language_LanguageChangedEvent);
 			this.Language_LanguageChangedEvent(null, null);
-			this.ParamatersChangedEvent(null, null);
+			this.ParametersChangedEvent(null, null);
 		}
 
 		/// <summary>
@@ -107,7 +107,7 @@ namespace WELLEVIK.GUI.Panels
 			this._Hue.ChartEnabled = this._LightsHue.ChartEnabled = (parameters.MaskNumber == 0);
 		}
 
-		private void ParamatersChangedEvent(object sender, EventArgs e)
+		private void ParametersChangedEvent(object sender, EventArgs e)
 		{
 			this._ParametersDataBind.ResetBindings(true);
 			this._Hue.Points = Parameters.Current.HuePoints;

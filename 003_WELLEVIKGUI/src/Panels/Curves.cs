@@ -65,7 +65,7 @@ namespace WELLEVIK.GUI.Panels
 			this.Size = new Size(196, 195);
 			this.ResumeLayout(false);
 
-			Parameters.ParamatersChangedEvent += delegate { this._Chart.Invalidate(); };
+			Parameters.ParametersChangedEvent += delegate { this._Chart.Invalidate(); };
 			Static.SourceParametersChangedEvent += new Parameters.ParameterEventHandler(this.Static_SourceParametersChangedEvent);
 			Language.LanguageChangedEvent += new EventHandler(this.Language_LanguageChangedEvent);
 			this.Language_LanguageChangedEvent(null, null);

@@ -11,7 +11,7 @@ namespace WELLEVIK.GUI.Panels
     /// </summary>
     private int index = -1;
     /// <summary>
-    /// Set while Static_ParamaterChangedEvent edits the list, so the selection changes it causes do
+    /// Set while Static_ParameterChangedEvent edits the list, so the selection changes it causes do
     /// not update index.
     /// </summary>
     private bool _Lock = false;
@@ -21,9 +21,9 @@ namespace WELLEVIK.GUI.Panels
       InitializeComponent();
 
       Static.History = this;
-      Static.ParamaterChangedEvent += new Static.ParameterEventHandler(Static_ParamaterChangedEvent);
+      Static.ParameterChangedEvent += new Static.ParameterEventHandler(Static_ParameterChangedEvent);
 
-      Parameters.ParamatersChangedEvent += new EventHandler(Parameters_ParamatersChangedEvent);
+      Parameters.ParametersChangedEvent += new EventHandler(Parameters_ParametersChangedEvent);
     }
     public void Undo()
     {
@@ -66,7 +66,7 @@ namespace WELLEVIK.GUI.Panels
         }
       }
     }
-    void Parameters_ParamatersChangedEvent(object sender, EventArgs e)
+    void Parameters_ParametersChangedEvent(object sender, EventArgs e)
     {
       // Entries are not recorded while Parameters.History is set, or before an image exists.
       if (!Parameters.History && Static.HDR != null)
@@ -105,7 +105,7 @@ namespace WELLEVIK.GUI.Panels
         _ListBox.SelectedIndex = _ListBox.ItemCount - 1;
       }
     }
-    void Static_ParamaterChangedEvent(string text)
+    void Static_ParameterChangedEvent(string text)
     {
       _Lock = true;
 

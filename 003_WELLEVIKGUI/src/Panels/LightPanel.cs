@@ -42,9 +42,9 @@ namespace WELLEVIK.GUI.Panels
 			this.Size = new System.Drawing.Size(200, 534);
 			this.ResumeLayout(false);
 
-			Parameters.ParamatersChangedEvent += new EventHandler(this.ParamatersChangedEvent);
+			Parameters.ParametersChangedEvent += new EventHandler(this.ParametersChangedEvent);
 			Static.SourceParametersChangedEvent += new Parameters.ParameterEventHandler(this.Static_SourceParametersChangedEvent);
-			this.ParamatersChangedEvent(null, null);
+			this.ParametersChangedEvent(null, null);
 		}
 
 		private T Add<T>(T control, string parameter, string label, int minValue) where T : ParameterChartControl
@@ -61,7 +61,7 @@ namespace WELLEVIK.GUI.Panels
 			this._Brightness.ChartEnabled = this._LightsBrightness.ChartEnabled = (parameters.MaskNumber == 0);
 		}
 
-		private void ParamatersChangedEvent(object sender, EventArgs e)
+		private void ParametersChangedEvent(object sender, EventArgs e)
 		{
 			// The whole parameter object may have changed without per-property notifications.
 			this._ParametersDataBind.ResetBindings(true);

@@ -45,7 +45,7 @@ namespace WELLEVIK.GUI.Panels
       _Thumbnails = !Settings.Default.MThumbnails;
       Thumbnails = Settings.Default.MThumbnails;
 
-      Static.ParamaterChangedEvent += new Static.ParameterEventHandler(Static_ParamaterChangedEvent);
+      Static.ParameterChangedEvent += new Static.ParameterEventHandler(Static_ParameterChangedEvent);
       Mask.MaskChangedEvent += new EventHandler(Mask_MaskChangedEvent);
       Static.HDRChangedEvent += new EventHandler(Static_HDRChangedEvent);
       Parameters.LocalMasksChangedEvent += new Parameters.ParameterEventHandler(Parameters_LocalMasksChangedEvent);
@@ -196,7 +196,7 @@ namespace WELLEVIK.GUI.Panels
       }
     }
 
-    private void Static_ParamaterChangedEvent(string name)
+    private void Static_ParameterChangedEvent(string name)
     {
       if (name == null)
       {

@@ -15,7 +15,7 @@ namespace WELLEVIK.GUI.Panels
 		{
 			InitializeComponent();
 
-            Parameters.ParamatersChangedEvent += new EventHandler(Parameters_ParamatersChangedEvent);
+            Parameters.ParametersChangedEvent += new EventHandler(Parameters_ParametersChangedEvent);
 
             Static.HDRChangedEvent += new EventHandler(HDRChangedEvent);
 
@@ -113,7 +113,7 @@ namespace WELLEVIK.GUI.Panels
 			UpdatePresets();
 		}
 
-		void Parameters_ParamatersChangedEvent(object sender, EventArgs e)
+		void Parameters_ParametersChangedEvent(object sender, EventArgs e)
         {
             // Ignored while Parameters.History is set, so the highlighted preset and toolbar state
             // do not follow those changes.

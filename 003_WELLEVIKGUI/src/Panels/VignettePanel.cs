@@ -19,7 +19,7 @@ namespace WELLEVIK.GUI.Panels
 		{
 			InitializeComponent();
 
-			Parameters.ParamatersChangedEvent += new EventHandler(ParamatersChangedEvent);
+			Parameters.ParametersChangedEvent += new EventHandler(ParametersChangedEvent);
 
 			// The designer binds to the type only; the live parameter object must be assigned here
 			// before the bindings show real values.
@@ -41,7 +41,7 @@ namespace WELLEVIK.GUI.Panels
 		}
 
 		#region Event Handlers
-		private void ParamatersChangedEvent(object sender, EventArgs e)
+		private void ParametersChangedEvent(object sender, EventArgs e)
 		{
 			var parameters = (Parameters)_ParametersDataBind.DataSource;
 			if (parameters != null)
@@ -60,7 +60,7 @@ namespace WELLEVIK.GUI.Panels
 		{
 			if( disposing && components != null)
 				components.Dispose();
-			Parameters.ParamatersChangedEvent -= new EventHandler(ParamatersChangedEvent);
+			Parameters.ParametersChangedEvent -= new EventHandler(ParametersChangedEvent);
 			Static.SourceParametersChangedEvent -= Static_ParametersSourceChangedEvent;
 			base.Dispose( disposing );
 		}
