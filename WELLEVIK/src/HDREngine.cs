@@ -169,7 +169,7 @@ namespace WELLEVIK
 
         [DllImport("HDR-Engine", CallingConvention = CallingConvention.StdCall)]
         public unsafe static extern void UpdatePositionMask(StructHDR** str, int posX, int posY, int sizeX, int sizeY, float scale,
-		                    BufferHDR** buffer, int x, int y, int width, int heigh, int cores);
+		                    BufferHDR** buffer, int x, int y, int width, int height, int cores);
 
         /// <summary>
         /// Parameters and the nine mask layers go by value. mnumber tells the engine how many of
@@ -393,22 +393,22 @@ namespace WELLEVIK
         public unsafe static extern void Step2(StructHDR** str, IntPtr input);
 
         [DllImport("HDR-Engine", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public unsafe static extern void LoaderCopyImage(UnsafeImage* image, int selecteImage, string fileName);
+        public unsafe static extern void LoaderCopyImage(UnsafeImage* image, int selectedImage, string fileName);
 
         [DllImport("HDR-Engine", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public unsafe static extern void LoaderCopyImageFrom(UnsafeImage* image, int selecteImage, string fileName);
+        public unsafe static extern void LoaderCopyImageFrom(UnsafeImage* image, int selectedImage, string fileName);
 
         [DllImport("HDR-Engine", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public unsafe static extern void LoaderCopyImageUS(UnsafeImage* image, int selecteImage, string fileName);
+        public unsafe static extern void LoaderCopyImageUS(UnsafeImage* image, int selectedImage, string fileName);
 
         [DllImport("HDR-Engine", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public unsafe static extern void LoaderCopyImageFromUS(UnsafeImage* image, int selecteImage, string fileName);
+        public unsafe static extern void LoaderCopyImageFromUS(UnsafeImage* image, int selectedImage, string fileName);
 
         [DllImport("HDR-Engine", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public unsafe static extern void LoaderCopyImageY(UnsafeImage* image, int selecteImage, string fileName);
+        public unsafe static extern void LoaderCopyImageY(UnsafeImage* image, int selectedImage, string fileName);
 
         [DllImport("HDR-Engine", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public unsafe static extern void LoaderCopyImageYFrom(UnsafeImage* image, int selecteImage, string fileName);
+        public unsafe static extern void LoaderCopyImageYFrom(UnsafeImage* image, int selectedImage, string fileName);
 
         [DllImport("HDR-Engine", CallingConvention = CallingConvention.StdCall)]
         public unsafe static extern void LoaderResizeImage(UnsafeImage* image, int scale);
