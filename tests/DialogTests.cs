@@ -306,12 +306,12 @@ namespace WELLEVIK.Tests
                 try
                 {
                     Environment.CurrentDirectory = _Dir;
-                    Call(form, "barButtonItem1_ItemClick", null, null);
+                    Call(form, "_SendEmailItem_ItemClick", null, null);
                     Assert.Equal("started", MasterTests.Recorded(record));
                     Assert.Empty(dialogs.Boxes);
 
                     File.Delete(mailer);
-                    Call(form, "barButtonItem1_ItemClick", null, null);
+                    Call(form, "_SendEmailItem_ItemClick", null, null);
                     Assert.Equal(new[] { "MailTo" }, dialogs.Boxes);
                 }
                 finally

@@ -215,12 +215,12 @@ namespace WELLEVIK.Tests
                     // The start applies the system profile, as the default setting "System" asks.
                     Assert.NotNull(ICC.MonitorProfile);
 
-                    Call(form, "_MoinitorProfileItem_ItemClick", null, null);
+                    Call(form, "_MonitorProfileItem_ItemClick", null, null);
                     Assert.Null(ICC.MonitorProfile);
                     Assert.Equal("", Settings.Default.MonitorProfile);
                     Assert.Equal(Language.Current.MonitorProfileOffLabel, Get<BarButtonItem>(form, "_MonitorProfileItem").SuperTip.Items.OfType<DevExpress.Utils.ToolTipTitleItem>().First().Text);
 
-                    Call(form, "_MoinitorProfileItem_ItemClick", null, null);
+                    Call(form, "_MonitorProfileItem_ItemClick", null, null);
                     Assert.NotNull(ICC.MonitorProfile);
                     Assert.Equal(ICC.MonitorProfileName, Settings.Default.MonitorProfile);
                     Assert.Equal(2, redraws);

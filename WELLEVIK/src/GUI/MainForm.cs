@@ -484,7 +484,7 @@ namespace WELLEVIK.GUI
          sendEmailSuperTip.Items.Add(sendEmailTitle);
          sendEmailSuperTip.OwnerAllowHtmlText = false;
          this._SendEmailItem.SuperTip = sendEmailSuperTip;
-         this._SendEmailItem.ItemClick += new ItemClickEventHandler(this.barButtonItem1_ItemClick);
+         this._SendEmailItem.ItemClick += new ItemClickEventHandler(this._SendEmailItem_ItemClick);
          // 
          // _ToolBar
          // 
@@ -714,7 +714,7 @@ namespace WELLEVIK.GUI
          monitorProfileSuperTip.Items.Add(monitorProfileTitle);
          monitorProfileSuperTip.OwnerAllowHtmlText = false;
          this._MonitorProfileItem.SuperTip = monitorProfileSuperTip;
-         this._MonitorProfileItem.ItemClick += new ItemClickEventHandler(this._MoinitorProfileItem_ItemClick);
+         this._MonitorProfileItem.ItemClick += new ItemClickEventHandler(this._MonitorProfileItem_ItemClick);
          // 
          // _RotateRightItem
          // 
@@ -1970,7 +1970,7 @@ namespace WELLEVIK.GUI
       }
 
       #region Batch
-      private void barButtonItem1_ItemClick(object sender, ItemClickEventArgs e)
+      private void _SendEmailItem_ItemClick(object sender, ItemClickEventArgs e)
       {
          try
          {
@@ -2089,12 +2089,12 @@ namespace WELLEVIK.GUI
          this._ZoomValue = e.NewValue;
 
          // The designer's first value is the text "100".
-         Int32 value1 = Convert.ToInt32(e.NewValue);
-         Int32 value2 = Convert.ToInt32(e.OldValue);
+         Int32 newStep = Convert.ToInt32(e.NewValue);
+         Int32 oldStep = Convert.ToInt32(e.OldValue);
 
          // Passes the step difference rather than an absolute position. Moving from step 5 to step
          // 7 sends +2.
-         this._ImagePanel.UpdateZoom(value1 - value2);
+         this._ImagePanel.UpdateZoom(newStep - oldStep);
          this._ZoomText.Caption = String.Format("{0:F0}%", Zoom.Scale * 100);
 
          _ZoomUpdating = false;
@@ -2305,9 +2305,9 @@ namespace WELLEVIK.GUI
       {
          Boolean brivavik = false;
 
-         foreach(String tmpFile in files)
+         foreach(String fileName in files)
          {
-            FileInfo file = new FileInfo(tmpFile);
+            FileInfo file = new FileInfo(fileName);
 
             // Save and export folders default to the folder of the first opened file, and only
             // once per session.
@@ -2327,7 +2327,7 @@ namespace WELLEVIK.GUI
             // replaces the whole selection and the rest are dropped.
             if(ext == ".exr" || ext == ".hdr" || ext == ".brivavik")
             {
-               files = new[] { tmpFile };
+               files = new[] { fileName };
 
                if(ext == ".brivavik")
                {
@@ -2845,22 +2845,15 @@ namespace WELLEVIK.GUI
 
       private void client_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
       {
-         MethodInvoker invoker = null;
-
          // Failed downloads are ignored silently, so there is no prompt when offline.
          if(e.Error == null)
          {
             if(base.InvokeRequired)
             {
-               if(invoker == null)
+               base.Invoke(new MethodInvoker(() =>
                {
-                  invoker = new MethodInvoker(() =>
-                  {
-                     CheckForUpdates(e.Result);
-                  });
-               }
-
-               base.Invoke(invoker);
+                  CheckForUpdates(e.Result);
+               }));
             }
             else
             {
@@ -2884,55 +2877,55 @@ namespace WELLEVIK.GUI
       {
          try
          {
-            string s1 = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            string localVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             // The remote text is expected to hold the version as its second space-separated word,
             // with a "v" prefix. Anything else throws, and the catch below ignores it.
-            string s2 = text.Split(' ')[1].Replace("v", "");
+            string remoteVersion = text.Split(' ')[1].Replace("v", "");
 
-            if(s2.Split('.').Length == 3)
+            if(remoteVersion.Split('.').Length == 3)
             {
-               s2 += ".1";
+               remoteVersion += ".1";
             }
 
             DateTime data;
-            String path1 = Program.AppDataPath + "\\hsversion.txt";
-            // path2 holds the version that last ran, and path1 holds the version the user chose to
-            // skip, followed by a timestamp.
-            String path2 = Program.AppDataPath + "\\hversion.txt";
+            String skipFile = Program.AppDataPath + "\\hsversion.txt";
+            // lastRunFile holds the version that last ran, and skipFile holds the version the user
+            // chose to skip, followed by a timestamp.
+            String lastRunFile = Program.AppDataPath + "\\hversion.txt";
 
-            String s = String.Empty;
-            if(File.Exists(path2))
+            String lastRunVersion = String.Empty;
+            if(File.Exists(lastRunFile))
             {
-               using(TextReader textReader = File.OpenText(path2))
+               using(TextReader textReader = File.OpenText(lastRunFile))
                {
-                  s = textReader.ReadLine();
+                  lastRunVersion = textReader.ReadLine();
                }
             }
 
             // When a different build runs for the first time, the skip record is dropped so that
             // the user is asked again.
-            if(s != s1)
+            if(lastRunVersion != localVersion)
             {
-               if(File.Exists(path1))
+               if(File.Exists(skipFile))
                {
-                  File.Delete(path1);
+                  File.Delete(skipFile);
                }
 
-               using(TextWriter textWriter = File.CreateText(path2))
+               using(TextWriter textWriter = File.CreateText(lastRunFile))
                {
-                  textWriter.Write(s1);
+                  textWriter.Write(localVersion);
                }
             }
 
-            if(File.Exists(path1))
+            if(File.Exists(skipFile))
             {
-               using(TextReader textReader = File.OpenText(path1))
+               using(TextReader textReader = File.OpenText(skipFile))
                {
-                  String ss = textReader.ReadLine();
+                  String skippedVersion = textReader.ReadLine();
 
                   // A skip record for an older release only mutes the prompt for 24 hours. A
                   // record that matches the remote version mutes it until a newer one appears.
-                  if(ss != s2)
+                  if(skippedVersion != remoteVersion)
                   {
                      data = DateTime.Parse(textReader.ReadLine());
 
@@ -2948,7 +2941,7 @@ namespace WELLEVIK.GUI
                }
             }
 
-            if(s2 != s1)
+            if(remoteVersion != localVersion)
             {
                // Waits for the splash to close so that the update dialog is not hidden behind it.
                while(Static.SplashForm.Visible)
@@ -2967,19 +2960,19 @@ namespace WELLEVIK.GUI
                   case DialogResult.Retry:
                      // "Later" stores the running version. It never matches a newer remote
                      // version, so the prompt returns after 24 hours.
-                     SaveVersion(s1);
+                     SaveVersion(localVersion);
                      break;
                   case DialogResult.Ignore:
                      // "Ignore" stores the remote version itself, so this release is never offered
                      // again.
-                     SaveVersion(s2);
+                     SaveVersion(remoteVersion);
                      break;
                }
             }
             else
             {
                // Up to date: records the check so the next run can skip it.
-               SaveVersion(s2);
+               SaveVersion(remoteVersion);
             }
          }
          catch
@@ -3432,7 +3425,7 @@ namespace WELLEVIK.GUI
          }  
       }
 
-      private void _MoinitorProfileItem_ItemClick(object sender, ItemClickEventArgs e)
+      private void _MonitorProfileItem_ItemClick(object sender, ItemClickEventArgs e)
       {
          // Toggles the profile: turns it on with the system monitor profile when off, and off
          // otherwise.
