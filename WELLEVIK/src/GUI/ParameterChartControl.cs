@@ -305,7 +305,7 @@ namespace WELLEVIK.GUI
             }
             finally
             {
-                if (tickPen != null) ((IDisposable)tickPen).Dispose();
+                if (tickPen != null) tickPen.Dispose();
             }
             Pen radiusPen = new Pen(_RadiusFocus ? Color.Black : Color.FromArgb(255, 70, 70, 70));
             try
@@ -322,7 +322,7 @@ namespace WELLEVIK.GUI
                 }
                 finally
                 {
-                    if (brush != null) ((IDisposable)brush).Dispose();
+                    if (brush != null) brush.Dispose();
                 }
                 if (_SelectedPoint != null)
                 {
@@ -341,7 +341,7 @@ namespace WELLEVIK.GUI
             }
             finally
             {
-                if (radiusPen != null) ((IDisposable)radiusPen).Dispose();
+                if (radiusPen != null) radiusPen.Dispose();
             }
             // Converts a pixel column into an index into Tables, which spans hue 0 to 359 across
             // the chart width. For example, at width 196, k = 359 / 195 ≈ 1.84.
@@ -373,7 +373,7 @@ namespace WELLEVIK.GUI
             }
             finally
             {
-                if (borderPen != null) ((IDisposable)borderPen).Dispose();
+                if (borderPen != null) borderPen.Dispose();
             }
             graphics.SmoothingMode = SmoothingMode.HighQuality;
             graphics.SetClip(_Rectangle);

@@ -73,7 +73,7 @@ namespace WELLEVIK.GUI
 		{
 			using (SaveJpegImage dialog = new SaveJpegImage())
 			{
-				if (((Form)dialog).ShowDialog(Static.MainForm) != DialogResult.OK)
+				if (dialog.ShowDialog(Static.MainForm) != DialogResult.OK)
 					return false;
 				Quality = (int)dialog._Other.Value;
 				ConvertProfile = dialog._Convert.Checked;

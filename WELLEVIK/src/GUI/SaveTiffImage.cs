@@ -57,7 +57,7 @@ namespace WELLEVIK.GUI
 		{
 			using (SaveTiffImage dialog = new SaveTiffImage())
 			{
-				if (((Form)dialog).ShowDialog(Static.MainForm) != DialogResult.OK)
+				if (dialog.ShowDialog(Static.MainForm) != DialogResult.OK)
 					return false;
 				Tiff16 = dialog._Tiff16.Checked;
 				ConvertProfile = dialog._Convert.Checked;
