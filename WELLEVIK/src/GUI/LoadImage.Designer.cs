@@ -265,7 +265,7 @@ namespace WELLEVIK.GUI
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Load images";
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.LoadImage_FormClosed);
-            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.DialogTextEdit_KeyDown);
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.LoadImage_KeyDown);
             ((System.ComponentModel.ISupportInitialize)(this._LanguageDataBind)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.Resize.Properties)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.Alignment.Properties)).EndInit();

@@ -138,7 +138,7 @@ namespace WELLEVIK.GUI
 
 		#region Private
 
-		private void DialogTextEdit_KeyDown(object sender, KeyEventArgs e)
+		private void LoadImage_KeyDown(object sender, KeyEventArgs e)
 		{
 			// KeyPreview is on, so Escape and Return close the dialog from any focused control.
 			if(e.KeyCode == Keys.Escape)

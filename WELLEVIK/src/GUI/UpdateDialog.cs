@@ -17,11 +17,11 @@ namespace WELLEVIK.GUI
     /// </summary>
     public static DialogResult Show(string text)
     {
-      using (UpdateDialog UpdateDialog = new UpdateDialog())
+      using (UpdateDialog dialog = new UpdateDialog())
       {
-        UpdateDialog._TextBox.Text = text;
+        dialog._TextBox.Text = text;
 
-        return UpdateDialog.ShowDialog(Static.MainForm);
+        return dialog.ShowDialog(Static.MainForm);
       }
     }
 
