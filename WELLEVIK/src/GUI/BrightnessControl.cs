@@ -43,7 +43,7 @@ namespace WELLEVIK.GUI
 		}
 
 		[Browsable(false)]
-		protected override Color FocudsedColor
+		protected override Color FocusedColor
 		{
 			get
 			{

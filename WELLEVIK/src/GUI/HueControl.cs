@@ -80,7 +80,7 @@ namespace WELLEVIK.GUI
 		}
 
 		[System.ComponentModel.Browsable(false)]
-		protected override System.Drawing.Color FocudsedColor
+		protected override System.Drawing.Color FocusedColor
 		{
 			get
 			{

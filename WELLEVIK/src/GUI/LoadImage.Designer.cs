@@ -35,7 +35,7 @@ namespace WELLEVIK.GUI
             this.Alignment = new DevExpress.XtraEditors.CheckEdit();
             this.Deghosting = new DevExpress.XtraEditors.CheckEdit();
             this.Panorama = new DevExpress.XtraEditors.CheckEdit();
-            this._ColorProfieLabel = new DevExpress.XtraEditors.LabelControl();
+            this._ColorProfileLabel = new DevExpress.XtraEditors.LabelControl();
             this._ColorProfile = new DevExpress.XtraEditors.ComboBoxEdit();
             this._OpenFileDialog = new System.Windows.Forms.OpenFileDialog();
             this._ColorProfilePanel = new System.Windows.Forms.Panel();
@@ -153,17 +153,17 @@ namespace WELLEVIK.GUI
             this.Panorama.Size = new System.Drawing.Size(180, 19);
             this.Panorama.TabIndex = 8;
             // 
-            // _ColorProfieLabel
+            // _ColorProfileLabel
             // 
-            this._ColorProfieLabel.Appearance.Options.UseTextOptions = true;
-            this._ColorProfieLabel.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Far;
-            this._ColorProfieLabel.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.None;
-            this._ColorProfieLabel.DataBindings.Add(new System.Windows.Forms.Binding("Text", this._LanguageDataBind, "ColorProfileLabel", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
-            this._ColorProfieLabel.Location = new System.Drawing.Point(3, 4);
-            this._ColorProfieLabel.Name = "_ColorProfieLabel";
-            this._ColorProfieLabel.Size = new System.Drawing.Size(135, 13);
-            this._ColorProfieLabel.TabIndex = 9;
-            this._ColorProfieLabel.Text = "Color profile";
+            this._ColorProfileLabel.Appearance.Options.UseTextOptions = true;
+            this._ColorProfileLabel.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Far;
+            this._ColorProfileLabel.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.None;
+            this._ColorProfileLabel.DataBindings.Add(new System.Windows.Forms.Binding("Text", this._LanguageDataBind, "ColorProfileLabel", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
+            this._ColorProfileLabel.Location = new System.Drawing.Point(3, 4);
+            this._ColorProfileLabel.Name = "_ColorProfileLabel";
+            this._ColorProfileLabel.Size = new System.Drawing.Size(135, 13);
+            this._ColorProfileLabel.TabIndex = 9;
+            this._ColorProfileLabel.Text = "Color profile";
             // 
             // _ColorProfile
             // 
@@ -188,7 +188,7 @@ namespace WELLEVIK.GUI
             // _ColorProfilePanel
             // 
             this._ColorProfilePanel.Controls.Add(this._ColorProfile);
-            this._ColorProfilePanel.Controls.Add(this._ColorProfieLabel);
+            this._ColorProfilePanel.Controls.Add(this._ColorProfileLabel);
             this._ColorProfilePanel.Location = new System.Drawing.Point(11, 70);
             this._ColorProfilePanel.Name = "_ColorProfilePanel";
             this._ColorProfilePanel.Size = new System.Drawing.Size(335, 29);
@@ -289,7 +289,7 @@ namespace WELLEVIK.GUI
         internal DevExpress.XtraEditors.CheckEdit Deghosting;
         private System.Windows.Forms.BindingSource _LanguageDataBind;
         internal DevExpress.XtraEditors.CheckEdit Panorama;
-        private DevExpress.XtraEditors.LabelControl _ColorProfieLabel;
+        private DevExpress.XtraEditors.LabelControl _ColorProfileLabel;
         private DevExpress.XtraEditors.ComboBoxEdit _ColorProfile;
         private System.Windows.Forms.OpenFileDialog _OpenFileDialog;
         private System.Windows.Forms.Panel _ColorProfilePanel;

@@ -3576,10 +3576,10 @@ namespace WELLEVIK.GUI
 
             if(this._Master != null && !SeriesProcess.Pause)
             {
-               this._Master.Save(SeriesProcess.Masters[0].Output1, SeriesProcess.Masters[0].OutpuFormat1, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
+               this._Master.Save(SeriesProcess.Masters[0].Output1, SeriesProcess.Masters[0].OutputFormat1, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
                if(SeriesProcess.Masters[0].Output2 != null)
                {
-                  this._Master.Save(SeriesProcess.Masters[0].Output2, SeriesProcess.Masters[0].OutpuFormat2, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
+                  this._Master.Save(SeriesProcess.Masters[0].Output2, SeriesProcess.Masters[0].OutputFormat2, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
                }
 
                // Carries the settings of this image on to the next one.
@@ -3612,10 +3612,10 @@ namespace WELLEVIK.GUI
                // user opened during a pause is only offered for a normal save.
                if(!SeriesProcess.Pause)
                {
-                  this._Master.Save(SeriesProcess.Masters[0].Output1, SeriesProcess.Masters[0].OutpuFormat1, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
+                  this._Master.Save(SeriesProcess.Masters[0].Output1, SeriesProcess.Masters[0].OutputFormat1, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
                   if(SeriesProcess.Masters[0].Output2 != null)
                   {
-                     this._Master.Save(SeriesProcess.Masters[0].Output2, SeriesProcess.Masters[0].OutpuFormat2, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
+                     this._Master.Save(SeriesProcess.Masters[0].Output2, SeriesProcess.Masters[0].OutputFormat2, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
                   }
 
                   SeriesProcess.Parameters = Parameters.Current.Clone();
@@ -3666,10 +3666,10 @@ namespace WELLEVIK.GUI
       {
          if(this._Master != null && !SeriesProcess.Pause)
          {
-            this._Master.Save(SeriesProcess.Masters[0].Output1, SeriesProcess.Masters[0].OutpuFormat1, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
+            this._Master.Save(SeriesProcess.Masters[0].Output1, SeriesProcess.Masters[0].OutputFormat1, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
             if(SeriesProcess.Masters[0].Output2 != null)
             {
-               this._Master.Save(SeriesProcess.Masters[0].Output2, SeriesProcess.Masters[0].OutpuFormat2, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
+               this._Master.Save(SeriesProcess.Masters[0].Output2, SeriesProcess.Masters[0].OutputFormat2, SeriesProcess.OutputQuality, SeriesProcess.ConvertProfile, Static.CurrentParameters);
             }
          }
 

@@ -215,7 +215,7 @@ namespace WELLEVIK.GUI
         }
 
         [Browsable(false)]
-        protected virtual Color FocudsedColor
+        protected virtual Color FocusedColor
         {
             get { return Color.White; }
         }
@@ -288,10 +288,10 @@ namespace WELLEVIK.GUI
             {
                 graphics.DrawImage(Bitmap, _Rectangle.X, _Rectangle.Y);
             }
-            Pen focusedPen = new Pen(FocudsedColor);
+            Pen focusedPen = new Pen(FocusedColor);
             Pen pointPen = new Pen(PointColor);
 
-            Brush focusedBrush = new SolidBrush(FocudsedColor);
+            Brush focusedBrush = new SolidBrush(FocusedColor);
             Brush pointBrush = new SolidBrush(PointColor);
 
             Pen tickPen = new Pen(Color.FromArgb(255, 70, 70, 70));

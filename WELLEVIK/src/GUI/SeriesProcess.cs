@@ -17,8 +17,8 @@ namespace WELLEVIK.GUI
 			public Master Master;
 			public string Output1;
 			public string Output2;
-			public ImageType OutpuFormat1;
-			public ImageType OutpuFormat2;
+			public ImageType OutputFormat1;
+			public ImageType OutputFormat2;
 		}
 
 		public static readonly List<Item> Masters = new List<Item>();
