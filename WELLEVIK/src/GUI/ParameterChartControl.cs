@@ -361,8 +361,8 @@ namespace WELLEVIK.GUI
                 {
                     // Turns the current colour into a hue index so its spot on the curve can be
                     // marked.
-                    int xx = ColorRGBA.GetH((int)(_CurrentColor.Value.R * 65535), (int)(_CurrentColor.Value.G * 65535), (int)(_CurrentColor.Value.B * 65535));
-                    var point = new Point((int)(xx / k + _Rectangle.X), (int)(_Rectangle.Y + (Tables[xx] - 100) * _Rectangle.Height / -200));
+                    int hue = ColorRGBA.GetH((int)(_CurrentColor.Value.R * 65535), (int)(_CurrentColor.Value.G * 65535), (int)(_CurrentColor.Value.B * 65535));
+                    var point = new Point((int)(hue / k + _Rectangle.X), (int)(_Rectangle.Y + (Tables[hue] - 100) * _Rectangle.Height / -200));
                     graphics.FillRectangle(focusedBrush, point.X - 1, point.Y - 1, 3, 3);
                 }
             }
@@ -754,10 +754,10 @@ namespace WELLEVIK.GUI
             }
         }
 
-        private bool invoke;
+        private bool _ReplayingMouse;
         private void _TrackBar_MouseDown(object sender, MouseEventArgs e)
         {
-            if (invoke)
+            if (_ReplayingMouse)
             {
                 return;
             }
@@ -806,11 +806,11 @@ namespace WELLEVIK.GUI
                 _Value = _TrackBar.Value;
                 // Stops this handler from acting again while the forwarded click is being replayed
                 // on the track bar. The flag is cleared once the replay finishes.
-                invoke = true;
+                _ReplayingMouse = true;
                 Invoke(new MethodInvoker(() =>
                 {
                     _TrackBar.SendMouse(e.Location, MouseButtons.Left);
-                    invoke = false;
+                    _ReplayingMouse = false;
                 }));
             }
         }
@@ -853,9 +853,9 @@ namespace WELLEVIK.GUI
             {
                 // The Points setter can overwrite _CopyPoints, so the baseline is saved here and
                 // put back afterwards. That way a reset does not lose the values Reset returns to.
-                List<PointLCH> parameters = _CopyPoints;
+                List<PointLCH> copyPoints = _CopyPoints;
                 Points = new List<PointLCH>();
-                _CopyPoints = parameters;
+                _CopyPoints = copyPoints;
                 _Value = _TrackBar.Value = 0;
                 Static.ParameterChanged(_Label.Text.Replace(" (color area)", "") + ": reset");
                 Refresh(true);
@@ -924,16 +924,16 @@ namespace WELLEVIK.GUI
             VParameterChanged();
         }
 
-        bool k;
+        bool _KeyOutsideTextEdit;
         private void ParameterControl_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
             if (!_TextEdit.EditorContainsFocus)
             {
-                // k records that a key arrived while the number box did not have focus. Only then
-                // do Return or digits redirect input to it.
-                k = true;
+                // Records that a key arrived while the number box did not have focus. Only then do
+                // Return or digits redirect input to it.
+                _KeyOutsideTextEdit = true;
             }
-            if (e.KeyCode == Keys.Return && k)
+            if (e.KeyCode == Keys.Return && _KeyOutsideTextEdit)
             {
                 _TextEdit.Focus();
                 _TextEdit.SelectAll();
@@ -946,7 +946,7 @@ namespace WELLEVIK.GUI
             // character.
             if ((e.KeyChar >= '0' && e.KeyChar <= '9') | e.KeyChar == '-')
             {
-                if (k)
+                if (_KeyOutsideTextEdit)
                 {
                     _TextEdit.Focus();
                     _TextEdit.SelectAll();
@@ -955,7 +955,7 @@ namespace WELLEVIK.GUI
             }
             // Cleared after every key press, so only the first key after focus leaves the box is
             // redirected.
-            k = false;
+            _KeyOutsideTextEdit = false;
         }
 
         private void _TextEdit_ValueChanged(object sender, EventArgs e)
