@@ -41,7 +41,7 @@ namespace WELLEVIK.GUI
 
 		public static int Count { get; private set; }
 		public static float Scale { get; private set; }
-		private static float[] _Buffer = null;
+		private static float[] _Scales = null;
 		private static Size _ClientSize = new Size(1, 1);
 		private static Size _BitmapSize = new Size(1, 1);
 
@@ -58,7 +58,7 @@ namespace WELLEVIK.GUI
 			if ( clientSize.Width < 0 || clientSize.Height < 0 ) clientSize = new Size(100, 100);
 
 			// Read before the sizes change, so a view at fit stays at fit after resizing.
-			bool f = IsWindow;
+			bool wasWindow = IsWindow;
 
 			_BitmapSize = bitmapSize;
 			_ClientSize = clientSize;
@@ -89,12 +89,12 @@ namespace WELLEVIK.GUI
 				}
 			}
 
-			_Buffer = new float[i];
+			_Scales = new float[i];
 			Count = i;
 
 			x = Maximum;
 			y = Window / 2.67F;
-			_Buffer[--i] = x;
+			_Scales[--i] = x;
 			if ( Window < 1 )
 			{
 				bool window = false;
@@ -118,10 +118,10 @@ namespace WELLEVIK.GUI
 					// Puts the fit scale between its two ladder neighbours, one index above x.
 					if ( !window && x * 1.5F > Window && x < Window )
 					{
-						_Buffer[--i] = Window;
+						_Scales[--i] = Window;
 						WindowPosition = i;
 					}
-					_Buffer[--i] = x;
+					_Scales[--i] = x;
 					if ( Math.Abs(x - 1) < 0.00001 ) NativePosition = i;
 				}
 			}
@@ -130,7 +130,7 @@ namespace WELLEVIK.GUI
 				while ( x > y )
 				{
 					x /= 1.5F;
-					_Buffer[--i] = x;
+					_Scales[--i] = x;
 				}
 				// Maximum is 1.5^4, so four divisions reach exactly 1. That puts the 1:1 step at
 				// Count - 5, which is also the fit step because Window is capped at 1.
@@ -139,18 +139,18 @@ namespace WELLEVIK.GUI
 			}
 
 			// A shorter ladder takes a position past its end back to its top step.
-			if ( Position >= Count ) { Position = Count - 1; Scale = _Buffer[Position]; }
+			if ( Position >= Count ) { Position = Count - 1; Scale = _Scales[Position]; }
 
 			if ( SizeChanged != null ) SizeChanged(null,null);
 
-			if ( f ) SetWindowScale();
+			if ( wasWindow ) SetWindowScale();
 
 			else Changed();
 		}
-		public static void UpdateScale(int i)
+		public static void UpdateScale(int delta)
 		{
 			// Clamped at both ends of the ladder.
-			if ( i > 0 )
+			if ( delta > 0 )
 			{
 				if ( Position < Count - 1 ) Position++;
 			}
@@ -158,19 +158,19 @@ namespace WELLEVIK.GUI
 			{
 				if ( Position > 0 ) Position--;
 			}
-			Scale = _Buffer[Position];
+			Scale = _Scales[Position];
 			Changed();
 		}
 		public static void SetNativeScale()
 		{
 			Position = NativePosition;
-			Scale = _Buffer[Position];
+			Scale = _Scales[Position];
 			Changed();
 		}
 		public static void SetWindowScale()
 		{
 			Position = WindowPosition;
-			Scale = _Buffer[Position];
+			Scale = _Scales[Position];
 			Changed();
 		}
 	}
