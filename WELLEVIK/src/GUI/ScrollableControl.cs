@@ -276,8 +276,7 @@ namespace WELLEVIK.GUI
         {
             bool x = false, y = false;
 
-            Size newSize = ScrollClientSize;
-            if ((newSize.Width > 0) && (_VirtualSize.Width > ScrollClientSize.Width))
+            if ((ScrollClientSize.Width > 0) && (_VirtualSize.Width > ScrollClientSize.Width))
             {
                 _ScrollX.Enabled = true;
                 _ScrollX.Maximum = _VirtualSize.Width;
@@ -307,8 +306,7 @@ namespace WELLEVIK.GUI
                 x = false;
             }
 
-            Size newSize2 = ScrollClientSize;
-            if ((newSize2.Height > 0) && (_VirtualSize.Height > ScrollClientSize.Height))
+            if ((ScrollClientSize.Height > 0) && (_VirtualSize.Height > ScrollClientSize.Height))
             {
                 _ScrollY.Enabled = true;
                 _ScrollY.Maximum = _VirtualSize.Height;
