@@ -231,7 +231,7 @@ namespace WELLEVIK.GUI
         /// Margins.
         /// </summary>
         [Browsable(false)]
-        protected virtual Size ScrollClientSize { get { return new Size(int.MaxValue, ClientSize.Height) { Width = ClientSize.Width - Margins.Left - Margins.Right }; } }
+        protected virtual Size ScrollClientSize { get { return new Size(ClientSize.Width - Margins.Left - Margins.Right, ClientSize.Height); } }
 
         [Category("Behavior")]
         public ScrollBars ScrollBars
