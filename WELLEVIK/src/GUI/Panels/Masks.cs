@@ -116,8 +116,7 @@ namespace WELLEVIK.GUI.Panels
     {
       foreach (Parameters P in parameters.LocalMasks)
       {
-        Mask M = new Mask(P);
-        Add(M);
+        Add(new Mask(P));
       }
       // Ten panel entries means the base image plus nine local masks, the most that slot numbers 1
       // to 9 allow.
@@ -204,8 +203,7 @@ namespace WELLEVIK.GUI.Panels
         UpdateMasks();
 
         //Select base image
-        Mask Base = (Mask)_FlowLayout.Controls[0];
-        Mask.Current = Base;
+        Mask.Current = (Mask)_FlowLayout.Controls[0];
       }
     }
 
@@ -288,15 +286,15 @@ namespace WELLEVIK.GUI.Panels
     {
       // The children are copied to a list first because removing controls while looping over
       // Controls would change the collection during the loop.
-      List<Mask> Base = new List<Mask>();
+      List<Mask> Children = new List<Mask>();
       foreach (Mask Child in _FlowLayout.Controls)
       {
-        Base.Add(Child);
+        Children.Add(Child);
       }
       // The mask parameter list is emptied before the loop; only masks numbered above 0 are
       // removed, so the base image stays in the panel.
       Parameters.Masks.Clear();
-      foreach (Mask M in Base)
+      foreach (Mask M in Children)
       {
         if (M.Number > 0)
         {
@@ -357,12 +355,12 @@ namespace WELLEVIK.GUI.Panels
     private void _FlowLayout_Resize(object sender, EventArgs e)
     {
       int Index = 0;
-      List<Mask> Base = new List<Mask>();
+      List<Mask> Children = new List<Mask>();
       foreach (Mask Child in _FlowLayout.Controls)
       {
-        Base.Add(Child);
+        Children.Add(Child);
       }
-      foreach (Mask Child in Base)
+      foreach (Mask Child in Children)
       {
         Child.Width = _FlowLayout.ClientSize.Width - 8;
         // The position formula matches UpdateMasks and Add so that all three lay out rows
