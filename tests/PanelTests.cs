@@ -130,11 +130,11 @@ namespace WELLEVIK.Tests
 
                 Call(night, "OnMouseEnter", EventArgs.Empty);
                 Assert.Equal("Night", Parameters.Current.Name);
-                Assert.True(Preset.Tmp);
+                Assert.True(Preset.Previewing);
                 Call(night, "OnMouseLeave", EventArgs.Empty);
                 Pump(300);
                 Assert.Equal("Default", Parameters.Current.Name);
-                Assert.False(Preset.Tmp);
+                Assert.False(Preset.Previewing);
 
                 // Moving straight onto a mask tile ends the preview before the tile previews its mask.
                 Call(night, "OnMouseEnter", EventArgs.Empty);

@@ -22,7 +22,7 @@ namespace WELLEVIK.GUI.Panels
 		private static bool _SelectionArea = false;
 		private static System.Windows.Forms.Timer _Timer = new System.Windows.Forms.Timer();
 
-		public static bool Tmp = false;
+		public static bool Previewing = false;
 
 		#endregion
 
@@ -36,7 +36,7 @@ namespace WELLEVIK.GUI.Panels
 
 		public static bool Thumbnails = true;
 		public static readonly Mask BaseImage = null;
-		private static EventHandler __MaskChangedEvent; public static event EventHandler MaskChangedEvent { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]add { __MaskChangedEvent += value; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]remove { __MaskChangedEvent -= value; } }
+		private static EventHandler _MaskChangedEvent; public static event EventHandler MaskChangedEvent { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]add { _MaskChangedEvent += value; } [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]remove { _MaskChangedEvent -= value; } }
 		private static Mask _Current = null;
 		private int oldMaskNumber;
 		public static bool Selected = false;
@@ -145,11 +145,11 @@ namespace WELLEVIK.GUI.Panels
 		/// </summary>
 		private static void _Timer_Tick(object sender, EventArgs e)
 		{
-			if (Mask.Tmp)
+			if (Mask.Previewing)
 			{
 				Static.SetSourceParameters(Mask.Current.Parameters);
 				Static.ImagePanel.Invalidate();
-				Mask.Tmp = false;
+				Mask.Previewing = false;
 				_Timer.Stop();
 			}
 		}
@@ -225,7 +225,7 @@ namespace WELLEVIK.GUI.Panels
 		#region MaskChanged
 		public static void MaskChanged()
 		{
-			if (__MaskChangedEvent != null) __MaskChangedEvent(null, null);
+			if (_MaskChangedEvent != null) _MaskChangedEvent(null, null);
 		}
 
 		public static Mask Current
@@ -233,23 +233,23 @@ namespace WELLEVIK.GUI.Panels
 			get { return Mask._Current; }
 			set
 			{
-				Mask _onew = Current;
+				Mask old = Current;
 				Mask._Current = value;
 
 				// Listeners run before the colors below are swapped, so they see the new Current
 				// with the old tile colors.
-				if (_onew != value)
+				if (old != value)
 					MaskChanged();
 
-				if (_onew != null)
+				if (old != null)
 				{
 					// BackColor doubles as the tile state: 48,48,48 idle, 70,70,70 hovered,
 					// 48,72,48 current, 70,105,70 current and hovered. The old tile keeps its
 					// hover look but loses the green.
-					if (_onew.BackColor == Color.FromArgb(255, 70, 105, 70))
-						_onew.BackColor = Color.FromArgb(255, 70, 70, 70);
+					if (old.BackColor == Color.FromArgb(255, 70, 105, 70))
+						old.BackColor = Color.FromArgb(255, 70, 70, 70);
 					else
-						_onew.BackColor = Color.FromArgb(255, 48, 48, 48);
+						old.BackColor = Color.FromArgb(255, 48, 48, 48);
 				}
 				if (Mask._Current.BackColor == Color.FromArgb(255, 70, 70, 70))
 					Mask._Current.BackColor = Color.FromArgb(255, 70, 105, 70);
@@ -283,7 +283,7 @@ namespace WELLEVIK.GUI.Panels
 			base.OnMouseEnter(e);
 			Selected = true;
 			Mask._MaskFocused = true;
-			Preset.Tmp = false;
+			Preset.Previewing = false;
 			_Timer.Stop();
 
 			this.Focus();
@@ -301,7 +301,7 @@ namespace WELLEVIK.GUI.Panels
 			else
 				this.Parameters.Changed();
 			// Marks a preview as pending so the timer tick reverts it.
-			Mask.Tmp = true;
+			Mask.Previewing = true;
 		}
 
 
@@ -403,18 +403,18 @@ namespace WELLEVIK.GUI.Panels
 			this.Parameters.Changed();
 		}
 
-		bool tsa;
+		bool _SavedSelectionArea;
 		private void _Check_MouseEnter(object sender, EventArgs e)
 		{
 			// The checkbox clears the selection area while hovered and restores the saved value on
 			// leave.
-			this.tsa = Mask.SelectionArea;
+			this._SavedSelectionArea = Mask.SelectionArea;
 			Mask.SelectionArea = false;
 		}
 
 		private void _Check_MouseLeave(object sender, EventArgs e)
 		{
-			Mask.SelectionArea = this.tsa;
+			Mask.SelectionArea = this._SavedSelectionArea;
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace WELLEVIK.GUI.Panels
 		/// <summary>
 		/// True while a hover preview is shown; the values it replaced wait in _Saved.
 		/// </summary>
-		public static bool Tmp = false;
+		public static bool Previewing = false;
 
 		private static Preset _Current = null;
 		private static Parameters _Saved;
@@ -74,9 +74,9 @@ namespace WELLEVIK.GUI.Panels
 		public static void TimerStop()
 		{
 			_Timer.Stop();
-			if (Preset.Tmp)
+			if (Preset.Previewing)
 			{
-				Preset.Tmp = false;
+				Preset.Previewing = false;
 				WELLEVIK.Parameters.SetValues(_Saved, _SavedCopy);
 			}
 		}
@@ -129,7 +129,7 @@ namespace WELLEVIK.GUI.Panels
 			if (e.Button == MouseButtons.Left)
 			{
 				_Timer.Stop();
-				Preset.Tmp = false;
+				Preset.Previewing = false;
 				WELLEVIK.Parameters.SetValues(this.Parameters);
 			}
 		}
@@ -143,12 +143,12 @@ namespace WELLEVIK.GUI.Panels
 			// the values to return to.
 			if (Static.HDR != null && Static.ControlsEnable && Mask.Current.Number == 0)
 			{
-				if (!Preset.Tmp)
+				if (!Preset.Previewing)
 				{
 					_Saved = WELLEVIK.Parameters.Current.Clone();
 					_SavedCopy = WELLEVIK.Parameters.CurrentCopy.Clone();
 				}
-				Preset.Tmp = true;
+				Preset.Previewing = true;
 				WELLEVIK.Parameters.SetValues(this.Parameters, this.Parameters);
 			}
 		}
