@@ -157,14 +157,14 @@ namespace WELLEVIK.GUI.Panels
       {
         _ListBox.Refresh();
 
-        Item Item = (Item)_ListBox.Items[i];
+        Item item = (Item)_ListBox.Items[i];
 
         // Outside the base image, the current values become the source parameters before the
         // hovered entry is applied.
         if (Mask.Current != Mask.BaseImage)
           Static.SetSourceParameters(Parameters.Current);
 
-        Parameters.SetValues(Item.Parameter, Item.CopyParameter);
+        Parameters.SetValues(item.Parameter, item.CopyParameter);
 
         index = i;
       }
@@ -192,8 +192,8 @@ namespace WELLEVIK.GUI.Panels
 
       if (_ListBox.SelectedIndex != -1)
       {
-        Item Item = (Item)_ListBox.Items[_ListBox.SelectedIndex];
-        Parameters.SetValues(Item.Parameter, Item.CopyParameter);
+        Item item = (Item)_ListBox.Items[_ListBox.SelectedIndex];
+        Parameters.SetValues(item.Parameter, item.CopyParameter);
 
         if (Mask.Current != Mask.BaseImage)
           Static.SetSourceParameters(Mask.Current.Parameters);

@@ -26,10 +26,10 @@ namespace WELLEVIK.GUI.Panels
 			_ParametersDataBind.DataSource = Parameters.Current;
 			_LanguageDataBind.DataSource = Language.CurrentDataBind;
 
-			Static.SourceParametersChangedEvent += Static_ParametersSourceChangedEvent;
+			Static.SourceParametersChangedEvent += Static_SourceParametersChangedEvent;
 		}
 
-		private void Static_ParametersSourceChangedEvent(Parameters parameters)
+		private void Static_SourceParametersChangedEvent(Parameters parameters)
 		{
 			// The panel is usable only while the source parameters have mask number zero.
 			Enabled = (parameters.MaskNumber == 0);
@@ -61,7 +61,7 @@ namespace WELLEVIK.GUI.Panels
 			if( disposing && components != null)
 				components.Dispose();
 			Parameters.ParametersChangedEvent -= new EventHandler(ParametersChangedEvent);
-			Static.SourceParametersChangedEvent -= Static_ParametersSourceChangedEvent;
+			Static.SourceParametersChangedEvent -= Static_SourceParametersChangedEvent;
 			base.Dispose( disposing );
 		}
 
