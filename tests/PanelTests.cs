@@ -184,7 +184,7 @@ namespace WELLEVIK.Tests
                 Slide(Bound(Get<LightPanel>(form, "light1"), "Black"), 7);
                 dialogs.Files.Enqueue(file);
 
-                Call(presets, "barButtonItem4_ItemClick", null, null);
+                Call(presets, "_ExportPresetItem_ItemClick", null, null);
 
                 // The export holds the current values, named after the file.
                 Parameters exported = Parameters.Deserialize(file);
@@ -194,9 +194,9 @@ namespace WELLEVIK.Tests
 
                 // "Night" is taken by the built-in preset: the imports become "Night 1" and "Night 2".
                 dialogs.Files.Enqueue(file);
-                Call(presets, "barButtonItem3_ItemClick", null, null);
+                Call(presets, "_ImportPresetItem_ItemClick", null, null);
                 dialogs.Files.Enqueue(file);
-                Call(presets, "barButtonItem3_ItemClick", null, null);
+                Call(presets, "_ImportPresetItem_ItemClick", null, null);
                 Parameters first = Parameters.PresetsList.Single(p => p.Name == "Night 1");
                 Parameters second = Parameters.PresetsList.Single(p => p.Name == "Night 2");
                 Assert.Equal(7, first.Black);

@@ -227,7 +227,7 @@ namespace WELLEVIK.GUI.Panels
 			this._ImportPresetItem.Caption = "Import preset from file...";
 			this._ImportPresetItem.Id = 11;
 			this._ImportPresetItem.Name = "_ImportPresetItem";
-			this._ImportPresetItem.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.barButtonItem3_ItemClick);
+			this._ImportPresetItem.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this._ImportPresetItem_ItemClick);
 			// 
 			// _UpdatePresetItemB
 			// 
@@ -255,7 +255,7 @@ namespace WELLEVIK.GUI.Panels
 			this._ExportPresetItem.Caption = "Export preset to file...";
 			this._ExportPresetItem.Id = 12;
 			this._ExportPresetItem.Name = "_ExportPresetItem";
-			this._ExportPresetItem.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.barButtonItem4_ItemClick);
+			this._ExportPresetItem.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this._ExportPresetItem_ItemClick);
 			// 
 			// _RestorePresetItemB
 			// 

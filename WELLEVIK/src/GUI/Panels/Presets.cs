@@ -443,7 +443,7 @@ namespace WELLEVIK.GUI.Panels
             Thumbnails = _ThumbnailsItemB.Checked;
         }
 
-        private void barButtonItem4_ItemClick(object sender, ItemClickEventArgs e)
+        private void _ExportPresetItem_ItemClick(object sender, ItemClickEventArgs e)
         {
             Preset preset = Preset.Current;
 			
@@ -469,7 +469,7 @@ namespace WELLEVIK.GUI.Panels
                 }
             }
         }
-		private void barButtonItem3_ItemClick(object sender, ItemClickEventArgs e)
+		private void _ImportPresetItem_ItemClick(object sender, ItemClickEventArgs e)
 		{
 			if (_OpenFileDialog.ShowDialog() == DialogResult.OK)
 			{
