@@ -20,7 +20,7 @@ namespace WELLEVIK.GUI.Panels
 		public Size MaxSize { get; set; } = new Size(-1, -1);
 
 		/// <summary>
-		/// Kept only: the stand-in's panels are not dragged from one side to another.
+		/// Set by the designer and kept only: the panels are not dragged from one side to another.
 		/// </summary>
 		public bool AllowDockBottom { get; set; } = true;
 		public bool AllowDockLeft { get; set; } = true;
