@@ -462,7 +462,7 @@ namespace WELLEVIK
 			int counter, l;
 			float sum;
 
-			float width = Math.Min((float)scale, 1f)*support*(0.85f);
+			float width = Math.Min(scale, 1f)*support*(0.85f);
 			float width_normalizer = support/width;
 
 			if (width_normalizer <= 0.5f)

@@ -152,7 +152,7 @@ namespace WELLEVIK
 				_TmpBuffer[count++] = new System.Drawing.PointF(x1, 0);
 
 				_TmpBuffer[count++] = new System.Drawing.PointF(x2, points[i].Y == 0 ? 0.1f : points[i].Y);
-				_TmpBuffer[count++] = new System.Drawing.PointF(x3, (float)0);
+				_TmpBuffer[count++] = new System.Drawing.PointF(x3, 0);
 			}
 
 			return count;
@@ -161,9 +161,9 @@ namespace WELLEVIK
 		/// <summary>
 		/// Ресемплинг.
 		/// </summary>
-		public static void Resample(List<PointLCH> points, float[] _Output)
+		public static void Resample(List<PointLCH> points, float[] output)
 		{
-			// Produces 360 hue values from the curve points and writes them to _Output.
+			// Produces 360 hue values from the curve points and writes them to output.
 			int nInput = UpdateTmpBuffer(points);
 			const int nOutput = 360;
 
@@ -221,7 +221,7 @@ namespace WELLEVIK
 			{
 				// Int32.MinValue marks an entry that has not been written, so the first writer of
 				// an in-range cell is not overwritten.
-				_Output[i] = Int32.MinValue;
+				output[i] = Int32.MinValue;
 			}
 
 			float ascale = (float)nOutput / (float)nInput;
@@ -248,7 +248,7 @@ namespace WELLEVIK
 						if (j < nOutput || j >= nOutput * 2)
 							continue;
 
-						_Output[j - nOutput] = lxPosi * _Buffer[xPosi] + lxPosi1 * _Buffer[xPosi1];
+						output[j - nOutput] = lxPosi * _Buffer[xPosi] + lxPosi1 * _Buffer[xPosi1];
 					}
 					else
 					{
@@ -257,16 +257,16 @@ namespace WELLEVIK
 						if (n1 < 0)
 						{
 							n1 += nOutput;
-							_Output[n1] = lxPosi * _Buffer[xPosi] + lxPosi1 * _Buffer[xPosi1];
+							output[n1] = lxPosi * _Buffer[xPosi] + lxPosi1 * _Buffer[xPosi1];
 						}
 						else if (n1 >= nOutput)
 						{
 							n1 -= nOutput;
-							_Output[n1] = lxPosi * _Buffer[xPosi] + lxPosi1 * _Buffer[xPosi1];
+							output[n1] = lxPosi * _Buffer[xPosi] + lxPosi1 * _Buffer[xPosi1];
 						}
-						else if (_Output[n1] == Int32.MinValue)
+						else if (output[n1] == Int32.MinValue)
 						{
-							_Output[n1] = lxPosi * _Buffer[xPosi] + lxPosi1 * _Buffer[xPosi1];
+							output[n1] = lxPosi * _Buffer[xPosi] + lxPosi1 * _Buffer[xPosi1];
 						}
 					}
 				}
