@@ -512,7 +512,7 @@ namespace WELLEVIK.GUI
                         _Avers = true;
                     else
                         _Avers = false;
-                    if ((_Rectangle != null) && (_VisualBitmap != null) && ((Rectangle)_Rectangle).Contains(e.Location))
+                    if ((_Rectangle != null) && (_VisualBitmap != null) && _Rectangle.Value.Contains(e.Location))
                     {
                         float scale;
                         if (Static.HDR != null)
@@ -591,7 +591,7 @@ namespace WELLEVIK.GUI
 
             // Colour readouts are updated only over the drawn image. Outside it they are cleared,
             // except CurrentColor while Freeze is set.
-            if ((_Rectangle != null) && (_VisualBitmap != null) && ((Rectangle)_Rectangle).Contains(e.Location))
+            if ((_Rectangle != null) && (_VisualBitmap != null) && _Rectangle.Value.Contains(e.Location))
             {
                 
                 float scale = Zoom.Scale > 1 ? Zoom.Scale : 1;
@@ -629,7 +629,7 @@ namespace WELLEVIK.GUI
                     this.Cursor = Cursors.NoMove2D;
                 // The new offset is the offset at press time minus the pointer travel, so the
                 // content follows the pointer.
-                Point newScrollPosition = new Point(((Point)_ScrollPosition).X - e.X + ((Point)_MouseLocation).X, _ScrollPosition.Value.Y - e.Y + _MouseLocation.Value.Y);
+                Point newScrollPosition = new Point(_ScrollPosition.Value.X - e.X + _MouseLocation.Value.X, _ScrollPosition.Value.Y - e.Y + _MouseLocation.Value.Y);
                 ScrollPosition = newScrollPosition;
                 Invalidate();
             }
