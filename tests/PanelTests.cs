@@ -314,6 +314,14 @@ namespace WELLEVIK.Tests
                 Call(brightness, "_TextEdit_KeyDown", box, new KeyEventArgs(Keys.Return));
                 Assert.Equal("Brightness: 40", HistoryTexts(form).Last());
                 Assert.Equal(40, Static.CurrentParameters.Brightness);
+                // One character typed into the box's own text box, as the keyboard types it (WM_CHAR), counts too.
+                box.Focus();
+                box.SelectAll();
+                TextBox text = box.Controls.OfType<TextBox>().Single();
+                Call(text, "WndProc", Message.Create(text.Handle, 0x0102, (IntPtr)'7', IntPtr.Zero));
+                Call(brightness, "_TextEdit_KeyDown", box, new KeyEventArgs(Keys.Return));
+                Assert.Equal("Brightness: 7", HistoryTexts(form).Last());
+                Assert.Equal(7, Static.CurrentParameters.Brightness);
 
                 // With a local mask selected the sliders edit the mask; the hue charts are off.
                 Call(Get<Masks>(form, "_MasksPanel"), "_NewMaskItem_ItemClick", null, null);

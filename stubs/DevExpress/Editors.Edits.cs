@@ -109,6 +109,9 @@ namespace DevExpress.XtraEditors
 			{
 				base.UpdateEditText();
 			}
+			// Mono marks the text as its own until its next change; an unchanged text raises none, and then the first
+			// key typed did not count as an edit, so Value ignored it.
+			this.ChangingText = false;
 		}
 
 		protected override void OnEnter(EventArgs e)
